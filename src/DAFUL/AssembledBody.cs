@@ -478,7 +478,7 @@ namespace IXRANEX.Managed.DAFUL
 			{
 				return false;
 			}
-			marker.GetModelNavigatorInformationImpl( xmlDom, xmlEle , false);
+			((INavigatorItem)marker).GetModelNavigatorInformationImpl( xmlDom, xmlEle , false);
 		    return true;
 		}
 
@@ -506,7 +506,7 @@ namespace IXRANEX.Managed.DAFUL
 
 					if ( this.PropertyOfAssembledBody.Markers.Count > 0 )
 					{
-						NamedObjectDictionary<Marker> markers = this.PropertyOfAssembledBody.Markers;
+						Collections.NamedObjectDictionary<Marker> markers = this.PropertyOfAssembledBody.Markers;
 						foreach ( Marker strObj in markers )
 						{
 							if ( !GetGeneralMarkerInfo( xmlDom, xmlEleChild1, strObj ) )

@@ -192,7 +192,7 @@ namespace IXRANEX.Managed.DAFUL
                 {
                     try
                     {
-                        numArray[i] = Convert.ToDouble(strArray[i]);
+                        numArray[i] = System.Convert.ToDouble(strArray[i]);
                     }
                     catch
                     {
@@ -214,13 +214,13 @@ namespace IXRANEX.Managed.DAFUL
                 }
                 try
                 {
-                    Convert.ToBoolean(str2);
+                    System.Convert.ToBoolean(str2);
                 }
                 catch
                 {
                     throw new Exception(Resource.GetText("ID_MSG_GravityValuesAreNotNumber"));
                 }
-                this.UseIncrementTime = Convert.ToBoolean(str2);
+                this.UseIncrementTime = System.Convert.ToBoolean(str2);
                 XmlAttribute attribute3 = reader.Attributes["increment_time"];
                 if (attribute3 == null)
                 {
@@ -233,13 +233,13 @@ namespace IXRANEX.Managed.DAFUL
                 }
                 try
                 {
-                    Convert.ToDouble(str3);
+                    System.Convert.ToDouble(str3);
                 }
                 catch
                 {
                     throw new Exception(Resource.GetText("ID_MSG_GravityValuesAreNotNumber"));
                 }
-                this.IncrementTime = Convert.ToDouble(str3);
+                this.IncrementTime = System.Convert.ToDouble(str3);
             }
         }
 

@@ -255,8 +255,8 @@ namespace IXRANEX.Managed.DAFUL
 
 			GetRelationInfoEventArgs arg = new GetRelationInfoEventArgs();
 			this.raise_OnUpdate(this, arg);
-            if (this.Property is SolidBodyProperty) ((SolidBodyProperty)this.Property).GeomUpdate(arg);
-            if (this.Property is GroundBodyProperty) ((GroundBodyProperty)this.Property).GeomUpdate(arg);
+            if (this.Property is SolidBodyProperty) (this.Property as SolidBodyProperty).GeomUpdate(arg);
+            if (this.Property is GroundBodyProperty) (this.Property as GroundBodyProperty).GeomUpdate(arg);
             foreach (ObjectBase sub in arg.SubEntityList)
 			{
 				if (sub is IXRANEX.Managed.IEntityRelation)

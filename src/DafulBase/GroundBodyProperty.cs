@@ -108,7 +108,7 @@ namespace IXRANEX.Managed.DAFUL
 		{
 			try
 			{
-				uint keyValue = Convert.ToUInt32(strName.Substring(6, strName.Length - 7));
+				uint keyValue = System.Convert.ToUInt32(strName.Substring(6, strName.Length - 7));
 
 				ObjectBase ob = ObjectBase.GetObjectByKey(new UIntPtr(keyValue));
 

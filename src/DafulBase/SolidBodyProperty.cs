@@ -312,12 +312,12 @@ namespace IXRANEX.Managed.DAFUL
 
 			if (this.Document != null)
 			{
-				History.IHistorySupport hos = this.Document;
+				IXRANEX.Managed.History.IHistorySupport hos = this.Document;
 
 				if (hos != null)
 				{
-					if (hos.HistoryManager.State == History.HistoryManagerState.Read ||
-						hos.HistoryManager.State == History.HistoryManagerState.Undo)
+					if (hos.HistoryManager.State == IXRANEX.Managed.History.HistoryManagerState.Read ||
+						hos.HistoryManager.State == IXRANEX.Managed.History.HistoryManagerState.Undo)
 					{
 						return; //evaluate 하지 않음...
 					}

@@ -10,7 +10,7 @@ using IXRANEX.Managed.Collections;
 using IXRANEX.Managed.CAD;
 using IXRANEX.Managed.Operation;
 using IXRANEX.Managed.Utility;
-using IXRANEX.Managed.Unit;
+using static IXRANEX.Managed.Unit;
 
 namespace IXRANEX.Managed.DAFUL
 {

@@ -135,6 +135,28 @@ namespace IXRANEX.Managed.DAFUL
 			}
 		}
 
+		public void Add(T item)
+		{
+			this[m_lstLnkTopology.Count] = item;
+		}
+
+		/// <summary>Removes the link to the item; every link to it when bAll is true, else the first one.</summary>
+		public void Remove(T item, bool bAll)
+		{
+			for (int i = 0; i < m_lstLnkTopology.Count; i++)
+			{
+				if (m_lstLnkTopology[i].Object == item)
+				{
+					m_lstLnkTopology[i].Object = null;
+					m_lstLnkTopology.RemoveAt(i--);
+					if (!bAll)
+					{
+						return;
+					}
+				}
+			}
+		}
+
 		public void Clear()
 		{
 			foreach (Link<T, Update, Destroy, None> each in m_lstLnkTopology)

@@ -13,12 +13,9 @@ using IXRANEX.Managed;
 using IXRANEX.Managed.Collections;
 using IXRANEX.Managed.Utility;
 using IXRANEX.Managed.Operation;
-using IXRANEX.Managed.Unit;
-using IXRANEX.Managed.Exception;
+using static IXRANEX.Managed.Unit;
 using IXRANEX.Managed.Reporting;
 using IXRANEX.Managed.Jobs;
-using IXRANEX.Managed.Math.LinearAlgebra;
-using IXRANEX.Managed.Math;
 using IXRANEX.Managed.Render;
 using IXRANEX.Managed.DAFUL.Operation;
 

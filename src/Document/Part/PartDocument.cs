@@ -778,7 +778,7 @@ namespace IXRANEX.Managed.DAFUL
             double maxDistance = 0.0;
             try
             {
-                maxDistance = Convert.ToDouble(strMaxDistance);
+                maxDistance = System.Convert.ToDouble(strMaxDistance);
             }
             catch
             {

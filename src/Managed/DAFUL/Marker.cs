@@ -347,7 +347,7 @@ namespace IXRANEX.Managed.DAFUL
                 if (this.ParentConnectable is IContactableRigid)
                 {
                     IContactableRigid contactable = this.ParentConnectable as IContactableRigid;
-                    return (nuint)(contactable.Connectable as ObjectBase);      //ボディ
+                    return (contactable.Connectable as ObjectBase).Key;      //ボディ
                 }
                 else if (this.ParentConnectable is IConnectable)
                 {

@@ -4,7 +4,6 @@ using System.Linq;
 using IXRANEX.Managed;
 using IXRANEX.Managed.CAD;
 using IXRANEX.Managed.ComponentWrapper;
-using IXRANEX.Managed.Document;
 using IXRANEX.Managed.DAFUL.reference;
 using IXRANEX.Managed.DAFUL.History;
 using IXRANEX.Managed.History;

@@ -1436,7 +1436,7 @@ namespace IXRANEX.Managed.Simulation
                     if (1 == temp.Length)
                         nVersion = 100;
                     else
-                        nVersion = Convert.ToInt32(temp[0] + temp[1]);
+                        nVersion = System.Convert.ToInt32(temp[0] + temp[1]);
 
 
                     if (nVersion <= 610)

@@ -427,7 +427,7 @@ namespace IXRANEX.Managed.DAFUL
 				// Attribute "count".
 				reader.MoveToAttribute("count");
 				reader.ReadAttributeValue();
-				int configCount = Convert.ToInt32(reader.Value);
+				int configCount = System.Convert.ToInt32(reader.Value);
 
 				reader.MoveToElement();
 				reader.ReadToDescendant("Configuration");
@@ -444,7 +444,7 @@ namespace IXRANEX.Managed.DAFUL
 					// "Count" Attribute.
 					reader.MoveToAttribute(@"count");
 					reader.ReadAttributeValue();
-					int count = Convert.ToInt32(reader.Value);
+					int count = System.Convert.ToInt32(reader.Value);
 
 					reader.MoveToElement();
 					reader.ReadToDescendant(@"DisabledEntity");

@@ -230,6 +230,7 @@ namespace IXRANEX.Managed.DAFUL
 				if (lstSrcUnit != null && lstDstUnit != null)
 				{
 					dPosUnit = lstDstUnit[ii].ConvertTo(lstSrcUnit[ii], "L");
+					dMassUnit = lstDstUnit[ii].ConvertTo(lstSrcUnit[ii], "M");
 				}
 				for (int jj=0;jj<3;jj++)
 				{
@@ -250,36 +251,29 @@ namespace IXRANEX.Managed.DAFUL
 			dInertiaUnit = 1.0;
 			for (int ii=0;ii<nNumberOfBody;ii++)
 			{
+				dMassUnit = dPosUnit = dInertiaUnit = 1.0;
+				if (lstSrcUnit != null && lstDstUnit != null)
+				{
+					dMassUnit   = lstDstUnit[ii].ConvertTo(lstSrcUnit[ii], "M");
+					dPosUnit = lstDstUnit[ii].ConvertTo(lstSrcUnit[ii], "L");
+					dInertiaUnit = dMassUnit*dPosUnit*dPosUnit;
+				}
 				// 1. ポジション
 				for (int jj=0;jj<3;jj++)
 				{
 					GDist[jj] = lstGlobalCMPos[ii].GetArray()[jj]*dPosUnit - vecTargetPos[(uint)jj];
 				}
 				// 2. 慣性テンソル計算
-				bodyInf.Inertia[ 0] += lstGlobalTensor[ii].GetArray()[0] + 
-									 ( GDist[1]*GDist[1] +GDist[2]*GDist[2] )*lstGlobalMass[ii];
-				bodyInf.Inertia[ 1] += lstGlobalTensor[ii].GetArray()[4] + 
-									 ( GDist[0]*GDist[0] +GDist[2]*GDist[2] )*lstGlobalMass[ii];
-				bodyInf.Inertia[ 2] += lstGlobalTensor[ii].GetArray()[8] + 
-									 ( GDist[0]*GDist[0] +GDist[1]*GDist[1] )*lstGlobalMass[ii];
+				bodyInf.Inertia[ 0] += lstGlobalTensor[ii].GetArray()[0]*dInertiaUnit + 
+									 ( GDist[1]*GDist[1] +GDist[2]*GDist[2] )*lstGlobalMass[ii]*dMassUnit;
+				bodyInf.Inertia[ 1] += lstGlobalTensor[ii].GetArray()[4]*dInertiaUnit + 
+									 ( GDist[0]*GDist[0] +GDist[2]*GDist[2] )*lstGlobalMass[ii]*dMassUnit;
+				bodyInf.Inertia[ 2] += lstGlobalTensor[ii].GetArray()[8]*dInertiaUnit + 
+									 ( GDist[0]*GDist[0] +GDist[1]*GDist[1] )*lstGlobalMass[ii]*dMassUnit;
 		
-				bodyInf.Inertia[ 3] += lstGlobalTensor[ii].GetArray()[3] - GDist[0]*GDist[1]*lstGlobalMass[ii];
-				bodyInf.Inertia[ 4] += lstGlobalTensor[ii].GetArray()[6] - GDist[0]*GDist[2]*lstGlobalMass[ii];
-				bodyInf.Inertia[ 5] += lstGlobalTensor[ii].GetArray()[7] - GDist[1]*GDist[2]*lstGlobalMass[ii];
-
-				if (lstSrcUnit != null && lstDstUnit != null)
-				{
-					dInertiaUnit = 1.0;
-					dMassUnit   = lstDstUnit[ii].ConvertTo(lstSrcUnit[ii], "M");
-					dPosUnit = lstDstUnit[ii].ConvertTo(lstSrcUnit[ii], "L");
-					dInertiaUnit = dMassUnit*dPosUnit*dPosUnit;
-					bodyInf.Inertia[ 0] *= dInertiaUnit;
-					bodyInf.Inertia[ 1] *= dInertiaUnit;
-					bodyInf.Inertia[ 2] *= dInertiaUnit;
-					bodyInf.Inertia[ 3] *= dInertiaUnit;
-					bodyInf.Inertia[ 4] *= dInertiaUnit;
-					bodyInf.Inertia[ 5] *= dInertiaUnit;
-				}
+				bodyInf.Inertia[ 3] += lstGlobalTensor[ii].GetArray()[3]*dInertiaUnit - GDist[0]*GDist[1]*lstGlobalMass[ii]*dMassUnit;
+				bodyInf.Inertia[ 4] += lstGlobalTensor[ii].GetArray()[6]*dInertiaUnit - GDist[0]*GDist[2]*lstGlobalMass[ii]*dMassUnit;
+				bodyInf.Inertia[ 5] += lstGlobalTensor[ii].GetArray()[7]*dInertiaUnit - GDist[1]*GDist[2]*lstGlobalMass[ii]*dMassUnit;
 			}
 
 			return true;

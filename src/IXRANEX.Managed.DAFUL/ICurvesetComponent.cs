@@ -1,0 +1,7 @@
+namespace IXRANEX.Managed.DAFUL
+{
+	/// <summary>Role: curve set.</summary>
+	public interface ICurvesetComponent
+	{
+	}
+}

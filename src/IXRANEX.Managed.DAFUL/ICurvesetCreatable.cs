@@ -1,0 +1,7 @@
+namespace IXRANEX.Managed.DAFUL
+{
+	/// <summary>Body on which curve sets can be created.</summary>
+	public interface ICurvesetCreatable
+	{
+	}
+}

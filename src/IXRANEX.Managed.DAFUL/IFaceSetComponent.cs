@@ -1,0 +1,7 @@
+namespace IXRANEX.Managed.DAFUL
+{
+	/// <summary>Role: face set (load/contact region).</summary>
+	public interface IFaceSetComponent
+	{
+	}
+}

@@ -1,0 +1,7 @@
+namespace IXRANEX.Managed.DAFUL
+{
+	/// <summary>Role: heat-flow region (thermal).</summary>
+	public interface IHeatFlowComponent
+	{
+	}
+}

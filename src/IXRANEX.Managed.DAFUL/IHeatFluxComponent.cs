@@ -1,0 +1,7 @@
+namespace IXRANEX.Managed.DAFUL
+{
+	/// <summary>Role: heat-flux region (thermal).</summary>
+	public interface IHeatFluxComponent
+	{
+	}
+}

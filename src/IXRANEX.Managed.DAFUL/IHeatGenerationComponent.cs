@@ -1,0 +1,7 @@
+namespace IXRANEX.Managed.DAFUL
+{
+	/// <summary>Role: heat-generation target (thermal).</summary>
+	public interface IHeatGenerationComponent
+	{
+	}
+}

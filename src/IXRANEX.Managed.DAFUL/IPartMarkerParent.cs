@@ -1,0 +1,7 @@
+namespace IXRANEX.Managed.DAFUL
+{
+	/// <summary>Solid body that can own part markers.</summary>
+	public interface IPartMarkerParent
+	{
+	}
+}

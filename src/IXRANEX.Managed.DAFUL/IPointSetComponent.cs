@@ -1,0 +1,7 @@
+namespace IXRANEX.Managed.DAFUL
+{
+	/// <summary>Role: point set.</summary>
+	public interface IPointSetComponent
+	{
+	}
+}

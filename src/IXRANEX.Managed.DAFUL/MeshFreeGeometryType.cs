@@ -1,0 +1,9 @@
+namespace IXRANEX.Managed.DAFUL
+{
+	/// <summary>Geometry source of a mesh-free body (legacy per-body setting).</summary>
+	public enum MeshFreeGeometryType
+	{
+		CAD,
+		FEModalShape
+	}
+}

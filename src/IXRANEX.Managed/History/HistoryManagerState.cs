@@ -1,0 +1,13 @@
+namespace IXRANEX.Managed.History
+{
+	/// <summary>
+	/// What the HistoryManager is doing; events are recorded only in None.
+	/// </summary>
+	public enum HistoryManagerState
+	{
+		None,
+		Undo,
+		Redo,
+		Read
+	}
+}

@@ -1,0 +1,10 @@
+namespace IXRANEX.Managed
+{
+	/// <summary>
+	/// Object that carries a string-keyed attribute collection.
+	/// </summary>
+	public interface IAttributeContainer
+	{
+		AttributeCollection Attributes { get; }
+	}
+}

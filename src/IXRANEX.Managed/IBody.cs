@@ -1,0 +1,9 @@
+namespace IXRANEX.Managed
+{
+	/// <summary>
+	/// Marker of body entities.
+	/// </summary>
+	public interface IBody
+	{
+	}
+}

@@ -1,0 +1,7 @@
+namespace IXRANEX.Managed
+{
+	/// <summary>Reference-frame entity (a named coordinate frame).</summary>
+	public interface IDesignFrame
+	{
+	}
+}

@@ -1,0 +1,10 @@
+namespace IXRANEX.Managed
+{
+	/// <summary>
+	/// Object that belongs to a body.
+	/// </summary>
+	public interface IHasBody
+	{
+		IBody Body { get; }
+	}
+}

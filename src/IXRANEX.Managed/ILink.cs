@@ -1,0 +1,10 @@
+namespace IXRANEX.Managed
+{
+	/// <summary>
+	/// Untyped view of a link.
+	/// </summary>
+	public interface ILink
+	{
+		object LinkedObject { get; }
+	}
+}

@@ -1,0 +1,45 @@
+using System;
+using IXRANEX.Managed.History;
+
+namespace IXRANEX.Managed.Operation
+{
+	/// <summary>
+	/// A user operation: StartSessionAndWait runs Execute synchronously as one undo step named Name.
+	/// </summary>
+	public abstract class OperationBase
+	{
+		public abstract void Execute();
+
+		public virtual string Name
+		{
+			get { return GetType().Name; }
+		}
+
+		/// <summary>
+		/// True: the step joins the previous undo step instead of making its own.
+		/// </summary>
+		public virtual bool IsHistoryMerge
+		{
+			get { return false; }
+		}
+
+		public bool SkipClearTemporaryLinkContainer
+		{
+			get;
+			set;
+		}
+
+		public static void StartSessionAndWait(OperationBase op)
+		{
+			HistoryManager.BeginSession(op.Name, op.IsHistoryMerge);
+			try
+			{
+				op.Execute();
+			}
+			finally
+			{
+				HistoryManager.EndSession();
+			}
+		}
+	}
+}

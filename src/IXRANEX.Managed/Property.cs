@@ -1,0 +1,34 @@
+using System;
+using System.Xml.Serialization;
+
+namespace IXRANEX.Managed
+{
+	/// <summary>
+	/// Property bag owned by an Entity; its updates are routed to the entity's OnUpdatePropertyImpl.
+	/// </summary>
+	[Serializable]
+	public class Property : ObjectBase, IOwned, IAttributeContainer
+	{
+		private Child<AttributeCollection, LinkContainer.Update> m_Attributes;
+
+		public Property()
+		{
+			m_Attributes = new Child<AttributeCollection, LinkContainer.Update>(this, new AttributeCollection());
+		}
+
+		/// <summary>
+		/// Whether the property may be handed to outside tools (grid option criterion).
+		/// </summary>
+		[XmlIgnore]
+		public virtual bool IsExternable
+		{
+			get { return true; }
+		}
+
+		[XmlIgnore]
+		public override AttributeCollection Attributes
+		{
+			get { return m_Attributes.Object; }
+		}
+	}
+}

@@ -1,0 +1,69 @@
+using System;
+
+namespace IXRANEX.Managed
+{
+	/// <summary>Pairs a left and a right object ("…L"/"…R", bodies or markers) so that edits are mirrored;
+	/// named by their common non-symmetric name. NonSymmetric suspends the mirroring.</summary>
+	[Serializable]
+	public class SymmetricManager : SubEntity, INavigatorItem
+	{
+		private Link<ObjectBase, LinkContainer.Update, LinkContainer.Destroy, LinkContainer.None> m_lnkLeft;
+		private Link<ObjectBase, LinkContainer.Update, LinkContainer.Destroy, LinkContainer.None> m_lnkRight;
+		private SymmetricType m_symType;
+		private bool m_bNonSymmetric;
+
+		public SymmetricManager()
+			: base()
+		{
+			m_lnkLeft = new Link<ObjectBase, LinkContainer.Update, LinkContainer.Destroy, LinkContainer.None>(this);
+			m_lnkRight = new Link<ObjectBase, LinkContainer.Update, LinkContainer.Destroy, LinkContainer.None>(this);
+			m_symType = SymmetricType.None;
+		}
+
+		/// <summary>Pairs two objects; master is the one the pair was made from (its side becomes SymType).
+		/// Their names decide which is Left and which is Right.</summary>
+		public SymmetricManager(ObjectBase master, ObjectBase mirror)
+			: base(INamedImpl.GetNonSymmetricName(((INamed)master).Name))
+		{
+			m_symType = INamedImpl.GetSymmetricTypeFromName(((INamed)master).Name);
+			ObjectBase left = master;
+			ObjectBase right = mirror;
+			if (m_symType == SymmetricType.Right)
+			{
+				left = mirror;
+				right = master;
+			}
+			m_lnkLeft = new Link<ObjectBase, LinkContainer.Update, LinkContainer.Destroy, LinkContainer.None>(this, left);
+			m_lnkRight = new Link<ObjectBase, LinkContainer.Update, LinkContainer.Destroy, LinkContainer.None>(this, right);
+		}
+
+		/// <summary>Side of the object the pair was made from.</summary>
+		public SymmetricType SymType
+		{
+			get { return m_symType; }
+		}
+
+		public ObjectBase Left
+		{
+			get { return m_lnkLeft.Object; }
+		}
+
+		public ObjectBase Right
+		{
+			get { return m_lnkRight.Object; }
+		}
+
+		public bool NonSymmetric
+		{
+			get { return m_bNonSymmetric; }
+			set
+			{
+				if (m_bNonSymmetric != value)
+				{
+					m_bNonSymmetric = value;
+					SetModified();
+				}
+			}
+		}
+	}
+}
