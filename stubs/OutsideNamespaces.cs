@@ -1,5 +1,4 @@
-// Stand-in for outside programs' namespaces that the files only name in `using` lines (native object base, VMLNet, wrapper, 2D/3D renderer, CAD properties).
-// C# resolves a `using` only for a namespace that holds a type: one tiny placeholder per namespace.
+// Stand-in for outside programs' namespaces that the files only name in `using` lines (native object base, VMLNet, wrapper, 2D/3D renderer, CAD properties); one placeholder type each, since a `using` needs a namespace that holds a type.
 
 namespace VMObjBase
 {

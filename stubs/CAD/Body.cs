@@ -105,10 +105,20 @@ namespace IXRANEX.Managed.CAD
 			get { return m_builder; }
 		}
 
+		/// <summary>Material of the body; a new one changes the mass, which the body's holders are told.</summary>
 		public IMaterial Material
 		{
 			get { return m_lnkMaterial.Object; }
-			set { m_lnkMaterial.Object = value; }
+			set
+			{
+				if ((object)m_lnkMaterial.Object == (object)value)
+				{
+					return;
+				}
+				m_lnkMaterial.Object = value;
+				Kernel.Notify(this, NotifyReason.PropertyUpdated);
+				Kernel.Notify(this, NotifyReason.RecalcMassProp);
+			}
 		}
 
 		/// <summary>A box with a zero size is degenerate.</summary>

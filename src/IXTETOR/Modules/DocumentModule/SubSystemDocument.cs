@@ -217,7 +217,7 @@ namespace IXRANEX.Managed.DAFUL
 					WriteCategoryToXml("Coupler", "Coupler", writer);
 					WriteCategoryToXml("Force", "Force", writer);
 					WriteCategoryToXml("Contact", "Contact", writer);
-					WriteCategoryToXml("ContactGeometry", "ContactGeometry", writer);
+					WriteCategoryToXml("Region", "ContactGeometry", writer);
 					WriteCategoryToXml("Spline", "Spline", writer);
 					WriteCategoryToXml("String", "String", writer);
 					WriteDisableEntity(writer);
