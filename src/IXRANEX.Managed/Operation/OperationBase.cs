@@ -34,7 +34,7 @@ namespace IXRANEX.Managed.Operation
 			HistoryManager.BeginSession(op.Name, op.IsHistoryMerge);
 			try
 			{
-				op.Execute();
+				CAD.Kernel.RunSession(op.Execute);
 			}
 			finally
 			{
