@@ -488,7 +488,7 @@ namespace IXRANEX.Managed.DAFUL
 
                         Marker oppMarker = null;
 
-                        if(sm.SymType == IXRANEX.Managed.SymmetricType.Right) oppMarker = sm.Right as Marker;
+                        if(sm.SymType == IXRANEX.Managed.SymmetricType.Left) oppMarker = sm.Right as Marker;
                         else oppMarker = sm.Left as Marker;
 
                         if(oppMarker != null)

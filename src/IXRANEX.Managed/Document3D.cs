@@ -182,7 +182,7 @@ namespace IXRANEX.Managed
 		{
 			for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
 			{
-				string strCategory = FindCategory(t.FullName);
+				string strCategory = FindCategory(t.IsGenericType ? t.GetGenericTypeDefinition().FullName : t.FullName);
 				if (strCategory != null)
 				{
 					return strCategory;
@@ -241,6 +241,7 @@ namespace IXRANEX.Managed
 			{
 				ChildAdd(ob, nav.GetModelNavigatorInformation());
 			}
+			History.DocumentCategoryAddRemoveEventBase.AddEventCore(this, new History.DocumentCategoryAddEvent(this, ob));
 		}
 
 		/// <summary>
@@ -268,6 +269,8 @@ namespace IXRANEX.Managed
 					Modified = true;
 					ChildRemove(ob, strInfo);
 					node.Value.Object = null;
+					// the document hears of a child gone (PartDocument recalculates its mass)
+					LinkRequestUpdate(ob, new LinkEventArgs(NotifyReason.RemoveNavigator));
 					return true;
 				}
 			}
@@ -581,6 +584,8 @@ namespace IXRANEX.Managed
 		/// </summary>
 		public void ImportCAD(CAD.BuilderImport[] arBuilder)
 		{
+			// one undo step, whether or not an override of OperationBegin calls the base
+			HistoryManager.BeginOperation();
 			OperationBegin();
 			try
 			{
@@ -589,6 +594,7 @@ namespace IXRANEX.Managed
 			finally
 			{
 				OperationEnd();
+				HistoryManager.EndOperation();
 			}
 			Modified = true;
 		}
@@ -936,11 +942,15 @@ namespace IXRANEX.Managed
 			{
 				throw new Exception("Unknown object type in template XML: " + strType);
 			}
-			ObjectBase obNew = (ObjectBase)Activator.CreateInstance(type);
+			string strNewName = string.IsNullOrEmpty(strName) ? GetNewEntityName(type.Name) : strName;
+			// a named entity is made as the program makes new ones: its (name) constructor sets up its defaults
+			ObjectBase obNew = (ObjectBase)(type.GetConstructor(new Type[] { typeof(string) }) != null
+				? Activator.CreateInstance(type, strNewName)
+				: Activator.CreateInstance(type));
 			SubEntity subEntity = obNew as SubEntity;
 			if (subEntity != null)
 			{
-				subEntity.Name = string.IsNullOrEmpty(strName) ? GetNewEntityName(type.Name) : strName;
+				subEntity.Name = strNewName;
 			}
 			obNew.Initialize(InitialConvertFactor);
 			Add(obNew);

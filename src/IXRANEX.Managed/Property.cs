@@ -30,5 +30,18 @@ namespace IXRANEX.Managed
 		{
 			get { return m_Attributes.Object; }
 		}
+
+		/// <summary>
+		/// A destroy-linked target of an owned part (a plain container such as the initial velocity) died:
+		/// its link is cleared and the property stays; any other notifier destroys the property.
+		/// </summary>
+		public override void LinkRequestDestroy(object objNotifier, LinkEventArgs arg)
+		{
+			if (objNotifier is LinkContainer && !(objNotifier is ObjectBase))
+			{
+				return;
+			}
+			base.LinkRequestDestroy(objNotifier, arg);
+		}
 	}
 }

@@ -3,20 +3,21 @@ using System;
 namespace IXRANEX.Managed
 {
 	/// <summary>Pairs a left and a right object ("…L"/"…R", bodies or markers) so that edits are mirrored;
-	/// named by their common non-symmetric name. NonSymmetric suspends the mirroring.</summary>
+	/// named by their common non-symmetric name. NonSymmetric suspends the mirroring.
+	/// A partner's destruction only clears its side: the owner removes the manager (BodyPropertyBase DestroyChild).</summary>
 	[Serializable]
 	public class SymmetricManager : SubEntity, INavigatorItem
 	{
-		private Link<ObjectBase, LinkContainer.Update, LinkContainer.Destroy, LinkContainer.None> m_lnkLeft;
-		private Link<ObjectBase, LinkContainer.Update, LinkContainer.Destroy, LinkContainer.None> m_lnkRight;
+		private Link<ObjectBase, LinkContainer.Update, LinkContainer.Update, LinkContainer.None> m_lnkLeft;
+		private Link<ObjectBase, LinkContainer.Update, LinkContainer.Update, LinkContainer.None> m_lnkRight;
 		private SymmetricType m_symType;
 		private bool m_bNonSymmetric;
 
 		public SymmetricManager()
 			: base()
 		{
-			m_lnkLeft = new Link<ObjectBase, LinkContainer.Update, LinkContainer.Destroy, LinkContainer.None>(this);
-			m_lnkRight = new Link<ObjectBase, LinkContainer.Update, LinkContainer.Destroy, LinkContainer.None>(this);
+			m_lnkLeft = new Link<ObjectBase, LinkContainer.Update, LinkContainer.Update, LinkContainer.None>(this);
+			m_lnkRight = new Link<ObjectBase, LinkContainer.Update, LinkContainer.Update, LinkContainer.None>(this);
 			m_symType = SymmetricType.None;
 		}
 
@@ -33,8 +34,8 @@ namespace IXRANEX.Managed
 				left = mirror;
 				right = master;
 			}
-			m_lnkLeft = new Link<ObjectBase, LinkContainer.Update, LinkContainer.Destroy, LinkContainer.None>(this, left);
-			m_lnkRight = new Link<ObjectBase, LinkContainer.Update, LinkContainer.Destroy, LinkContainer.None>(this, right);
+			m_lnkLeft = new Link<ObjectBase, LinkContainer.Update, LinkContainer.Update, LinkContainer.None>(this, left);
+			m_lnkRight = new Link<ObjectBase, LinkContainer.Update, LinkContainer.Update, LinkContainer.None>(this, right);
 		}
 
 		/// <summary>Side of the object the pair was made from.</summary>

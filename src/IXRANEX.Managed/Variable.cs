@@ -34,6 +34,11 @@ namespace IXRANEX.Managed
 			{
 				m_strExpression = value;
 				SetModified();
+				// the holders re-evaluate (e.g. a changed density recalculates the mass)
+				if (!Expression.g_bSkipUpdate)
+				{
+					raise_OnUpdate(this, new LinkEventArgs(NotifyReason.Renewal));
+				}
 			}
 		}
 

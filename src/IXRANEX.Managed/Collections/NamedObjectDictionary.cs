@@ -33,21 +33,38 @@ namespace IXRANEX.Managed.Collections
 		{
 			get
 			{
-				Child<T, LinkContainer.Update> slot;
-				if (strName == null || !m_dicItems.TryGetValue(strName, out slot))
+				T item = FindItem(strName);
+				if (item == null)
 				{
 					throw new KeyNotFoundException(strName);
 				}
-				return slot.Object;
+				return item;
 			}
 		}
 
 		public ObjectBase Find(string strName)
 		{
+			return FindItem(strName);
+		}
+
+		/// <summary>The item keyed under this name, else an item renamed to it but not re-keyed yet (owners check a new name before ChangeName).</summary>
+		private T FindItem(string strName)
+		{
 			Child<T, LinkContainer.Update> slot;
-			if (strName != null && m_dicItems.TryGetValue(strName, out slot))
+			if (strName == null)
+			{
+				return null;
+			}
+			if (m_dicItems.TryGetValue(strName, out slot) && slot.Object != null && slot.Object.Name == strName)
 			{
 				return slot.Object;
+			}
+			foreach (Child<T, LinkContainer.Update> item in m_lstItems)
+			{
+				if (item.Object != null && item.Object.Name == strName)
+				{
+					return item.Object;
+				}
 			}
 			return null;
 		}

@@ -226,7 +226,7 @@ namespace IXRANEX.Managed.DAFUL
                 }
 
                 // 2015.04.22 項番266 対応
-                if (this.CurrentConnectionIndex == this.Connections.Length - 1)
+                if (this.CurrentConnectionIndex >= this.Connections.Length - 1)
                 {
                     // 最後の接続オブジェクトまで進んだ場合は、次の対象に移る
 

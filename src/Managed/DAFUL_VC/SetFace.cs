@@ -305,7 +305,7 @@ namespace IXRANEX.Managed.DAFUL
 
         public bool GetPointDirection(ref VectorBase point, ref VectorBase direction, IReferencable reference)
         {
-            Face face = this.FaceList[0].Object;
+            Face face = (0 < FaceList.Count) ? this.FaceList[0].Object : null;
 
             point = new Vector();
             direction = new Vector();
@@ -1137,8 +1137,9 @@ namespace IXRANEX.Managed.DAFUL
             {
                 IFaceInformation tempFace = FaceLink.Object;
                 tempFace.GetPointAndConnectivity(ref arPt, ref arConnectivity, ref arNumOfConnectivity, null);
+                int nOffset = listPt.Count;
                 listPt.AddRange(arPt);
-                listConnectivity.AddRange(arConnectivity);
+                listConnectivity.AddRange(arConnectivity.Select(i => i + nOffset));
                 listNumOfConnectivity.AddRange(arNumOfConnectivity);
             }
 

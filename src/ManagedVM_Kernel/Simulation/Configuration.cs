@@ -1640,7 +1640,7 @@ namespace IXRANEX.Managed.Simulation
             serial = new XmlSerializer(this.GetType());
             Configuration config = serial.Deserialize(stream) as Configuration;
             config.Name = strName;
-            config.m_DisableCollection = new LinkListCollection<ObjectBase, Link<ObjectBase, LinkContainer.None, Update, LinkContainer.None>, List<Link<ObjectBase, LinkContainer.None, Update, LinkContainer.None>>>((ILinkContainer)this);
+            config.m_DisableCollection = new LinkListCollection<ObjectBase, Link<ObjectBase, LinkContainer.None, Update, LinkContainer.None>, List<Link<ObjectBase, LinkContainer.None, Update, LinkContainer.None>>>((ILinkContainer)config);
             if (this.m_DisableCollection != null)
             {
                 foreach (ObjectBase ob in this.m_DisableCollection)
@@ -1649,7 +1649,7 @@ namespace IXRANEX.Managed.Simulation
                 }
             }
 
-            config.m_NodalOutputCollection = new LinkListCollection<ObjectBase, Link<ObjectBase, LinkContainer.None, Update, LinkContainer.None>, List<Link<ObjectBase, LinkContainer.None, Update, LinkContainer.None>>>((ILinkContainer)this);
+            config.m_NodalOutputCollection = new LinkListCollection<ObjectBase, Link<ObjectBase, LinkContainer.None, Update, LinkContainer.None>, List<Link<ObjectBase, LinkContainer.None, Update, LinkContainer.None>>>((ILinkContainer)config);
             if (this.m_NodalOutputCollection != null)
             {
                 foreach (ObjectBase ob in this.m_NodalOutputCollection)

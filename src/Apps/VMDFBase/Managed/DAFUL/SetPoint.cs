@@ -313,7 +313,7 @@ namespace IXRANEX.Managed.DAFUL
             {
                 if (DestroyType.Delete == vArg.Type)
                 {
-                    foreach (Range iRange in Ranges)
+                    foreach (Range iRange in Ranges ?? new Range[0])
                     {
                         if (objNotifier == iRange.Radius)
                         {

@@ -44,10 +44,13 @@ namespace IXRANEX.Managed.DAFUL.History
 
         private void Swap()
         {
+            Managed.Simulation.Configuration configOld = m_doc.ActiveSimulationConfiguration;
             string strConfig =
                 SerializeConfiguration( m_doc.ActiveSimulationConfiguration );
             m_doc.RemoveConfiguration(m_doc.ActiveSimulationConfiguration);
             m_doc.ActiveSimulationConfiguration = DeserializeConfiguration(m_strConfig);
+            // disabled entities and toolkit settings do not travel in the XML
+            m_doc.ActiveSimulationConfiguration.PostDeserialize(configOld);
             m_doc.AddConfiguration(m_doc.ActiveSimulationConfiguration);
             m_strConfig = strConfig;
         }

@@ -1,0 +1,140 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using IXRANEX.Managed;
+using IXRANEX.Managed.DAFUL;
+using Xunit;
+
+namespace VMAppCore.Tests
+{
+	public class BodyTests
+	{
+		/// <summary>A part of the given boxes placed in a new assembly as an assembled body "P1".</summary>
+		internal static AssembledBody Place(out PartDocument part, params string[] arBox)
+		{
+			part = TestHost.NewPart();
+			part.ImportCAD(TestHost.Boxes(arBox));
+			SubSystemDocument asm = TestHost.NewAssembly();
+			AssembledBody body = new AssembledBody("P1", new Instance(part.CreateAssembly()));
+			body.Initialize(asm.InitialConvertFactor);
+			asm.Add(body);
+			return body;
+		}
+
+		[Fact]
+		public void AssembledBodyGlobalInertiaFromItsPart()
+		{
+			AssembledBody body = Place(out PartDocument part, "b1 1 2 3 0 0 0");
+			body.PropertyOfAssembledBody.RecalcMassProperty();
+			double dMass = 7830.0 * 6.0;
+			Assert.Equal(dMass, body.PropertyOfAssembledBody.Mass.Value, 6);
+
+			// turned 90 degrees about Z: the global Ixx is the local Iyy
+			TMatrix mat = new TMatrix();
+			mat[0, 0] = 0; mat[0, 1] = -1; mat[1, 0] = 1; mat[1, 1] = 0;
+			body.Transform(mat);
+			double dMassOut = 0;
+			double[] arLocal = new double[6], arGlobal = new double[6];
+			IMassProp mp = body;
+			mp.GetMassProp(ref dMassOut, new Vector(), new OMatrix(), arLocal, false);
+			mp.GetMassProp(ref dMassOut, new Vector(), new OMatrix(), arGlobal, true);
+			Assert.Equal(dMass * (4 + 9) / 12.0, arLocal[0], 6);
+			Assert.Equal(dMass * (1 + 9) / 12.0, arLocal[1], 6);
+			Assert.Equal(arLocal[1], arGlobal[0], 6);
+			Assert.Equal(arLocal[0], arGlobal[1], 6);
+		}
+
+		[Fact]
+		public void AnalysisTypeIsKeptPerConfiguration()
+		{
+			AssembledBody body = Place(out PartDocument part, "b1 1 1 1 0 0 0");
+			DocumentAnalysis doc = (DocumentAnalysis)body.Document;
+			Assert.Equal(BodyAnalysisType.Rigid, body.AnalysisType);
+			body.AnalysisType = BodyAnalysisType.Modal;
+			IXRANEX.Managed.Simulation.Configuration first = doc.ActiveSimulationConfiguration;
+			IXRANEX.Managed.Simulation.Configuration second = new IXRANEX.Managed.Simulation.Configuration();
+			second.InitializeConfig("Second");
+			doc.AddConfiguration(second);
+			doc.ActiveSimulationConfiguration = second;
+			Assert.Equal(BodyAnalysisType.Rigid, body.AnalysisType);
+			doc.ActiveSimulationConfiguration = first;
+			Assert.Equal(BodyAnalysisType.Modal, body.AnalysisType);
+		}
+
+		[Fact]
+		public void PartModesAndDfmfPathReachTheAssembledBody()
+		{
+			AssembledBody body = Place(out PartDocument part, "b1 1 1 1 0 0 0");
+			part.SetModes(new[] { new ModeForMFModal(12.5), new ModeForMFModal(40.0) });
+			part.SetDFMFFilePath("part.dfmf");
+			Assert.Equal(new[] { 12.5, 40.0 }, body.ModeArray.Select(m => m.Eigenvalue));
+			Assert.Equal("part.dfmf", body.DFMFPath);
+
+			// each is one undo step
+			part.HistoryManager.Undo();
+			Assert.Null(body.DFMFPath);
+			part.HistoryManager.Undo();
+			Assert.Null(body.ModeArray);
+		}
+
+		[Fact]
+		public void SwitchingMovesTheMarkersToTheActiveBody()
+		{
+			SubSystemDocument doc = TestHost.NewAssembly();
+			doc.ImportCAD(TestHost.Boxes("A 1 1 1 0 0 0", "B 1 1 1 3 0 0"));
+			SolidBody a = (SolidBody)doc.Find("A"), b = (SolidBody)doc.Find("B");
+			SwitchableBody sw = new SwitchableBody("SW");
+			sw.Initialize(doc.InitialConvertFactor);
+			doc.Add(sw);
+			sw.AddConnectableObject(a);
+			sw.AddConnectableObject(b);
+			Marker marker = new Marker("M");
+			sw.Markers.Add(marker);
+
+			Assert.Same(a, sw.ActiveConnectableObject);
+			Assert.Same(a, marker.ParentConnectable);
+			sw.ActiveConnectableObject = b;
+			Assert.Same(b, marker.ParentConnectable);
+			Assert.Equal("/B", sw.ActiveConnectableObjectName);
+
+			// the template keeps the active body
+			StringWriter text = new StringWriter();
+			using (XmlWriter writer = XmlWriter.Create(text, new XmlWriterSettings { Indent = true }))
+			{
+				((ITemplateObject)sw).WriteTemplate(writer);
+			}
+			sw.ActiveConnectableObject = a;
+			using (XmlReader reader = XmlReader.Create(new StringReader(text.ToString())))
+			{
+				((ITemplateObject)sw).ReadTemplate(reader);
+			}
+			Assert.Same(b, sw.ActiveConnectableObject);
+		}
+
+		[Fact]
+		public void SwappedSubSystemRebindsReferencesByName()
+		{
+			string strOld = TestHost.TempFile(".dfs"), strNew = TestHost.TempFile(".dfs");
+			SubSystemDocument subOld = TestHost.NewAssembly();
+			subOld.ImportCAD(TestHost.Boxes("S1 1 1 1 0 0 0"));
+			subOld.Save(strOld);
+			SubSystemDocument subNew = TestHost.NewAssembly();
+			subNew.ImportCAD(TestHost.Boxes("S1 2 2 2 0 0 0"));
+			subNew.Save(strNew);
+
+			SubSystemDocument host = TestHost.NewAssembly();
+			SubSystem sub = new SubSystem("Sub", new Instance(subOld.CreateAssembly()));
+			host.Add(sub);
+			Reference refOld = (Reference)sub.FindLocal("S1");
+			Marker marker = new Marker("M");
+			marker.ParentConnectable = (IConnectable)refOld;
+
+			host.ReAssembleForChangeAssembly(ChangeAssemblyType.SubSystem, new List<string> { strOld }, new List<string> { strNew });
+			Reference refNew = (Reference)sub.FindLocal("S1");
+			Assert.NotSame(refOld, refNew);
+			Assert.Same(refNew, marker.ParentConnectable);
+			Assert.Equal(strNew, sub.FilePath);
+		}
+	}
+}

@@ -1,0 +1,196 @@
+using System.Linq;
+using IXRANEX.Managed;
+using IXRANEX.Managed.DAFUL;
+using IXRANEX.Managed.DAFUL.History;
+using IXRANEX.Managed.Simulation;
+using Xunit;
+
+// The model layer is single-threaded (the host's UI thread): history sessions, CAD-kernel sessions and
+// the new-configuration list are process-wide statics, so test classes must not run in parallel.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace VMAppCore.Tests
+{
+	/// <summary>Extra data a plug-in hangs on a configuration.</summary>
+	public class SolverExtra : SimulationConfigurationExtraBase
+	{
+		public int Level { get; set; }
+	}
+
+	public class ConfigurationTests
+	{
+		private static Configuration NewConfig(string strName)
+		{
+			Configuration config = new Configuration();
+			config.InitializeConfig(strName);
+			return config;
+		}
+
+		private static SolidBody ImportBox(SubSystemDocument doc)
+		{
+			doc.ImportCAD(TestHost.Boxes("b1 1 1 1 0 0 0"));
+			return doc["Body"].OfType<SolidBody>().Single();
+		}
+
+		[Fact]
+		public void ConfigurationsAddActivateRemoveAndUndo()
+		{
+			SubSystemDocument doc = TestHost.NewAssembly();
+			Configuration general = doc.ActiveSimulationConfiguration;
+			Configuration second = NewConfig("Second");
+
+			Assert.True(doc.AddConfiguration(second));
+			doc.ActiveSimulationConfiguration = second;
+			Assert.True(doc.RemoveConfiguration(general));
+			Assert.Equal(new[] { second }, doc.Configurations);
+
+			doc.HistoryManager.Undo();
+			Assert.Equal(new[] { general, second }, doc.Configurations);
+			doc.HistoryManager.Undo();
+			Assert.Same(general, doc.ActiveSimulationConfiguration);
+			doc.HistoryManager.Undo();
+			Assert.Equal(new[] { general }, doc.Configurations);
+
+			doc.HistoryManager.Redo();
+			doc.HistoryManager.Redo();
+			doc.HistoryManager.Redo();
+			Assert.Equal(new[] { second }, doc.Configurations);
+			Assert.Same(second, doc.ActiveSimulationConfiguration);
+		}
+
+		[Fact]
+		public void AddAndRemoveRefuseWhatCannotChange()
+		{
+			SubSystemDocument doc = TestHost.NewAssembly();
+			Configuration general = doc.ActiveSimulationConfiguration;
+			Assert.False(doc.AddConfiguration(general));
+			Assert.False(doc.RemoveConfiguration(NewConfig("Other")));
+			doc.ActiveSimulationConfiguration = null;
+			Assert.Same(general, doc.ActiveSimulationConfiguration);
+
+			// the document keeps its active configuration even when it is taken out of the list
+			Assert.True(doc.RemoveConfiguration(general));
+			Assert.Null(doc.Configurations);
+			Assert.Same(general, doc.ActiveSimulationConfiguration);
+		}
+
+		[Fact]
+		public void DisabledEntityIsDisabledOnlyInItsConfiguration()
+		{
+			SubSystemDocument doc = TestHost.NewAssembly();
+			SolidBody body = ImportBox(doc);
+			Configuration general = doc.ActiveSimulationConfiguration;
+			Configuration second = NewConfig("Second");
+			doc.AddConfiguration(second);
+
+			doc.SetEnable(body, false);
+			Assert.False(doc.IsEnabled(body));
+			doc.ActiveSimulationConfiguration = second;
+			Assert.True(doc.IsEnabled(body));
+			Assert.Equal(new ObjectBase[] { body }, general.DisableEntities);
+			Assert.Empty(second.DisableEntities);
+
+			// a deleted entity leaves the disable list
+			doc.Delete(body);
+			Assert.Empty(general.DisableEntities);
+		}
+
+		[Fact]
+		public void CloneCarriesDisabledEntitiesSolverValuesExtrasAndSettings()
+		{
+			SubSystemDocument doc = TestHost.NewAssembly();
+			SolidBody body = ImportBox(doc);
+			Configuration general = doc.ActiveSimulationConfiguration;
+			doc.SetEnable(body, false);
+			general.StepOfDynamicSimulation = 250;
+			general.ParameterOfDynamicAnalysis.MaximumStepSize = 0.5;
+			general.ExtraConfigs.Add("Solver", new SolverExtra { Level = 3 });
+			body.AnalysisType = BodyAnalysisType.Nodal;
+
+			Configuration copy = general.Clone("Copy");
+			doc.AddConfiguration(copy);
+
+			Assert.Equal("Copy", copy.ConfigName);
+			Assert.Equal(250u, copy.StepOfDynamicSimulation);
+			Assert.Equal(0.5, copy.ParameterOfDynamicAnalysis.MaximumStepSize);
+			Assert.Equal(3, ((SolverExtra)copy.ExtraConfigs["Solver"]).Level);
+			Assert.Equal(new ObjectBase[] { body }, copy.DisableEntities);
+			doc.ActiveSimulationConfiguration = copy;
+			Assert.Equal(BodyAnalysisType.Nodal, body.AnalysisType);
+			Assert.False(doc.IsEnabled(body));
+		}
+
+		[Fact]
+		public void ConfigurationReadFromTemplateForgetsADeletedEntity()
+		{
+			// the template reader clones the configurations in memory, then drops them
+			SubSystemDocument doc = TestHost.NewAssembly();
+			SolidBody body = ImportBox(doc);
+			doc.SetEnable(body, false);
+			string strPath = TestHost.TempFile(".xml");
+			doc.SaveTemplate(strPath);
+			doc.LoadTemplate(strPath);
+			Assert.False(doc.IsEnabled(body));
+
+			doc.Delete(body);
+			Assert.Empty(doc.ActiveSimulationConfiguration.DisableEntities);
+		}
+
+		[Fact]
+		public void InitializeConfigSetsSolverDefaults()
+		{
+			Configuration config = NewConfig("C");
+			Assert.Equal(Configuration.Simulation.Dynamic, config.TypeOfSimulation);
+			Assert.Equal(100u, config.StepOfDynamicSimulation);
+			Assert.Equal(0.01, config.ParameterOfDynamicAnalysis.MaximumStepSize);
+			Assert.Equal(1.0, config.ParameterOfStaticAnalysis.MaximumStepSize);
+			Assert.Equal(3, config.AccuracyOfGMS);
+		}
+
+		[Fact]
+		public void ConfigurationEventUndoesAChangedConfiguration()
+		{
+			SubSystemDocument doc = TestHost.NewAssembly();
+			SolidBody body = ImportBox(doc);
+			doc.SetEnable(body, false);
+			body.AnalysisType = BodyAnalysisType.Nodal;
+			ConfigurationEvent.RegisterConfigurationModified(doc.ActiveSimulationConfiguration);
+			doc.ActiveSimulationConfiguration.StepOfDynamicSimulation = 500;
+
+			doc.HistoryManager.Undo();
+			Assert.Equal(100u, doc.ActiveSimulationConfiguration.StepOfDynamicSimulation);
+			Assert.Equal("General", doc.ActiveSimulationConfiguration.ConfigName);
+			Assert.Single(doc.Configurations);
+			Assert.False(doc.IsEnabled(body));
+			Assert.Equal(BodyAnalysisType.Nodal, body.AnalysisType);
+			doc.HistoryManager.Redo();
+			Assert.Equal(500u, doc.ActiveSimulationConfiguration.StepOfDynamicSimulation);
+		}
+
+		[Fact]
+		public void ScenarioTargetAndActiveMapWithUndo()
+		{
+			SubSystemDocument doc = TestHost.NewAssembly();
+			SolidBody body = ImportBox(doc);
+			Scenario scenario = new Scenario("SS1");
+			doc.Add(scenario);
+			scenario.EnableTarget = body;
+
+			Assert.False(doc.IsContainSimulationScenarioInMap(scenario));
+			Assert.False(doc.GetStateFromActiveSimulationScenarioMap(scenario));
+			Assert.True(doc.IsContainSimulationScenarioInMap(scenario));
+			doc.SetStateFromActiveSimulationScenarioMap(scenario, true);
+			Assert.True(doc.GetStateFromActiveSimulationScenarioMap(scenario));
+
+			doc.HistoryManager.Undo();
+			Assert.False(doc.GetStateFromActiveSimulationScenarioMap(scenario));
+			doc.HistoryManager.Redo();
+			Assert.True(doc.GetStateFromActiveSimulationScenarioMap(scenario));
+
+			// a deleted scenario leaves the map; a deleted target takes its scenario with it
+			doc.Delete(body);
+			Assert.Empty(doc["SimulationScenario"]);
+			Assert.False(doc.IsContainSimulationScenarioInMap(scenario));
+		}
+	}
+}

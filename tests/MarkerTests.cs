@@ -1,0 +1,104 @@
+using System.Collections.Generic;
+using System.Linq;
+using IXRANEX.Managed;
+using IXRANEX.Managed.DAFUL;
+using Xunit;
+
+namespace VMAppCore.Tests
+{
+	public class MarkerTests
+	{
+		private static SolidBody NewBody(out SubSystemDocument doc)
+		{
+			doc = TestHost.NewAssembly();
+			doc.ImportCAD(TestHost.Boxes("B 1 1 1 0 0 0"));
+			return doc["Body"].OfType<SolidBody>().Single();
+		}
+
+		private static Marker AddMarker(SolidBody body, string strName)
+		{
+			Marker marker = new Marker(strName);
+			marker.Initialize(body.Document.InitialConvertFactor);
+			marker.ParentConnectable = body;
+			body.Property.Markers.Add(marker);
+			return marker;
+		}
+
+		[Fact]
+		public void MarkersRenamedAndDeletedWithSymmetricPartner()
+		{
+			SolidBody body = NewBody(out SubSystemDocument doc);
+			var removed = new List<object>();
+			doc.OnChildRemoved += (s, e) => removed.Add(s);
+			Marker left = AddMarker(body, "M_L");
+			Marker right = AddMarker(body, "M_R");
+			Marker free = AddMarker(body, "A");
+			body.Property.SymmetricManagers.Add(new SymmetricManager(left, right));
+
+			free.Name = "C";
+			Assert.Same(free, body.Find("C"));
+			Assert.Throws<System.Exception>(() => right.Name = "C");
+			right.Name = "M_R";
+			Assert.Same(free, doc.Find("B/C"));
+
+			left.DestroyObject();
+			Assert.Equal(new[] { "C" }, body.Property.Markers.Select(m => m.Name));
+			Assert.Contains(right, removed);
+			Assert.Null(body.Property.SymmetricManagers.Find("M"));
+			Assert.NotNull(body.Property.CenterMarker);
+			Assert.Same(body, body.Property.CenterMarker.ParentConnectable);
+		}
+
+		[Fact]
+		public void CentreMarkerStaysWhenDeleted()
+		{
+			SolidBody body = NewBody(out SubSystemDocument doc);
+			Marker marker = AddMarker(body, "A");
+			CenterMarker centre = body.Property.CenterMarker;
+			Assert.False(doc.Delete(centre));
+			Assert.True(doc.Delete(marker));
+			Assert.Same(centre, body.Property.CenterMarker);
+			Assert.Empty(body.Property.Markers);
+		}
+
+		[Fact]
+		public void PartMarkerNameTakenInAnAssembledBodyIsRefused()
+		{
+			AssembledBody placed = BodyTests.Place(out PartDocument part, "b1 1 1 1 0 0 0");
+			Marker marker = new Marker("M1");
+			marker.ParentConnectable = placed;
+			placed.PropertyOfAssembledBody.Markers.Add(marker);
+			PartMarker partMarker = new PartMarker("PM");
+			part.Add(partMarker);
+
+			Assert.False(partMarker.IsExistNameInAssemblyBody("M2"));
+			// refused with a message box (no display here)
+			Assert.Throws<System.TypeInitializationException>(() => partMarker.IsExistNameInAssemblyBody("M1"));
+		}
+
+		[Fact]
+		public void PartMarkerGoesWithItsParentSolid()
+		{
+			SolidBody body = NewBody(out SubSystemDocument doc);
+			PartMarker partMarker = new PartMarker("PM");
+			partMarker.ParentSolid = body;
+			doc.Add(partMarker);
+			doc.Delete(body);
+			Assert.Null(doc.Find("PM"));
+		}
+
+		[Fact]
+		public void InitialVelocityDropsADeletedReferenceMarker()
+		{
+			SolidBody body = NewBody(out SubSystemDocument doc);
+			Marker reference = AddMarker(body, "R");
+			AddMarker(body, "A");
+			body.Property.InitVel.IsUseTraRM = true;
+			body.Property.InitVel.TranslationalReferenceMarker = reference;
+			Assert.True(doc.Delete(reference));
+			Assert.Null(body.Property.InitVel.TranslationalReferenceMarker);
+			// the body keeps its property and other markers
+			Assert.Equal(new[] { "A" }, body.Property.Markers.Select(m => m.Name));
+		}
+	}
+}
