@@ -12,7 +12,6 @@ namespace IXRANEX.Managed
 		/// </summary>
 		public static nuint Create()
 		{
-			PlugIns.Load();
 			return (nuint)Interlocked.Increment(ref g_lLastHandle);
 		}
 	}

@@ -5,10 +5,6 @@ using IXRANEX.Managed.DAFUL.History;
 using IXRANEX.Managed.Simulation;
 using Xunit;
 
-// The model layer is single-threaded (the host's UI thread): history sessions, CAD-kernel sessions and
-// the new-configuration list are process-wide statics, so test classes must not run in parallel.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace VMAppCore.Tests
 {
 	/// <summary>Extra data a plug-in hangs on a configuration.</summary>

@@ -3,6 +3,11 @@ using System.IO;
 using IXRANEX.Managed;
 using IXRANEX.Managed.CAD;
 using IXRANEX.Managed.DAFUL;
+using Xunit;
+
+// The model layer is single-threaded (the host's UI thread): history sessions, CAD-kernel sessions and
+// the new-configuration list are process-wide statics, so test classes must not run in parallel.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace VMAppCore.Tests
 {
