@@ -10,13 +10,22 @@ namespace VMAppCore.Tests
 {
 	public class BodyTests
 	{
+		/// <summary>An instance of the assembly with its references, set up as the program re-instantiates one.</summary>
+		internal static Instance NewInstance(Assembly assembly)
+		{
+			Instance instance = new Instance();
+			instance.Assembly = assembly;
+			instance.References = assembly.Instantiate().ToArray();
+			return instance;
+		}
+
 		/// <summary>A part of the given boxes placed in a new assembly as an assembled body "P1".</summary>
 		internal static AssembledBody Place(out PartDocument part, params string[] arBox)
 		{
 			part = TestHost.NewPart();
 			part.ImportCAD(TestHost.Boxes(arBox));
 			SubSystemDocument asm = TestHost.NewAssembly();
-			AssembledBody body = new AssembledBody("P1", new Instance(part.CreateAssembly()));
+			AssembledBody body = new AssembledBody("P1", NewInstance(part.CreateAssembly()));
 			body.Initialize(asm.InitialConvertFactor);
 			asm.Add(body);
 			return body;
@@ -124,7 +133,7 @@ namespace VMAppCore.Tests
 			subNew.Save(strNew);
 
 			SubSystemDocument host = TestHost.NewAssembly();
-			SubSystem sub = new SubSystem("Sub", new Instance(subOld.CreateAssembly()));
+			SubSystem sub = new SubSystem("Sub", NewInstance(subOld.CreateAssembly()));
 			host.Add(sub);
 			Reference refOld = (Reference)sub.FindLocal("S1");
 			Marker marker = new Marker("M");

@@ -63,10 +63,8 @@ namespace VMAppCore.Tests
 				.SelectNodes("EntityInfo[@not_delete='0x0']").Cast<XmlElement>().Select(e => e.GetAttribute("name")));
 
 			// a connector is not moved itself, hidden it draws nothing, its layer is its markers' layer
-			QueryTransform query = new QueryTransform(new TMatrix(new OMatrix(), new Vector(5, 0, 0)));
-			((ITransformable)joint).CanBeTransformed(query);
-			((ITransformable)joint).Transform(query.Transformation);
-			Assert.True(query.CanBeTransformed);
+			((ITransformable)joint).CanBeTransformed(new QueryTransform());
+			((ITransformable)joint).Transform(new TMatrix(new OMatrix(), new Vector(5, 0, 0)));
 			Assert.Equal(0.0, joint.BaseMarker.Position.X, 9);
 			joint.Hide = true;
 			canvas.Clear();

@@ -91,7 +91,7 @@ namespace VMAppCore.Tests
 			AddFaceSet(doc, "FS");
 			MoveToOldCategory(doc, "Region", "ContactGeometry");
 			doc.AddConfiguration(doc.ActiveSimulationConfiguration.Clone("General"));
-			var beams = new IXRANEX.Managed.DAFUL.Beam.BeamGroup("Beams");
+			var beams = new IXRANEX.Managed.DAFUL.Beam.BeamGroup { Name = "Beams" };
 			doc.Add(beams);
 			beams.AddObject(body);
 

@@ -15,11 +15,6 @@ namespace IXRANEX.Managed.DAFUL
 
 		private Level[] m_arLevel;
 
-		public MeshFreeAnalysisLevelGroup()
-			: this(0)
-		{
-		}
-
 		public MeshFreeAnalysisLevelGroup(int nLevelCount)
 		{
 			m_arLevel = new Level[nLevelCount];
@@ -32,12 +27,6 @@ namespace IXRANEX.Managed.DAFUL
 		public Level this[int index]
 		{
 			get { return m_arLevel[index]; }
-		}
-
-		public Level[] Levels
-		{
-			get { return m_arLevel; }
-			set { m_arLevel = value; }
 		}
 	}
 }

@@ -7,10 +7,6 @@ namespace IXRANEX.Managed.DAFUL
 	[Serializable]
 	public class PartSetFace : SetFace
 	{
-		public PartSetFace()
-		{
-		}
-
 		public PartSetFace(string strName)
 			: base(strName)
 		{

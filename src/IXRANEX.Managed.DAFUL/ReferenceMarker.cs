@@ -18,12 +18,6 @@ namespace IXRANEX.Managed.DAFUL
 			get { return this.Prototype as Marker; }
 		}
 
-		/// <summary>Global frame: the instance placement times the prototype's frame.</summary>
-		public TMatrix TransformationMatrix
-		{
-			get { return this.FullTransformation * this.PrototypeMarker.TransformationMatrix; }
-		}
-
 		public string ReferenceType
 		{
 			get { return Resources.SIG_Marker; }

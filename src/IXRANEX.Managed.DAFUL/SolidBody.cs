@@ -17,11 +17,6 @@ namespace IXRANEX.Managed.DAFUL
 		private string m_strDFMFPath;
 		private string m_strLastModifiedTimeToDFMFFile;
 
-		public SolidBody()
-			: base()
-		{
-		}
-
 		public SolidBody(string strName, Body geometry)
 			: base(strName)
 		{

@@ -9,11 +9,6 @@ namespace IXRANEX.Managed.DAFUL
 	[Serializable]
 	public class SubSystem : InstanceContainer, IChangableAssembly
 	{
-		public SubSystem()
-			: base()
-		{
-		}
-
 		public SubSystem(string strName, Instance instance)
 			: base(strName, instance)
 		{

@@ -10,10 +10,6 @@ namespace IXRANEX.Managed
 	{
 		private Document m_doc;
 
-		public AddToDocEventArgs()
-		{
-		}
-
 		public AddToDocEventArgs(Document doc)
 		{
 			m_doc = doc;

@@ -14,11 +14,6 @@ namespace IXRANEX.Managed
 		{
 		}
 
-		public AttributeObjectFeature(bool bCanDelete)
-		{
-			m_bCanDelete = bCanDelete;
-		}
-
 		public bool CanDelete
 		{
 			get { return m_bCanDelete; }

@@ -8,13 +8,5 @@ namespace IXRANEX.Managed
 	[Serializable]
 	public class CircularReferenceExeption : System.Exception
 	{
-		public CircularReferenceExeption()
-		{
-		}
-
-		public CircularReferenceExeption(string message)
-			: base(message)
-		{
-		}
 	}
 }

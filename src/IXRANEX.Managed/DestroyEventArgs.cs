@@ -11,12 +11,7 @@ namespace IXRANEX.Managed
 		private DestroyType m_type;
 
 		public DestroyEventArgs(DestroyType type)
-			: this(NotifyReason.LinkedObjectRemoving, type)
-		{
-		}
-
-		public DestroyEventArgs(NotifyReason reason, DestroyType type)
-			: base(reason)
+			: base(NotifyReason.LinkedObjectRemoving)
 		{
 			m_type = type;
 		}

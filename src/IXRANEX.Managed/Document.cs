@@ -9,7 +9,7 @@ using IXRANEX.Managed.Serialization;
 namespace IXRANEX.Managed
 {
 	/// <summary>
-	/// Host document: native core handle, file, units, attribute bag, navigator events, undo history
+	/// Host document: file, units, attribute bag, navigator events, undo history
 	/// and the binary save/open pipeline.
 	/// </summary>
 	[Serializable]
@@ -21,8 +21,6 @@ namespace IXRANEX.Managed
 		public const string CurrentVersion = "6.30";
 
 		#region Data members
-		[NonSerialized]
-		private nuint m_docCore;
 		private string m_strFilePath;
 		[NonSerialized]
 		private string m_strVersionInfo;
@@ -58,9 +56,8 @@ namespace IXRANEX.Managed
 		#endregion
 
 		#region Constructor
-		protected Document(nuint docCore)
+		protected Document()
 		{
-			m_docCore = docCore;
 			m_strVersionInfo = CurrentVersion;
 			m_historyManager = new History.HistoryManager();
 			m_attributes = new Child<AttributeCollection, LinkContainer.Update>(this, new AttributeCollection());
@@ -68,12 +65,6 @@ namespace IXRANEX.Managed
 		#endregion
 
 		#region Properties
-		/// <summary>Handle of the native document core.</summary>
-		public nuint DocCore
-		{
-			get { return m_docCore; }
-		}
-
 		/// <summary>Full path of the file the document was saved to or opened from (null for a new document).</summary>
 		public string FilePath
 		{
@@ -285,7 +276,6 @@ namespace IXRANEX.Managed
 		protected override void OnDeserialization(object sender)
 		{
 			base.OnDeserialization(sender);
-			m_docCore = DocumentCore.Create();
 			if (m_strVersionInfo == null)
 			{
 				m_strVersionInfo = LoadSerializeContext.OpeningFileVersionInfo.Count != 0

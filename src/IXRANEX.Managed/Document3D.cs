@@ -16,27 +16,12 @@ namespace IXRANEX.Managed
 	{
 		#region Nested types
 		/// <summary>
-		/// A CAD body and its placement, for export.
+		/// A CAD body and its placement, for export (nothing here reads them).
 		/// </summary>
 		public class ExportBodyInfo
 		{
-			private CAD.Body m_body;
-			private TMatrix m_transform;
-
 			public ExportBodyInfo(CAD.Body body, TMatrix transform)
 			{
-				m_body = body;
-				m_transform = transform;
-			}
-
-			public CAD.Body Body
-			{
-				get { return m_body; }
-			}
-
-			public TMatrix Transform
-			{
-				get { return m_transform; }
 			}
 		}
 		#endregion
@@ -57,15 +42,11 @@ namespace IXRANEX.Managed
 		private bool m_bCategoryReady;
 		[NonSerialized]
 		private List<Render.Canvas> m_lstCanvas;
-		[NonSerialized]
-		private Dictionary<UIntPtr, List<UIntPtr>> m_dicFaceset;
-		[NonSerialized]
-		private Dictionary<UIntPtr, List<UIntPtr>> m_dicCurveset;
 		#endregion
 
 		#region Constructor
+		/// <param name="docCore">Handle of the host's native document core (not kept).</param>
 		protected Document3D(nuint docCore)
-			: base(docCore)
 		{
 			m_dicCategory = new Dictionary<string, LinkedList<Child<ObjectBase, LinkContainer.Update>>>();
 			List<string> lstCategory = InitialCategories;
@@ -647,49 +628,17 @@ namespace IXRANEX.Managed
 		}
 
 		/// <summary>
-		/// Registers (or unregisters) a face of a face set; UIntPtr.Zero with false unregisters the whole set.
+		/// Registers (or unregisters) a face of a face set with the host; nothing here keeps the registration.
 		/// </summary>
 		public void RegisterFaceset(UIntPtr setKey, UIntPtr faceKey, bool bRegister)
 		{
-			if (m_dicFaceset == null)
-			{
-				m_dicFaceset = new Dictionary<UIntPtr, List<UIntPtr>>();
-			}
-			Register(m_dicFaceset, setKey, faceKey, bRegister);
 		}
 
 		/// <summary>
-		/// Registers (or unregisters) an edge of a curve set; UIntPtr.Zero with false unregisters the whole set.
+		/// Registers (or unregisters) an edge of a curve set with the host; nothing here keeps the registration.
 		/// </summary>
 		public void RegisterCurveset(UIntPtr setKey, UIntPtr edgeKey, bool bRegister)
 		{
-			if (m_dicCurveset == null)
-			{
-				m_dicCurveset = new Dictionary<UIntPtr, List<UIntPtr>>();
-			}
-			Register(m_dicCurveset, setKey, edgeKey, bRegister);
-		}
-
-		private static void Register(Dictionary<UIntPtr, List<UIntPtr>> dic, UIntPtr setKey, UIntPtr itemKey, bool bRegister)
-		{
-			List<UIntPtr> lst;
-			if (bRegister)
-			{
-				if (!dic.TryGetValue(setKey, out lst))
-				{
-					lst = new List<UIntPtr>();
-					dic.Add(setKey, lst);
-				}
-				lst.Add(itemKey);
-			}
-			else if (itemKey == UIntPtr.Zero)
-			{
-				dic.Remove(setKey);
-			}
-			else if (dic.TryGetValue(setKey, out lst))
-			{
-				lst.Remove(itemKey);
-			}
 		}
 		#endregion
 

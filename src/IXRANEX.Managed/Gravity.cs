@@ -13,12 +13,6 @@ namespace IXRANEX.Managed
 		[NonSerialized]
 		private Canvas m_canvas;
 
-		public Gravity()
-			: base("Gravity")
-		{
-			m_arVector = new double[] { 0.0, 0.0, -9.80665 };
-		}
-
 		public Gravity(Vector vector)
 			: base("Gravity")
 		{

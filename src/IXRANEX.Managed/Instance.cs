@@ -19,14 +19,6 @@ namespace IXRANEX.Managed
 			m_lstReference = new List<Child<Reference, LinkContainer.Update>>();
 		}
 
-		/// <summary>Instance of the assembly at the origin, with one Reference per referencable object.</summary>
-		public Instance(Assembly assembly)
-			: this()
-		{
-			this.Assembly = assembly;
-			this.References = new List<Reference>(assembly.Instantiate()).ToArray();
-		}
-
 		public Assembly Assembly
 		{
 			get { return m_assembly.Object; }

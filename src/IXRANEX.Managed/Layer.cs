@@ -9,22 +9,15 @@ namespace IXRANEX.Managed
 	public class Layer
 	{
 		private string m_strName;
-		private bool m_bVisible;
 
-		internal Layer(string strName, bool bVisible)
+		internal Layer(string strName)
 		{
 			m_strName = strName;
-			m_bVisible = bVisible;
 		}
 
 		public string Name
 		{
 			get { return m_strName; }
-		}
-
-		public bool Visible
-		{
-			get { return m_bVisible; }
 		}
 	}
 }

@@ -16,8 +16,8 @@ namespace IXRANEX.Managed
 
 		public LayerManager()
 		{
-			m_activeLayer = new Layer(g_strActiveLayerName, true);
-			m_hiddenLayer = new Layer(g_strHiddenLayerName, false);
+			m_activeLayer = new Layer(g_strActiveLayerName);
+			m_hiddenLayer = new Layer(g_strHiddenLayerName);
 		}
 
 		public static string GetDefaultHiddenLayerName()

@@ -5,8 +5,6 @@ namespace IXRANEX.Managed
 	/// </summary>
 	public enum NotifyReason
 	{
-		None = 0,
-
 		// the one reason a link delivers when its target is destroyed
 		LinkedObjectRemoving = 1,
 		Destroy = LinkedObjectRemoving,

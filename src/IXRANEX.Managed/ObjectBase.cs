@@ -17,14 +17,6 @@ namespace IXRANEX.Managed
 		[Serializable]
 		public class ConvertKey
 		{
-			public ConvertKey(UIntPtr oldKey, UIntPtr newKey)
-			{
-				OldKey = oldKey;
-				NewKey = newKey;
-			}
-
-			public UIntPtr OldKey { get; private set; }
-			public UIntPtr NewKey { get; private set; }
 		}
 
 		#region key registry
@@ -98,11 +90,6 @@ namespace IXRANEX.Managed
 		public UIntPtr Key
 		{
 			get { return m_key; }
-		}
-
-		public static explicit operator UIntPtr(ObjectBase ob)
-		{
-			return (ob == null) ? UIntPtr.Zero : ob.Key;
 		}
 		#endregion
 

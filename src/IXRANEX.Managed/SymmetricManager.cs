@@ -13,14 +13,6 @@ namespace IXRANEX.Managed
 		private SymmetricType m_symType;
 		private bool m_bNonSymmetric;
 
-		public SymmetricManager()
-			: base()
-		{
-			m_lnkLeft = new Link<ObjectBase, LinkContainer.Update, LinkContainer.Update, LinkContainer.None>(this);
-			m_lnkRight = new Link<ObjectBase, LinkContainer.Update, LinkContainer.Update, LinkContainer.None>(this);
-			m_symType = SymmetricType.None;
-		}
-
 		/// <summary>Pairs two objects; master is the one the pair was made from (its side becomes SymType).
 		/// Their names decide which is Left and which is Right.</summary>
 		public SymmetricManager(ObjectBase master, ObjectBase mirror)

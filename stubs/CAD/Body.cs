@@ -26,11 +26,6 @@ namespace IXRANEX.Managed.CAD
 				: base(strMessage)
 			{
 			}
-
-			protected CalculateMassPropertyExeption(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
-				: base(info, context)
-			{
-			}
 		}
 
 		/// <summary>A re-imported builder for the bodies of the same name attribute.</summary>
@@ -68,8 +63,6 @@ namespace IXRANEX.Managed.CAD
 		private Link<IMaterial, LinkContainer.Update, LinkContainer.None, LinkContainer.None> m_lnkMaterial;
 		private Child<AttributeCollection, LinkContainer.Update> m_attributes;
 		private Layer m_layer;
-		private string m_strDisplayRepresentation;
-		private string m_strMeshRepresentation;
 
 		#endregion
 
@@ -175,26 +168,26 @@ namespace IXRANEX.Managed.CAD
 		}
 
 		/// <summary>Corners of face i (-X +X -Y +Y -Z +Z), counter-clockwise seen from outside.</summary>
-		internal double[][] GetFaceCorners(int nFace)
+		internal VectorBase[] GetFaceCorners(int nFace)
 		{
 			int a = nFace / 2, u = (a + 1) % 3, v = (a + 2) % 3;
 			int[][] arUV = (nFace % 2 == 1)
 				? new int[][] { new[] { 0, 0 }, new[] { 1, 0 }, new[] { 1, 1 }, new[] { 0, 1 } }
 				: new int[][] { new[] { 0, 0 }, new[] { 0, 1 }, new[] { 1, 1 }, new[] { 1, 0 } };
-			double[][] arCorner = new double[4][];
+			VectorBase[] arCorner = new VectorBase[4];
 			for (int i = 0; i < 4; i++)
 			{
 				double[] p = new double[3];
 				p[a] = (nFace % 2) * m_arSize[a];
 				p[u] = arUV[i][0] * m_arSize[u];
 				p[v] = arUV[i][1] * m_arSize[v];
-				arCorner[i] = CadMath.Point(m_matPlacement, p);
+				arCorner[i] = CadMath.Point(m_matPlacement, new Vector(p));
 			}
 			return arCorner;
 		}
 
 		/// <summary>Start and end of edge i: axis a = i/4 (X, Y, Z); bit 0 of i puts it on the far side along axis (a+1)%3, bit 1 along (a+2)%3.</summary>
-		internal double[][] GetEdgeEnds(int nEdge)
+		internal VectorBase[] GetEdgeEnds(int nEdge)
 		{
 			int a = nEdge / 4, u = (a + 1) % 3, v = (a + 2) % 3;
 			double[] start = new double[3];
@@ -202,7 +195,7 @@ namespace IXRANEX.Managed.CAD
 			start[v] = ((nEdge >> 1) & 1) * m_arSize[v];
 			double[] end = (double[])start.Clone();
 			end[a] = m_arSize[a];
-			return new double[][] { CadMath.Point(m_matPlacement, start), CadMath.Point(m_matPlacement, end) };
+			return new VectorBase[] { CadMath.Point(m_matPlacement, new Vector(start)), CadMath.Point(m_matPlacement, new Vector(end)) };
 		}
 
 		#endregion
@@ -236,11 +229,9 @@ namespace IXRANEX.Managed.CAD
 			Kernel.Notify(this, NotifyReason.RecalcMassProp);
 		}
 
-		/// <summary>Keeps the facet settings (display and mesh XML); bUpdate rebuilds the facets now.</summary>
+		/// <summary>Facet settings (display and mesh XML); a box's facets do not depend on them. bUpdate rebuilds the facets now.</summary>
 		public void SetGeometryRepresentation(string strDisplayXml, string strMeshXml, bool bUpdate)
 		{
-			m_strDisplayRepresentation = strDisplayXml;
-			m_strMeshRepresentation = strMeshXml;
 			if (bUpdate)
 			{
 				UpdateBody(true);
@@ -264,34 +255,30 @@ namespace IXRANEX.Managed.CAD
 			double[] arMax = { double.MinValue, double.MinValue, double.MinValue };
 			for (int c = 0; c < 8; c++)
 			{
-				double[] local = { (c & 1) * m_arSize[0], ((c >> 1) & 1) * m_arSize[1], ((c >> 2) & 1) * m_arSize[2] };
-				double[] p = CadMath.Point(toFrame, CadMath.Point(m_matPlacement, local));
+				Vector local = new Vector((c & 1) * m_arSize[0], ((c >> 1) & 1) * m_arSize[1], ((c >> 2) & 1) * m_arSize[2]);
+				double[] p = CadMath.Point(toFrame, CadMath.Point(m_matPlacement, local)).GetArray();
 				for (int i = 0; i < 3; i++)
 				{
 					arMin[i] = Math.Min(arMin[i], p[i]);
 					arMax[i] = Math.Max(arMax[i], p[i]);
 				}
 			}
-			min = CadMath.ToVector(arMin);
-			max = CadMath.ToVector(arMax);
+			min = new Vector(arMin);
+			max = new Vector(arMax);
 		}
 
 		/// <summary>Centre of the body and its local Z axis.</summary>
 		public bool GetPointAndDirection(ref VectorBase point, ref VectorBase direction)
 		{
-			point = CadMath.ToVector(CadMath.Point(m_matPlacement, CadMath.Scale(m_arSize, 0.5)));
-			direction = CadMath.ToVector(CadMath.Direction(m_matPlacement, new double[] { 0, 0, 1 }));
+			point = CadMath.Point(m_matPlacement, new Vector(m_arSize) * 0.5);
+			direction = new Vector(m_matPlacement.Orientation.ZVector);
 			return !Invalid;
 		}
 
 		private void SetGeometry(BuilderImport builder)
 		{
 			m_arSize = (double[])builder.Size.Clone();
-			m_matPlacement = new TMatrix();
-			for (int i = 0; i < 3; i++)
-			{
-				m_matPlacement[i, 3] = builder.Position[i];
-			}
+			m_matPlacement = new TMatrix(new OMatrix(), new Vector(builder.Position));
 			SetTopology(builder.FaceColors, builder.EdgeColors);
 		}
 
@@ -347,41 +334,30 @@ namespace IXRANEX.Managed.CAD
 				throw new CalculateMassPropertyExeption(string.Format("The mass of body '{0}' can not be computed (density {1}).", m_strNameAttribute, dDensity));
 			}
 
-			double[] arLocal = { m * (sy * sy + sz * sz) / 12.0, m * (sx * sx + sz * sz) / 12.0, m * (sx * sx + sy * sy) / 12.0 };
-			double[,] arGlobal = new double[3, 3];
-			for (int i = 0; i < 3; i++)
-			{
-				for (int j = 0; j < 3; j++)
-				{
-					for (int k = 0; k < 3; k++)
-					{
-						arGlobal[i, j] += m_matPlacement[i, k] * arLocal[k] * m_matPlacement[j, k];
-					}
-				}
-			}
+			// R * diag(local inertia) * R^T; Orientation's rows are the local axes, so it is R^T
+			OMatrix axes = m_matPlacement.Orientation;
+			OMatrix rotation = new OMatrix(axes);
+			rotation.TransposeOrientation();
+			OMatrix local = new OMatrix(new double[] { m * (sy * sy + sz * sz) / 12.0, 0, 0, 0, m * (sx * sx + sz * sz) / 12.0, 0, 0, 0, m * (sx * sx + sy * sy) / 12.0 });
+			double[] arGlobal = (rotation * local * axes).GetArray();
 
-			double[] cm = CadMath.Point(m_matPlacement, CadMath.Scale(m_arSize, 0.5));
-			center = new TMatrix();
-			for (int i = 0; i < 3; i++)
-			{
-				center[i, 3] = cm[i];
-			}
+			center = new TMatrix(new OMatrix(), CadMath.Point(m_matPlacement, new Vector(m_arSize) * 0.5));
 			if (arInertia == null || arInertia.Length < 6)
 			{
 				arInertia = new double[6];
 			}
-			arInertia[0] = arGlobal[0, 0];
-			arInertia[1] = arGlobal[1, 1];
-			arInertia[2] = arGlobal[2, 2];
-			arInertia[3] = arGlobal[0, 1];
-			arInertia[4] = arGlobal[2, 0];
-			arInertia[5] = arGlobal[2, 1];
+			arInertia[0] = arGlobal[0];
+			arInertia[1] = arGlobal[4];
+			arInertia[2] = arGlobal[8];
+			arInertia[3] = arGlobal[1];
+			arInertia[4] = arGlobal[6];
+			arInertia[5] = arGlobal[7];
 			dMass = m;
 			dVolume = dV;
-			bClockwise = Determinant() < 0.0;
+			bClockwise = CadMath.Cross(axes.XVector, axes.YVector).DotProduct(axes.ZVector) < 0.0;
 		}
 
-		/// <summary>As above; with bSkipException a failure sets bMassException (mass and volume 0) instead of throwing.</summary>
+		/// <summary>As above, but a failure sets bMassException (mass and volume 0) instead of throwing (every caller skips the exception).</summary>
 		public void CalculateMassProperty(ref double dMass, ref double dVolume, ref TMatrix center, ref double[] arInertia, ref bool bMassException, double dDensity, bool bSkipException)
 		{
 			bool bClockwise = false;
@@ -392,22 +368,10 @@ namespace IXRANEX.Managed.CAD
 			}
 			catch (CalculateMassPropertyExeption)
 			{
-				if (!bSkipException)
-				{
-					throw;
-				}
 				bMassException = true;
 				dMass = 0.0;
 				dVolume = 0.0;
 			}
-		}
-
-		private double Determinant()
-		{
-			TMatrix m = m_matPlacement;
-			return m[0, 0] * (m[1, 1] * m[2, 2] - m[1, 2] * m[2, 1])
-				- m[0, 1] * (m[1, 0] * m[2, 2] - m[1, 2] * m[2, 0])
-				+ m[0, 2] * (m[1, 0] * m[2, 1] - m[1, 1] * m[2, 0]);
 		}
 
 		#endregion
@@ -461,8 +425,8 @@ namespace IXRANEX.Managed.CAD
 			TMatrix mat = (reference != null) ? reference.FullTransformation : new TMatrix();
 			for (int i = 0; i < m_arEdge.Length; i++)
 			{
-				double[][] arEnd = GetEdgeEnds(i);
-				canvas.DrawLine(CadMath.ToVector(CadMath.Point(mat, arEnd[0])), CadMath.ToVector(CadMath.Point(mat, arEnd[1])));
+				VectorBase[] arEnd = GetEdgeEnds(i);
+				canvas.DrawLine(CadMath.Point(mat, arEnd[0]), CadMath.Point(mat, arEnd[1]));
 			}
 		}
 

@@ -1,27 +1,26 @@
 // Stand-in for the CAD kernel (outside program): the feature (builder) chain that made a body.
 using System;
-using System.Collections.Generic;
 
 namespace IXRANEX.Managed.CAD
 {
-	/// <summary>Builders of a body, oldest first; an imported body holds one BuilderImport.</summary>
+	/// <summary>Builders of a body; an imported body's chain is its one BuilderImport.</summary>
 	[Serializable]
 	public class BuilderChain
 	{
 		public const string UneditableAttributeName = "Uneditable";
 
 		private Body m_body;
-		private List<object> m_lstBuilder = new List<object>();
+		private BuilderImport m_builder;
 
-		internal BuilderChain(Body body, object builder)
+		internal BuilderChain(Body body, BuilderImport builder)
 		{
 			m_body = body;
-			m_lstBuilder.Add(builder);
+			m_builder = builder;
 		}
 
 		public bool Contains(Type builderType)
 		{
-			return m_lstBuilder.Exists(b => builderType.IsInstanceOfType(b));
+			return builderType.IsInstanceOfType(m_builder);
 		}
 
 		/// <summary>Marks the body as not editable by feature operations (attribute "Uneditable" on the body).</summary>
@@ -36,15 +35,7 @@ namespace IXRANEX.Managed.CAD
 		/// <summary>Puts a re-imported builder in place of the body's import.</summary>
 		internal void ReplaceImport(BuilderImport builder)
 		{
-			int nIndex = m_lstBuilder.FindIndex(b => b is BuilderImport);
-			if (nIndex < 0)
-			{
-				m_lstBuilder.Add(builder);
-			}
-			else
-			{
-				m_lstBuilder[nIndex] = builder;
-			}
+			m_builder = builder;
 		}
 	}
 }

@@ -3,107 +3,50 @@ using System;
 
 namespace IXRANEX.Managed.CAD
 {
-	/// <summary>3-vectors as double[3]; transforms are TMatrix (global = T * local).</summary>
+	/// <summary>What VectorBase and TMatrix lack: cross product, length, placing a point, distances (global = T * local).</summary>
 	internal static class CadMath
 	{
-		public static double[] Add(double[] a, double[] b)
+		public static Vector Cross(VectorBase a, VectorBase b)
 		{
-			return new double[] { a[0] + b[0], a[1] + b[1], a[2] + b[2] };
+			return new Vector(a.Y * b.Z - a.Z * b.Y, a.Z * b.X - a.X * b.Z, a.X * b.Y - a.Y * b.X);
 		}
 
-		public static double[] Sub(double[] a, double[] b)
+		public static double Length(VectorBase a)
 		{
-			return new double[] { a[0] - b[0], a[1] - b[1], a[2] - b[2] };
+			return Math.Sqrt(a.DotProduct(a));
 		}
 
-		public static double[] Scale(double[] a, double s)
+		public static Vector Unit(VectorBase a)
 		{
-			return new double[] { a[0] * s, a[1] * s, a[2] * s };
+			Vector unit = new Vector(a);
+			unit.MakeUnitVector();
+			return unit;
 		}
 
-		public static double Dot(double[] a, double[] b)
+		public static Vector Point(TMatrix mat, VectorBase p)
 		{
-			return a[0] * b[0] + a[1] * b[1] + a[2] * b[2];
-		}
-
-		public static double[] Cross(double[] a, double[] b)
-		{
-			return new double[] { a[1] * b[2] - a[2] * b[1], a[2] * b[0] - a[0] * b[2], a[0] * b[1] - a[1] * b[0] };
-		}
-
-		public static double Length(double[] a)
-		{
-			return Math.Sqrt(Dot(a, a));
-		}
-
-		public static double[] Unit(double[] a)
-		{
-			double dLength = Length(a);
-			return dLength > 0.0 ? Scale(a, 1.0 / dLength) : (double[])a.Clone();
-		}
-
-		public static double[] Point(TMatrix mat, double[] p)
-		{
-			double[] r = new double[3];
-			for (int i = 0; i < 3; i++)
-			{
-				r[i] = mat[i, 0] * p[0] + mat[i, 1] * p[1] + mat[i, 2] * p[2] + mat[i, 3];
-			}
-			return r;
-		}
-
-		public static double[] Direction(TMatrix mat, double[] d)
-		{
-			double[] r = new double[3];
-			for (int i = 0; i < 3; i++)
-			{
-				r[i] = mat[i, 0] * d[0] + mat[i, 1] * d[1] + mat[i, 2] * d[2];
-			}
-			return r;
+			return new Vector((mat * new TMatrix(new OMatrix(), p)).Position);
 		}
 
 		/// <summary>Inverse of a rigid transform (rotation + translation).</summary>
 		public static TMatrix InverseRigid(TMatrix mat)
 		{
-			TMatrix inv = new TMatrix();
-			for (int i = 0; i < 3; i++)
-			{
-				for (int j = 0; j < 3; j++)
-				{
-					inv[i, j] = mat[j, i];
-				}
-			}
-			for (int i = 0; i < 3; i++)
-			{
-				inv[i, 3] = -(inv[i, 0] * mat[0, 3] + inv[i, 1] * mat[1, 3] + inv[i, 2] * mat[2, 3]);
-			}
-			return inv;
-		}
-
-		public static Vector ToVector(double[] a)
-		{
-			return new Vector(a[0], a[1], a[2]);
+			OMatrix rotation = new OMatrix(mat.Orientation);
+			rotation.TransposeOrientation();
+			return new TMatrix(rotation, Point(new TMatrix(rotation, new Vector()), mat.Position) * -1.0);
 		}
 
 		#region Distances
 
-		public static double PointSegment(double[] p, double[] a, double[] b)
-		{
-			double[] ab = Sub(b, a);
-			double dLen2 = Dot(ab, ab);
-			double t = dLen2 > 0.0 ? Math.Max(0.0, Math.Min(1.0, Dot(Sub(p, a), ab) / dLen2)) : 0.0;
-			return Length(Sub(p, Add(a, Scale(ab, t))));
-		}
-
 		/// <summary>Distance between segments p1-q1 and p2-q2 (closest points of two segments).</summary>
-		public static double SegmentSegment(double[] p1, double[] q1, double[] p2, double[] q2)
+		public static double SegmentSegment(VectorBase p1, VectorBase q1, VectorBase p2, VectorBase q2)
 		{
-			double[] d1 = Sub(q1, p1);
-			double[] d2 = Sub(q2, p2);
-			double[] r = Sub(p1, p2);
-			double a = Dot(d1, d1);
-			double e = Dot(d2, d2);
-			double f = Dot(d2, r);
+			Vector d1 = q1 - p1;
+			Vector d2 = q2 - p2;
+			Vector r = p1 - p2;
+			double a = d1.DotProduct(d1);
+			double e = d2.DotProduct(d2);
+			double f = d2.DotProduct(r);
 			double s, t;
 			if (a <= 0.0 && e <= 0.0)
 			{
@@ -116,7 +59,7 @@ namespace IXRANEX.Managed.CAD
 			}
 			else
 			{
-				double c = Dot(d1, r);
+				double c = d1.DotProduct(r);
 				if (e <= 0.0)
 				{
 					t = 0.0;
@@ -124,7 +67,7 @@ namespace IXRANEX.Managed.CAD
 				}
 				else
 				{
-					double b = Dot(d1, d2);
+					double b = d1.DotProduct(d2);
 					double dDenom = a * e - b * b;
 					s = dDenom > 0.0 ? Clamp01((b * f - c * e) / dDenom) : 0.0;
 					t = (b * s + f) / e;
@@ -140,39 +83,38 @@ namespace IXRANEX.Managed.CAD
 					}
 				}
 			}
-			return Length(Sub(Add(p1, Scale(d1, s)), Add(p2, Scale(d2, t))));
+			return Length((p1 + d1 * s) - (p2 + d2 * t));
 		}
 
 		/// <summary>Distance between two convex planar polygons (vertices in order).</summary>
-		public static double PolygonPolygon(double[][] poly1, double[][] poly2)
+		public static double PolygonPolygon(VectorBase[] poly1, VectorBase[] poly2)
 		{
 			return Math.Min(EdgesToPolygon(poly1, poly2), EdgesToPolygon(poly2, poly1));
 		}
 
-		private static double EdgesToPolygon(double[][] poly, double[][] target)
+		private static double EdgesToPolygon(VectorBase[] poly, VectorBase[] target)
 		{
-			double[] normal = PolygonNormal(target);
+			Vector normal = PolygonNormal(target);
 			double dMin = double.MaxValue;
 			for (int i = 0; i < poly.Length; i++)
 			{
-				double[] a = poly[i];
-				double[] b = poly[(i + 1) % poly.Length];
+				VectorBase a = poly[i];
+				VectorBase b = poly[(i + 1) % poly.Length];
 				for (int j = 0; j < target.Length; j++)
 				{
 					dMin = Math.Min(dMin, SegmentSegment(a, b, target[j], target[(j + 1) % target.Length]));
 				}
 				// vertex over the interior
-				double dA = Dot(Sub(a, target[0]), normal);
-				if (IsInside(Sub(a, Scale(normal, dA)), target, normal))
+				double dA = (a - target[0]).DotProduct(normal);
+				if (IsInside(a - normal * dA, target, normal))
 				{
 					dMin = Math.Min(dMin, Math.Abs(dA));
 				}
 				// edge piercing the interior
-				double dB = Dot(Sub(b, target[0]), normal);
+				double dB = (b - target[0]).DotProduct(normal);
 				if ((dA < 0.0 && dB > 0.0) || (dA > 0.0 && dB < 0.0))
 				{
-					double[] x = Add(a, Scale(Sub(b, a), dA / (dA - dB)));
-					if (IsInside(x, target, normal))
+					if (IsInside(a + (b - a) * (dA / (dA - dB)), target, normal))
 					{
 						dMin = 0.0;
 					}
@@ -181,17 +123,17 @@ namespace IXRANEX.Managed.CAD
 			return dMin;
 		}
 
-		public static double[] PolygonNormal(double[][] poly)
+		public static Vector PolygonNormal(VectorBase[] poly)
 		{
-			return Unit(Cross(Sub(poly[1], poly[0]), Sub(poly[poly.Length - 1], poly[0])));
+			return Unit(Cross(poly[1] - poly[0], poly[poly.Length - 1] - poly[0]));
 		}
 
-		private static bool IsInside(double[] x, double[][] poly, double[] normal)
+		private static bool IsInside(VectorBase x, VectorBase[] poly, VectorBase normal)
 		{
 			for (int i = 0; i < poly.Length; i++)
 			{
-				double[] edge = Sub(poly[(i + 1) % poly.Length], poly[i]);
-				if (Dot(Cross(edge, Sub(x, poly[i])), normal) < -1e-12 * Dot(edge, edge))
+				Vector edge = poly[(i + 1) % poly.Length] - poly[i];
+				if (Cross(edge, x - poly[i]).DotProduct(normal) < -1e-12 * edge.DotProduct(edge))
 				{
 					return false;
 				}

@@ -23,7 +23,7 @@ namespace IXRANEX.Managed.CAD
 		}
 
 		/// <summary>Start and end point in the body's placement.</summary>
-		internal double[][] GetEnds()
+		internal VectorBase[] GetEnds()
 		{
 			return Body.GetEdgeEnds(Index);
 		}
@@ -31,9 +31,9 @@ namespace IXRANEX.Managed.CAD
 		/// <summary>Mid point and unit direction of the edge.</summary>
 		public bool GetEdgePointAndDirection(ref VectorBase point, ref VectorBase direction)
 		{
-			double[][] arEnd = GetEnds();
-			point = CadMath.ToVector(CadMath.Scale(CadMath.Add(arEnd[0], arEnd[1]), 0.5));
-			direction = CadMath.ToVector(CadMath.Unit(CadMath.Sub(arEnd[1], arEnd[0])));
+			VectorBase[] arEnd = GetEnds();
+			point = (arEnd[0] + arEnd[1]) * 0.5;
+			direction = CadMath.Unit(arEnd[1] - arEnd[0]);
 			return !Body.Invalid;
 		}
 
@@ -51,57 +51,57 @@ namespace IXRANEX.Managed.CAD
 				return lstPoint;
 			}
 
-			List<double[][]> lstEnd = new List<double[][]>();
+			List<VectorBase[]> lstEnd = new List<VectorBase[]>();
 			double dScale = 0.0;
 			foreach (Edge edge in lstEdge)
 			{
-				double[][] arEnd = edge.GetEnds();
+				VectorBase[] arEnd = edge.GetEnds();
 				lstEnd.Add(arEnd);
-				dScale = Math.Max(dScale, CadMath.Length(CadMath.Sub(arEnd[1], arEnd[0])));
+				dScale = Math.Max(dScale, CadMath.Length(arEnd[1] - arEnd[0]));
 			}
 			double dEps = Math.Max(dTolerance, 1e-9 * dScale);
 
 			// the first edge starts at the end that does not touch the second
 			if (lstEnd.Count > 1 && !Touches(lstEnd[0][1], lstEnd[1], dEps) && Touches(lstEnd[0][0], lstEnd[1], dEps))
 			{
-				lstEnd[0] = new double[][] { lstEnd[0][1], lstEnd[0][0] };
+				lstEnd[0] = new VectorBase[] { lstEnd[0][1], lstEnd[0][0] };
 			}
 
-			double[] current = lstEnd[0][0];
-			lstPoint.Add(CadMath.ToVector(current));
-			foreach (double[][] arEnd in lstEnd)
+			VectorBase current = lstEnd[0][0];
+			lstPoint.Add(new Vector(current));
+			foreach (VectorBase[] arEnd in lstEnd)
 			{
-				double[] start = arEnd[0];
-				double[] end = arEnd[1];
-				if (CadMath.Length(CadMath.Sub(end, current)) < CadMath.Length(CadMath.Sub(start, current)))
+				VectorBase start = arEnd[0];
+				VectorBase end = arEnd[1];
+				if (CadMath.Length(end - current) < CadMath.Length(start - current))
 				{
 					start = arEnd[1];
 					end = arEnd[0];
 				}
-				if (CadMath.Length(CadMath.Sub(start, current)) > dEps)
+				if (CadMath.Length(start - current) > dEps)
 				{
-					lstPoint.Add(CadMath.ToVector(start)); // gap in the chain
+					lstPoint.Add(new Vector(start)); // gap in the chain
 				}
-				double dLength = CadMath.Length(CadMath.Sub(end, start));
+				double dLength = CadMath.Length(end - start);
 				int nPiece = (dMaxLength > 0.0) ? Math.Max(1, (int)Math.Ceiling(dLength / dMaxLength - 1e-12)) : 1;
 				for (int i = 1; i <= nPiece; i++)
 				{
-					lstPoint.Add(CadMath.ToVector(CadMath.Add(start, CadMath.Scale(CadMath.Sub(end, start), (double)i / nPiece))));
+					lstPoint.Add(start + (end - start) * ((double)i / nPiece));
 				}
 				current = end;
 			}
 
-			if (lstPoint.Count > 2 && CadMath.Length(CadMath.Sub(current, lstEnd[0][0])) <= dEps)
+			if (lstPoint.Count > 2 && CadMath.Length(current - lstEnd[0][0]) <= dEps)
 			{
 				bClosedLoop = true;
-				lstPoint[lstPoint.Count - 1] = CadMath.ToVector(lstEnd[0][0]);
+				lstPoint[lstPoint.Count - 1] = new Vector(lstEnd[0][0]);
 			}
 			return lstPoint;
 		}
 
-		private static bool Touches(double[] point, double[][] arEnd, double dEps)
+		private static bool Touches(VectorBase point, VectorBase[] arEnd, double dEps)
 		{
-			return CadMath.Length(CadMath.Sub(point, arEnd[0])) <= dEps || CadMath.Length(CadMath.Sub(point, arEnd[1])) <= dEps;
+			return CadMath.Length(point - arEnd[0]) <= dEps || CadMath.Length(point - arEnd[1]) <= dEps;
 		}
 	}
 }

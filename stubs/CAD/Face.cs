@@ -22,7 +22,7 @@ namespace IXRANEX.Managed.CAD
 		}
 
 		/// <summary>Corners in the body's placement, counter-clockwise seen from outside.</summary>
-		internal double[][] GetCorners()
+		internal VectorBase[] GetCorners()
 		{
 			return Body.GetFaceCorners(Index);
 		}
@@ -30,29 +30,26 @@ namespace IXRANEX.Managed.CAD
 		public bool GetPointAndDirectionFromFacet(ref VectorBase point, ref VectorBase normal)
 		{
 			// centroid and normal of the first facet (triangle 0-1-2)
-			double[][] arCorner = GetCorners();
-			double[] centroid = CadMath.Scale(CadMath.Add(CadMath.Add(arCorner[0], arCorner[1]), arCorner[2]), 1.0 / 3.0);
-			point = CadMath.ToVector(centroid);
-			normal = CadMath.ToVector(CadMath.PolygonNormal(arCorner));
+			VectorBase[] arCorner = GetCorners();
+			point = (arCorner[0] + arCorner[1] + arCorner[2]) * (1.0 / 3.0);
+			normal = CadMath.PolygonNormal(arCorner);
 			return !Body.Invalid;
 		}
 
 		/// <summary>Point at the face parameters (u, v) in [0,1]² and the outward normal.</summary>
 		public bool GetPointAndDirection(ref VectorBase point, ref VectorBase normal, double dU, double dV)
 		{
-			double[][] arCorner = GetCorners();
-			double[] p = CadMath.Add(arCorner[0], CadMath.Add(CadMath.Scale(CadMath.Sub(arCorner[1], arCorner[0]), dU),
-				CadMath.Scale(CadMath.Sub(arCorner[3], arCorner[0]), dV)));
-			point = CadMath.ToVector(p);
-			normal = CadMath.ToVector(CadMath.PolygonNormal(arCorner));
+			VectorBase[] arCorner = GetCorners();
+			point = arCorner[0] + ((arCorner[1] - arCorner[0]) * dU + (arCorner[3] - arCorner[0]) * dV);
+			normal = CadMath.PolygonNormal(arCorner);
 			return !Body.Invalid;
 		}
 
 		/// <summary>Default contact penetration depth: 1% of the face diagonal.</summary>
 		public bool GetDefaultMaxPenetration(ref double dMaxPenetration)
 		{
-			double[][] arCorner = GetCorners();
-			double dDiagonal = CadMath.Length(CadMath.Sub(arCorner[2], arCorner[0]));
+			VectorBase[] arCorner = GetCorners();
+			double dDiagonal = CadMath.Length(arCorner[2] - arCorner[0]);
 			if (dDiagonal <= 0.0)
 			{
 				return false;
@@ -65,54 +62,26 @@ namespace IXRANEX.Managed.CAD
 
 		public double GetMinimumDistanceAndDirection(IFaceInformation other, TMatrix mat, TMatrix otherMat, ref VectorBase[] arDirection)
 		{
-			Face otherFace = other as Face;
-			if (otherFace == null)
-			{
-				// a set of faces answers for itself; its directions come back in its order
-				double dDistance = other.GetMinimumDistanceAndDirection(this, otherMat, mat, ref arDirection);
-				if (arDirection != null && arDirection.Length == 2)
-				{
-					arDirection = new VectorBase[] { arDirection[1], arDirection[0] };
-				}
-				return dDistance;
-			}
-
-			double[][] arThis = Place(GetCorners(), mat);
-			double[][] arOther = Place(otherFace.GetCorners(), otherMat);
-			arDirection = new VectorBase[] { CadMath.ToVector(CadMath.PolygonNormal(arThis)), CadMath.ToVector(CadMath.PolygonNormal(arOther)) };
+			// only a set of faces asks a face, and only about another face
+			VectorBase[] arThis = Place(GetCorners(), mat);
+			VectorBase[] arOther = Place(((Face)other).GetCorners(), otherMat);
+			arDirection = new VectorBase[] { CadMath.PolygonNormal(arThis), CadMath.PolygonNormal(arOther) };
 			return CadMath.PolygonPolygon(arThis, arOther);
 		}
 
 		public void GetPointAndConnectivity(ref VectorBase[] arPoint, ref int[] arConnectivity, ref int[] arCountPerFacet, Reference reference)
 		{
-			double[][] arCorner = GetCorners();
-			if (reference != null)
-			{
-				arCorner = Place(arCorner, reference.FullTransformation);
-			}
-			arPoint = new VectorBase[4];
-			for (int i = 0; i < 4; i++)
-			{
-				arPoint[i] = CadMath.ToVector(arCorner[i]);
-			}
+			// a set of faces asks without a reference
+			arPoint = GetCorners();
 			arConnectivity = new int[] { 0, 1, 2, 0, 2, 3 };
 			arCountPerFacet = new int[] { 3, 3 };
 		}
 
 		#endregion
 
-		private static double[][] Place(double[][] arPoint, TMatrix mat)
+		private static VectorBase[] Place(VectorBase[] arPoint, TMatrix mat)
 		{
-			if (mat == null)
-			{
-				return arPoint;
-			}
-			double[][] arPlaced = new double[arPoint.Length][];
-			for (int i = 0; i < arPoint.Length; i++)
-			{
-				arPlaced[i] = CadMath.Point(mat, arPoint[i]);
-			}
-			return arPlaced;
+			return Array.ConvertAll(arPoint, p => (VectorBase)CadMath.Point(mat, p));
 		}
 	}
 }

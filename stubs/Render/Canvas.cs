@@ -21,9 +21,6 @@ namespace IXRANEX.Managed.Render
 		public Canvas(string strName)
 		{
 			Name = strName;
-			Color = Color.White;
-			LineWeight = 1.0;
-			TextSize = 1.0;
 		}
 
 		#region Pen and display settings
@@ -36,15 +33,12 @@ namespace IXRANEX.Managed.Render
 
 		public Color Color { get; set; }
 
-		/// <summary>Depth offset towards the viewer set by DisplayTheFront (0 = not in front).</summary>
-		public double FrontOffset { get; private set; }
-
 		/// <summary>True once the handle was released; what was drawn stays readable.</summary>
 		public bool IsDisposed { get; private set; }
 
+		/// <summary>Draws this canvas in front of the others; no window here, so nothing to move.</summary>
 		public void DisplayTheFront(double dOffset)
 		{
-			FrontOffset = dOffset;
 		}
 
 		#endregion
@@ -68,7 +62,7 @@ namespace IXRANEX.Managed.Render
 
 		public void DrawLine(VectorBase from, VectorBase to)
 		{
-			m_lstLine.Add(new DrawnLine(from, to, Color, LineWeight));
+			m_lstLine.Add(new DrawnLine(from, to));
 		}
 
 		public void DrawIcon(IconInfo info)
@@ -76,20 +70,15 @@ namespace IXRANEX.Managed.Render
 			m_lstIcon.Add(info);
 		}
 
-		/// <summary>Returns the sub-canvas of that name, made on first use with this canvas' pen.</summary>
+		/// <summary>Returns the sub-canvas of that name, made on first use.</summary>
 		public Canvas GetSubCanvas(string strName)
 		{
 			Canvas sub = m_lstSubCanvas.Find(c => c.Name == strName);
 			if (sub == null)
 			{
 				sub = new Canvas(strName);
-				sub.Color = Color;
-				sub.LineWeight = LineWeight;
-				sub.TextSize = TextSize;
-				sub.FrontOffset = FrontOffset;
 				m_lstSubCanvas.Add(sub);
 			}
-			sub.IsDisposed = false;
 			return sub;
 		}
 

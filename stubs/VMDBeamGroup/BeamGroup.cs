@@ -10,10 +10,5 @@ namespace IXRANEX.Managed.DAFUL.Beam
 		public BeamGroup()
 		{
 		}
-
-		public BeamGroup(string strName)
-			: base(strName)
-		{
-		}
 	}
 }

@@ -14,10 +14,6 @@ namespace IXRANEX.Managed.Collections
 		private List<Child<T, LinkContainer.Update>> m_lstItems = new List<Child<T, LinkContainer.Update>>();
 		private Dictionary<string, Child<T, LinkContainer.Update>> m_dicItems = new Dictionary<string, Child<T, LinkContainer.Update>>();
 
-		public NamedObjectDictionary()
-		{
-		}
-
 		public NamedObjectDictionary(IOwned owner)
 			: base(owner)
 		{

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.Runtime.Serialization;
 
 namespace IXRANEX.Managed.History
 {
@@ -11,36 +10,27 @@ namespace IXRANEX.Managed.History
 	/// run once when an undo, a redo or an operation step ends.
 	/// The history itself is not saved with the document.
 	/// </summary>
-	[Serializable]
 	public class HistoryManager
 	{
 		#region step
 		private class Step
 		{
-			public string Name;
 			public bool Merge;
 			public List<HistoryEvent> Events = new List<HistoryEvent>();
 		}
 		#endregion
 
 		#region private
-		[NonSerialized]
 		private List<Step> m_lstUndo;
-		[NonSerialized]
 		private List<Step> m_lstRedo;
-		[NonSerialized]
 		private Step m_current;
-		[NonSerialized]
 		private int m_nDepth;
-		[NonSerialized]
 		private List<object> m_lstAddon;
-		[NonSerialized]
 		private HistoryManagerState m_state;
 
 		// OperationBase sessions are not bound to a document: managers that receive events during one
 		// keep their step open until the session ends.
 		private static int s_nSessionDepth;
-		private static string s_strSessionName;
 		private static bool s_bSessionMerge;
 		private static List<HistoryManager> s_lstSessionManager = new List<HistoryManager>();
 		#endregion
@@ -60,37 +50,12 @@ namespace IXRANEX.Managed.History
 			m_nDepth = 0;
 			m_state = HistoryManagerState.None;
 		}
-
-		[OnDeserialized]
-		private void OnDeserialized(StreamingContext context)
-		{
-			Initialize();
-		}
 		#endregion
 
 		#region properties
 		public HistoryManagerState State
 		{
 			get { return m_state; }
-			internal set { m_state = value; }
-		}
-
-		public bool CanUndo
-		{
-			get { return m_lstUndo.Count > 0; }
-		}
-
-		public bool CanRedo
-		{
-			get { return m_lstRedo.Count > 0; }
-		}
-
-		/// <summary>
-		/// Name of the step that Undo() would undo (null when none).
-		/// </summary>
-		public string UndoName
-		{
-			get { return m_lstUndo.Count > 0 ? m_lstUndo[m_lstUndo.Count - 1].Name : null; }
 		}
 		#endregion
 
@@ -144,11 +109,11 @@ namespace IXRANEX.Managed.History
 		/// <summary>
 		/// Opens an operation; operations nest, the outermost one forms the undo step.
 		/// </summary>
-		public void BeginOperation(string name = null, bool merge = false)
+		public void BeginOperation()
 		{
 			if (m_nDepth == 0 && m_current == null)
 			{
-				m_current = new Step { Name = name, Merge = merge };
+				m_current = new Step();
 			}
 			m_nDepth++;
 		}
@@ -168,11 +133,10 @@ namespace IXRANEX.Managed.History
 			}
 		}
 
-		internal static void BeginSession(string name, bool merge)
+		internal static void BeginSession(bool merge)
 		{
 			if (s_nSessionDepth == 0)
 			{
-				s_strSessionName = name;
 				s_bSessionMerge = merge;
 			}
 			s_nSessionDepth++;
@@ -215,7 +179,6 @@ namespace IXRANEX.Managed.History
 				m_current = new Step();
 				if (s_nSessionDepth > 0)
 				{
-					m_current.Name = s_strSessionName;
 					m_current.Merge = s_bSessionMerge;
 				}
 			}

@@ -1,28 +1,9 @@
-using System;
-
 namespace IXRANEX.Managed.History
 {
 	/// <summary>
-	/// Tells the host, once per undo/redo step, that the whole model tree of a document must be refreshed.
+	/// History add-on that collects documents whose whole model tree must be refreshed after an undo/redo step.
 	/// </summary>
 	public class UpdateAllItemInNavigatorAddon : ObjectBaseAddon, IUpdateDocAddOn
 	{
-		/// <summary>
-		/// Raised once per collected document (sender = the document).
-		/// </summary>
-		public event EventHandler Updated;
-
-		protected override void Process(object sender, HistoryEventArgs args)
-		{
-			foreach (UIntPtr key in List)
-			{
-				ObjectBase obj = ObjectBase.GetObjectByKey(key);
-				if (obj != null && Updated != null)
-				{
-					Updated(obj, args);
-				}
-			}
-			base.Process(sender, args);
-		}
 	}
 }

@@ -10,13 +10,6 @@ namespace IXRANEX.Managed.Material
 		private Child<Variable, LinkContainer.Update> m_density;
 		private string m_strComment;
 
-		public ISO()
-			: base()
-		{
-			m_density = new Child<Variable, LinkContainer.Update>(this);
-			m_strComment = string.Empty;
-		}
-
 		public ISO(string strName)
 			: base(strName)
 		{
@@ -31,16 +24,6 @@ namespace IXRANEX.Managed.Material
 			if (m_density.Object == null)
 			{
 				m_density.Object = new Variable(factor != null ? (7830.0 * factor["M/L^3"]).ToString() : "7830");
-			}
-		}
-
-		public Variable Density
-		{
-			get { return m_density.Object; }
-			set
-			{
-				m_density.Object = value;
-				raise_OnUpdate(this, new LinkEventArgs(NotifyReason.Mass));
 			}
 		}
 

@@ -4,7 +4,7 @@ using IXRANEX.Managed.History;
 namespace IXRANEX.Managed.Operation
 {
 	/// <summary>
-	/// A user operation: StartSessionAndWait runs Execute synchronously as one undo step named Name.
+	/// A user operation: StartSessionAndWait runs Execute synchronously as one undo step.
 	/// </summary>
 	public abstract class OperationBase
 	{
@@ -31,7 +31,7 @@ namespace IXRANEX.Managed.Operation
 
 		public static void StartSessionAndWait(OperationBase op)
 		{
-			HistoryManager.BeginSession(op.Name, op.IsHistoryMerge);
+			HistoryManager.BeginSession(op.IsHistoryMerge);
 			try
 			{
 				CAD.Kernel.RunSession(op.Execute);
