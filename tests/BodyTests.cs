@@ -145,5 +145,48 @@ namespace VMAppCore.Tests
 			Assert.Same(refNew, marker.ParentConnectable);
 			Assert.Equal(strNew, sub.FilePath);
 		}
+
+		/// <summary>Names of the entries of one group of the body's navigator information.</summary>
+		private static string[] NavigatorNames(AssembledBody body, string strGroup)
+		{
+			XmlDocument xml = new XmlDocument();
+			xml.LoadXml(((INavigatorItem)body).GetModelNavigatorInformation());
+			return xml.SelectNodes("//GroupInfo[@type='" + strGroup + "']/EntityInfo/@name").Cast<XmlNode>().Select(n => n.Value).ToArray();
+		}
+
+		[Fact]
+		public void PartMarkersAndFaceSetsShowThroughTheAssembledBody()
+		{
+			PartDocument part = TestHost.NewPart();
+			part.ImportCAD(TestHost.Boxes("b1 1 1 1 0 0 0"));
+			IXRANEX.Managed.CAD.Body cad = part["Body"].OfType<IXRANEX.Managed.CAD.Body>().Single();
+			PartSetFace set = new PartSetFace("FS1");
+			set.ParentBody = cad;
+			set.AddFace(cad.Faces[0]);
+			part.Add(set);
+			SubSystemDocument asm = TestHost.NewAssembly();
+			AssembledBody body = new AssembledBody("P1", NewInstance(part.CreateAssembly()));
+			body.Initialize(asm.InitialConvertFactor);
+			asm.Add(body);
+			// a marker added to the part after it was placed
+			PartMarker marker = new PartMarker("PM1");
+			marker.Initialize(part.InitialConvertFactor);
+			part.Add(marker);
+
+			Assert.Same(marker, ((Reference)body.FindLocal("PredefinedMarker_PM1")).Object);
+			Assert.Same(set, ((ReferencePartSetFace)body.FindLocal("FS1")).Object);
+			// a part marker answers only to its predefined name
+			Assert.Null(body.FindLocal("PM1"));
+			Assert.Equal(new[] { "PredefinedMarker_PM1" }, NavigatorNames(body, "Predefined Marker"));
+			Assert.Equal(new[] { "FS1" }, NavigatorNames(body, "Contact Geometry"));
+
+			// the references follow the part: renamed face set, deleted marker
+			Assert.True(part.RenameEntity(set, "FS2"));
+			Assert.Same(set, ((Reference)body.FindLocal("FS2")).Object);
+			Assert.Equal(new[] { "FS2" }, NavigatorNames(body, "Contact Geometry"));
+			Assert.True(part.Delete(marker));
+			Assert.Null(body.FindLocal("PredefinedMarker_PM1"));
+			Assert.Empty(NavigatorNames(body, "Predefined Marker"));
+		}
 	}
 }

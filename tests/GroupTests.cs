@@ -49,6 +49,25 @@ namespace VMAppCore.Tests
 		}
 
 		[Fact]
+		public void SymmetricActionSwitchesThePairOfAMember()
+		{
+			Group group = NewGroup(out SubSystemDocument doc, out SolidBody[] b);
+			doc.RenameEntity(b[0], "X_L");
+			doc.RenameEntity(b[1], "X_R");
+			// the host pairs X_L/X_R at document level
+			SymmetricManager pair = new SymmetricManager(b[0], b[1]);
+			doc.Add(pair);
+			group.AddObject(b[0]);
+
+			Assert.True(group.StateAction("Symmetric"));
+			group.ExcuteAction("Symmetric", false);
+			Assert.True(pair.NonSymmetric);
+			Assert.False(group.StateAction("Symmetric"));
+			group.ExcuteAction("Symmetric", true);
+			Assert.False(pair.NonSymmetric);
+		}
+
+		[Fact]
 		public void DeletedMemberLeavesGroupAndNavigatorIsUpdated()
 		{
 			Group group = NewGroup(out SubSystemDocument doc, out SolidBody[] b);

@@ -210,6 +210,21 @@ namespace IXRANEX.Managed
 				m_dicCategory.Add(strCategory, lst);
 			}
 			lst.AddLast(new Child<ObjectBase, LinkContainer.Update>(this, ob));
+			// the instances of this document's assemblies mirror the new object
+			IReferencable referencable = ob as IReferencable;
+			if (referencable != null && referencable.Referencable)
+			{
+				foreach (Assembly assembly in GetAssembly())
+				{
+					Instance instance = assembly.Owner as Instance;
+					if (instance != null)
+					{
+						LinkedList<Reference> lstReference = new LinkedList<Reference>(instance.References);
+						referencable.MakeReference(lstReference);
+						instance.References = new List<Reference>(lstReference).ToArray();
+					}
+				}
+			}
 			ob.LinkAddedToDocument(this, new AddToDocEventArgs(this));
 			SubEntity subEntity = ob as SubEntity;
 			if (subEntity != null)

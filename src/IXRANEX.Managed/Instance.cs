@@ -111,6 +111,13 @@ namespace IXRANEX.Managed
 				raise_OnUpdate(this, new LinkEventArgs(NotifyReason.Transform));
 				return;
 			}
+			Reference reference = objNotifier as Reference;
+			if (reference != null && reference.IsDestroyed)
+			{
+				// a reference whose prototype was deleted leaves the instance
+				m_lstReference.RemoveAll(child => child.Object == reference);
+				return;
+			}
 			base.LinkRequestUpdate(objNotifier, arg);
 		}
 	}
