@@ -28,7 +28,7 @@ namespace VMAppCore.Tests
 			group.AddObject(ground);
 
 			group.ExcuteAction("Enable", false);
-			Assert.False(b[0].Enabled || b[1].Enabled);
+			Assert.False(doc.IsEnabled(b[0]) || doc.IsEnabled(b[1]));
 			Assert.True(ground.Enabled && b[2].Enabled);
 			Assert.False(group.StateAction("Enable"));
 			group.ExcuteAction("Enable", true);

@@ -43,7 +43,8 @@ namespace VMAppCore.Tests
 			Assert.Equal(new[] { "Pin", "SolidBody_001", "Flat" }, arBody.Select(b => b.Name));
 			Assert.Equal(new[] { arBody[1], arBody[2] }, doc.GetImportCADBody());
 			Assert.Equal("These bodies have no volume: Flat", doc.CheckMassPropForCADImport());
-			Assert.False(arBody[2].Enabled);
+			// disabled in the active simulation configuration
+			Assert.False(doc.ActiveSimulationConfiguration.IsEnabled(arBody[2]));
 			Assert.True(arBody[1].Enabled);
 			Assert.ThrowsAny<Exception>(() => doc.ImportCAD(new BuilderImport[0]));
 		}

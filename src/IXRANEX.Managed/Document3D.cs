@@ -386,19 +386,14 @@ namespace IXRANEX.Managed
 			UpdateEnable(ob, bEnable);
 		}
 
+		/// <summary>Where the enabled state is kept: the analysis documents keep it per simulation configuration.</summary>
 		protected virtual bool IsEnabledImpl(ObjectBase ob)
 		{
-			IEnable enable = ob as IEnable;
-			return enable == null || enable.Enabled;
+			return true;
 		}
 
 		protected virtual void SetEnableImpl(ObjectBase ob, bool bEnable)
 		{
-			IEnable enable = ob as IEnable;
-			if (enable != null)
-			{
-				enable.Enabled = bEnable;
-			}
 		}
 
 		/// <summary>

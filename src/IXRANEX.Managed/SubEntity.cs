@@ -75,12 +75,23 @@ namespace IXRANEX.Managed
 
 		#region IEnable
 
+		/// <summary>In a document: enabled in its active simulation configuration.</summary>
 		[XmlIgnore]
 		public virtual bool Enabled
 		{
-			get { return m_bEnabled; }
+			get
+			{
+				Document3D doc = Document as Document3D;
+				return doc == null ? m_bEnabled : doc.IsEnabled(this);
+			}
 			set
 			{
+				Document3D doc = Document as Document3D;
+				if (doc != null)
+				{
+					doc.SetEnable(this, value);
+					return;
+				}
 				m_bEnabled = value;
 				SetModified();
 			}
