@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows.Forms;
 using IXRANEX.Managed;
 using IXRANEX.Managed.DAFUL;
 using Xunit;
@@ -72,8 +73,22 @@ namespace VMAppCore.Tests
 			part.Add(partMarker);
 
 			Assert.False(partMarker.IsExistNameInAssemblyBody("M2"));
-			// refused with a message box (no display here)
-			Assert.Throws<System.TypeInitializationException>(() => partMarker.IsExistNameInAssemblyBody("M1"));
+			// refused with a message box, closed here as the user would
+			var shown = new HashSet<Form>();
+			using (var timer = new Timer { Interval = 100 })
+			{
+				timer.Tick += (sender, e) =>
+				{
+					foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+					{
+						shown.Add(form);
+						form.Close();
+					}
+				};
+				timer.Start();
+				Assert.True(partMarker.IsExistNameInAssemblyBody("M1"));
+			}
+			Assert.Single(shown);
 		}
 
 		[Fact]
