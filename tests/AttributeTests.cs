@@ -53,10 +53,11 @@ namespace VMAppCore.Tests
 		{
 			AttributeDFGOption dfg = new AttributeDFGOption();
 			Variable varSize = dfg.MaximumFacetSize;
-			Assert.Throws<DFException>(() => varSize.Value = -1.0);
 			varSize.Value = 3.0;
+			Assert.Throws<DFException>(() => varSize.Value = -1.0);
+			Assert.Equal(3.0, varSize.Value);
 			Assert.Throws<DFException>(() => dfg.SurfaceAngularTolerance.Value = -0.5);
-			dfg.SurfaceAngularTolerance.Value = 0.5;
+			Assert.Equal(15.0, dfg.SurfaceAngularTolerance.Value);
 
 			varSize.raise_OnUpdate(varSize, new DestroyEventArgs(DestroyType.Remove));
 			Assert.NotSame(varSize, dfg.MaximumFacetSize);

@@ -122,6 +122,29 @@ namespace VMAppCore.Tests
 		}
 
 		[Fact]
+		public void SwitchableBodyOutlivesAnInactiveBodyAndIsFoundByPath()
+		{
+			SubSystemDocument doc = TestHost.NewAssembly();
+			doc.ImportCAD(TestHost.Boxes("A 1 1 1 0 0 0", "B 1 1 1 3 0 0", "C 1 1 1 6 0 0"));
+			SolidBody a = (SolidBody)doc.Find("A"), b = (SolidBody)doc.Find("B");
+			SwitchableBody sw = new SwitchableBody("Wheel");
+			sw.Initialize(doc.InitialConvertFactor);
+			doc.Add(sw);
+			sw.AddConnectableObject(a);
+			sw.AddConnectableObject(b);
+			sw.AddConnectableObject((SolidBody)doc.Find("C"));
+			Marker marker = new Marker("M1");
+			sw.Markers.Add(marker);
+			Assert.Same(marker, doc.Find("Wheel/M1"));
+
+			Assert.True(doc.Delete(doc.Find("C")));
+			Assert.Same(sw, doc.Find("Wheel"));
+			Assert.Equal(new IConnectable[] { a, b }, sw.Connectors);
+			Assert.Same(a, sw.ActiveConnectableObject);
+			Assert.Same(a, marker.ParentConnectable);
+		}
+
+		[Fact]
 		public void SwappedSubSystemRebindsReferencesByName()
 		{
 			string strOld = TestHost.TempFile(".dfs"), strNew = TestHost.TempFile(".dfs");

@@ -39,7 +39,8 @@ namespace VMAppCore.Tests
 			free.Name = "C";
 			Assert.Same(free, body.Find("C"));
 			Assert.Throws<System.Exception>(() => right.Name = "C");
-			right.Name = "M_R";
+			Assert.Throws<System.Exception>(() => doc.RenameEntity(right, "C"));
+			Assert.Equal("M_R", right.Name);
 			Assert.Same(free, doc.Find("B/C"));
 
 			left.DestroyObject();

@@ -28,6 +28,18 @@ namespace VMAppCore.Tests
 		}
 
 		[Fact]
+		public void GroundAndDefaultMaterialAreNotDeleted()
+		{
+			SubSystemDocument doc = TestHost.NewAssembly();
+			ObjectBase ground = doc.Find("Ground");
+			ObjectBase material = (ObjectBase)doc.GetDefaultMaterial();
+			Assert.False(doc.Delete(ground));
+			Assert.False(doc.Delete(material));
+			Assert.Same(ground, doc.Find("Ground"));
+			Assert.Contains(material, doc["Material"]);
+		}
+
+		[Fact]
 		public void RenamedBodyChangesFullNamesOfItAndItsMarkers()
 		{
 			SubSystemDocument doc = TestHost.NewAssembly();

@@ -23,7 +23,8 @@ namespace IXRANEX.Managed
 			ObjectBase ob = null;
 			for (int i = 0; i < arPath.Length; i++)
 			{
-				ob = (i == 0) ? FindLocal(arPath[i]) : ob.FindLocal(arPath[i]);
+				IContainer container = ob as IContainer;
+				ob = (i == 0) ? FindLocal(arPath[i]) : (container != null) ? container.FindLocal(arPath[i]) : ob.FindLocal(arPath[i]);
 				if (ob == null)
 				{
 					return null;

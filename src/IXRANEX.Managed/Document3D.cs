@@ -301,7 +301,8 @@ namespace IXRANEX.Managed
 			ObjectBase ob = FindInCategories(arPart[0]);
 			for (int i = 1; ob != null && i < arPart.Length; i++)
 			{
-				ob = ob.FindLocal(arPart[i]);
+				IContainer container = ob as IContainer;
+				ob = (container != null) ? container.FindLocal(arPart[i]) : ob.FindLocal(arPart[i]);
 			}
 			return ob;
 		}

@@ -329,13 +329,14 @@ namespace IXRANEX.Managed
 				}
 				try
 				{
-					if (slot.DestroyPolicy == 1)
+					// an update-link hears the destruction as an update first, then the destroy request (ObjectDestroy)
+					if (slot.DestroyPolicy == 1 || (slot.DestroyPolicy == 2 && slot.NotifyUpdate))
 					{
 						slot.Holder.LinkRequestUpdate(this, arg);
 					}
-					else if (slot.DestroyPolicy == 2)
+					if (slot.DestroyPolicy == 2)
 					{
-						slot.Holder.LinkRequestDestroy(this, arg);
+						slot.Holder.LinkRequestDestroy(this, slot.NotifyUpdate ? new LinkEventArgs(NotifyReason.ObjectDestroy, arg, this) : arg);
 					}
 				}
 				catch (Exception ex)
@@ -381,6 +382,10 @@ namespace IXRANEX.Managed
 		/// <summary>A destroy-linked target died, or (null, null): destroy this object.</summary>
 		public override void LinkRequestDestroy(object objNotifier, LinkEventArgs arg)
 		{
+			if (arg != null && arg.Reason == NotifyReason.ObjectDestroy && arg.InnerEventArgument != null)
+			{
+				arg = arg.InnerEventArgument;
+			}
 			DestroyCore(arg ?? new DestroyEventArgs(DestroyType.Auto));
 		}
 		#endregion

@@ -11,7 +11,7 @@ namespace IXRANEX.Managed
 	/// model-navigator XML and template XML.
 	/// </summary>
 	[Serializable]
-	public class SubEntity : ObjectBase, INamed, INavigatorItem, IEnable, IAttributeContainer, IReferencable
+	public class SubEntity : EntityBase, INamed, INavigatorItem, IEnable, IAttributeContainer, IReferencable
 	{
 		private string m_strName;
 		private bool m_bEnabled = true;
@@ -40,7 +40,8 @@ namespace IXRANEX.Managed
 		#region INamed
 
 		/// <summary>
-		/// Setting a new name sends NameChangedEventArgs (old name) to the holders of links to this entity.
+		/// Setting a new name sends NameChangedEventArgs (old name) to the holders of links to this entity;
+		/// when one of them throws, the old name stands.
 		/// </summary>
 		[XmlIgnore]
 		public override string Name
@@ -55,7 +56,16 @@ namespace IXRANEX.Managed
 				string strOldName = m_strName;
 				m_strName = value;
 				SetModified();
-				raise_OnUpdate(this, new NameChangedEventArgs(strOldName));
+				try
+				{
+					raise_OnUpdate(this, new NameChangedEventArgs(strOldName));
+				}
+				catch
+				{
+					// a holder refused the name
+					m_strName = strOldName;
+					throw;
+				}
 			}
 		}
 

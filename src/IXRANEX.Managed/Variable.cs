@@ -32,12 +32,21 @@ namespace IXRANEX.Managed
 			get { return m_strExpression; }
 			set
 			{
+				string strOld = m_strExpression;
 				m_strExpression = value;
 				SetModified();
-				// the holders re-evaluate (e.g. a changed density recalculates the mass)
+				// the holders re-evaluate (e.g. a changed density recalculates the mass); a refusal keeps the old text
 				if (!Expression.g_bSkipUpdate)
 				{
-					raise_OnUpdate(this, new LinkEventArgs(NotifyReason.Renewal));
+					try
+					{
+						raise_OnUpdate(this, new LinkEventArgs(NotifyReason.Renewal));
+					}
+					catch
+					{
+						m_strExpression = strOld;
+						throw;
+					}
 				}
 			}
 		}
