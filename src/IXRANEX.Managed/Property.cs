@@ -32,6 +32,15 @@ namespace IXRANEX.Managed
 		}
 
 		/// <summary>
+		/// An update of a part of the property is an update of the property: the entity hears it.
+		/// </summary>
+		public override void LinkRequestUpdate(object objNotifier, LinkEventArgs arg)
+		{
+			base.LinkRequestUpdate(objNotifier, arg);
+			raise_OnUpdate(this, arg);
+		}
+
+		/// <summary>
 		/// A destroy-linked target of an owned part (a plain container such as the initial velocity) died:
 		/// its link is cleared and the property stays; any other notifier destroys the property.
 		/// </summary>
