@@ -40,10 +40,15 @@ namespace VMAppCore.Tests
 			Assert.True(doc.RemoveConfiguration(general));
 			Assert.Equal(new[] { second }, doc.Configurations);
 
+			// each undo step refreshes the whole navigator once
+			int nRefresh = 0;
+			doc.OnChildUpdatedAll += (s, e) => nRefresh++;
 			doc.HistoryManager.Undo();
 			Assert.Equal(new[] { general, second }, doc.Configurations);
+			Assert.Equal(1, nRefresh);
 			doc.HistoryManager.Undo();
 			Assert.Same(general, doc.ActiveSimulationConfiguration);
+			Assert.Equal(2, nRefresh);
 			doc.HistoryManager.Undo();
 			Assert.Equal(new[] { general }, doc.Configurations);
 

@@ -236,6 +236,9 @@ namespace IXRANEX.Managed
 		/// <summary>Registers the document's history add-ons.</summary>
 		protected virtual void RegisterAddon()
 		{
+			// the configuration add-on runs first: it hands its documents to the navigator add-on
+			m_historyManager.RegisterAddon(new History.UpdateSimulationConfigurationAddon());
+			m_historyManager.RegisterAddon(new History.UpdateAllItemInNavigatorAddon());
 		}
 
 		public virtual void PostOpenDocument()

@@ -1,3 +1,5 @@
+using System;
+
 namespace IXRANEX.Managed.History
 {
 	/// <summary>
@@ -5,5 +7,17 @@ namespace IXRANEX.Managed.History
 	/// </summary>
 	public class UpdateAllItemInNavigatorAddon : ObjectBaseAddon, IUpdateDocAddOn
 	{
+		protected override void Process(object sender, HistoryEventArgs args)
+		{
+			foreach (UIntPtr key in List)
+			{
+				Document doc = ObjectBase.GetObjectByKey(key) as Document;
+				if (doc != null)
+				{
+					doc.raise_OnChildUpdatedAll(doc, new DocumentEventArgs(null));
+				}
+			}
+			base.Process(sender, args);
+		}
 	}
 }
