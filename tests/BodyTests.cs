@@ -4,6 +4,7 @@ using System.Linq;
 using System.Xml;
 using IXRANEX.Managed;
 using IXRANEX.Managed.DAFUL;
+using IXRANEX.Managed.Operation;
 using Xunit;
 
 namespace VMAppCore.Tests
@@ -119,6 +120,66 @@ namespace VMAppCore.Tests
 				((ITemplateObject)sw).ReadTemplate(reader);
 			}
 			Assert.Same(b, sw.ActiveConnectableObject);
+		}
+
+		[Fact]
+		public void SwitchableBodyTemplateWithOtherBodiesPostsAMessage()
+		{
+			SubSystemDocument doc = TestHost.NewAssembly();
+			doc.ImportCAD(TestHost.Boxes("A 1 1 1 0 0 0", "B 1 1 1 3 0 0"));
+			SwitchableBody sw = new SwitchableBody("SW");
+			sw.Initialize(doc.InitialConvertFactor);
+			doc.Add(sw);
+			sw.AddConnectableObject((SolidBody)doc.Find("A"));
+			// the template as written (indented) lists a body this one does not hold
+			string strTemplate = "<SwitchableBody active=\"/B\">\n <Body>/A</Body>\n <Body>/B</Body>\n</SwitchableBody>";
+			TextWriter console = System.Console.Out;
+			StringWriter text = new StringWriter();
+			System.Console.SetOut(text);
+			try
+			{
+				using (XmlReader reader = XmlReader.Create(new StringReader(strTemplate)))
+				{
+					((ITemplateObject)sw).ReadTemplate(reader);
+				}
+			}
+			finally
+			{
+				System.Console.SetOut(console);
+			}
+			// the active body stays, the user is told
+			Assert.Equal("/A", sw.ActiveConnectableObjectName);
+			Assert.Contains("The active body of the switchable body SW could not be set.", text.ToString());
+		}
+
+		[Fact]
+		public void SelectionPicksTheOwnerOfAReference()
+		{
+			AssembledBody body = Place(out PartDocument part, "b1 1 1 1 0 0 0");
+			SubSystemDocument asm = (SubSystemDocument)body.Document;
+			asm.ImportCAD(TestHost.Boxes("S 1 1 1 0 0 0"));
+			SolidBody solid = (SolidBody)asm.Find("S");
+			List<Reference> lstRef = new List<Reference>();
+			List<ObjectBase> lstOther = new List<ObjectBase>();
+			asm.GetReference(solid, ref lstRef, ref lstOther);
+			asm.GetReference(solid.Property.Geometry, ref lstRef, ref lstOther);
+			Assert.Empty(lstRef);
+			Assert.Empty(lstOther);
+
+			// making a mesh or design point on a placed CAD body selects the assembled body, in a sub-system the sub-system
+			Reference refCad = body.Instance.References.OfType<IXRANEX.Managed.CAD.ReferenceBody>().Single();
+			Assert.Same(body, asm.FindObjectForSelection(refCad, OperationTypeForSelection.MakeMesh));
+			Assert.Same(body, asm.FindObjectForSelection(refCad, OperationTypeForSelection.MakeDesignPoint));
+			SubSystemDocument subDoc = TestHost.NewAssembly();
+			subDoc.ImportCAD(TestHost.Boxes("S1 1 1 1 0 0 0"));
+			SubSystem sub = new SubSystem("Sub", NewInstance(subDoc.CreateAssembly()));
+			asm.Add(sub);
+			Assert.Same(sub, asm.FindObjectForSelection(sub.FindLocal("S1"), OperationTypeForSelection.MakeMesh));
+
+			// a reference held by a plain instance container stands for itself
+			InstanceContainer container = new InstanceContainer("IC", NewInstance(subDoc.CreateAssembly()));
+			ReferenceMarker refMarker = container.Instance.References.OfType<ReferenceMarker>().Single();
+			Assert.Same(refMarker, asm.FindBodyFromCADBody(refMarker));
 		}
 
 		[Fact]
