@@ -50,6 +50,49 @@ namespace VMAppCore.Tests
 		}
 
 		[Fact]
+		public void DeletingTheRightSideOfAMarkerPairRemovesTheLeftAndThePair()
+		{
+			SolidBody body = NewBody(out SubSystemDocument doc);
+			Marker left = AddMarker(body, "Q_L");
+			Marker right = AddMarker(body, "Q_R");
+			body.Property.SymmetricManagers.Add(new SymmetricManager(left, right));
+			Assert.True(doc.Delete(right));
+			Assert.Empty(body.Property.Markers);
+			Assert.Null(body.Property.SymmetricManagers.Find("Q"));
+
+			// the same on a switchable body
+			SwitchableBody sw = new SwitchableBody("SW");
+			sw.Initialize(doc.InitialConvertFactor);
+			doc.Add(sw);
+			sw.AddConnectableObject(body);
+			Marker hl = new Marker("H_L"), hr = new Marker("H_R");
+			sw.Markers.Add(hl);
+			sw.Markers.Add(hr);
+			sw.SymmetricManagers.Add(new SymmetricManager(hl, hr));
+			Assert.True(doc.Delete(hr));
+			Assert.Empty(sw.Markers);
+			Assert.Null(sw.SymmetricManagers.Find("H"));
+		}
+
+		[Fact]
+		public void MarkerOnOneBodyOfASymmetricPairGoesOnTheOtherToo()
+		{
+			SubSystemDocument doc = TestHost.NewAssembly();
+			doc.ImportCAD(TestHost.Boxes("Arm_L 1 1 1 0 0 0", "Arm_R 1 1 1 3 0 0"));
+			SolidBody left = (SolidBody)doc.Find("Arm_L"), right = (SolidBody)doc.Find("Arm_R");
+			doc.Add(new SymmetricManager(left, right));
+			foreach (SolidBody body in new[] { left, right })
+			{
+				AddMarker(body, "Pin");
+				AddMarker(body, "Tip");
+			}
+			Assert.True(doc.Delete(left.Find("Pin")));
+			Assert.Equal(new[] { "Tip" }, right.Property.Markers.Select(m => m.Name));
+			Assert.True(doc.Delete(right.Find("Tip")));
+			Assert.Empty(left.Property.Markers);
+		}
+
+		[Fact]
 		public void CentreMarkerStaysWhenDeleted()
 		{
 			SolidBody body = NewBody(out SubSystemDocument doc);

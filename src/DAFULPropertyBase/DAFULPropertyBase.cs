@@ -541,8 +541,8 @@ namespace IXRANEX.Managed.DAFUL
                             //remove anything
                             SolidBody sb = null;
 
-                            if(stOffsetType.Equals(SymmetricType.Right)) sb = sm.Right as SolidBody;
-                            else if(stOffsetType.Equals(SymmetricType.Left)) sb = sm.Left as SolidBody;
+                            if(stOffsetType.Equals(SymmetricType.Right)) sb = sm.Left as SolidBody;
+                            else if(stOffsetType.Equals(SymmetricType.Left)) sb = sm.Right as SolidBody;
 
                             if(sb != null)
                             {

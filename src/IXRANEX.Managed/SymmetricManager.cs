@@ -30,10 +30,11 @@ namespace IXRANEX.Managed
 			m_lnkRight = new Link<ObjectBase, LinkContainer.Update, LinkContainer.Update, LinkContainer.None>(this, right);
 		}
 
-		/// <summary>Side of the object the pair was made from.</summary>
+		/// <summary>Side of the object the pair was made from; once a side's object is gone, that side
+		/// (the owner picks the partner from it when it hears of the deletion).</summary>
 		public SymmetricType SymType
 		{
-			get { return m_symType; }
+			get { return Left == null ? SymmetricType.Left : Right == null ? SymmetricType.Right : m_symType; }
 		}
 
 		public ObjectBase Left
