@@ -55,6 +55,18 @@ namespace VMAppCore.Tests
 		}
 
 		[Fact]
+		public void MovedSolidBodyMovesItsCentreMarkerOnce()
+		{
+			SubSystemDocument doc = TestHost.NewAssembly();
+			doc.ImportCAD(TestHost.Boxes("Pin 0.1 0.1 0.6 7 7 -3"));
+			SolidBody body = (SolidBody)doc.Find("Pin");
+			TMatrix mat = new TMatrix();
+			mat[0, 3] = 2;
+			((ITransformable)body).Transform(mat);
+			Assert.Equal(9.05, body.Property.CenterMarker.Transformation.TransformationMatrix[0, 3], 9);
+		}
+
+		[Fact]
 		public void AnalysisTypeIsKeptPerConfiguration()
 		{
 			AssembledBody body = Place(out PartDocument part, "b1 1 1 1 0 0 0");

@@ -73,14 +73,15 @@ namespace IXRANEX.Managed.DAFUL
 			}
 		}
 
-		/// <summary>Moves the geometry and the markers of the body.</summary>
+		/// <summary>Moves the markers and the geometry of the body (the geometry's update, at once or at the
+		/// session's end, puts a computed centre marker on the new centre).</summary>
 		void ITransformable.Transform(TMatrix matT)
 		{
+			this.Property.CenterMarker.Transform(matT);
 			foreach (Body body in this.Geometry)
 			{
 				((ITransformable)body).Transform(matT);
 			}
-			this.Property.CenterMarker.Transform(matT);
 			foreach (Marker m in this.Property.Markers)
 			{
 				m.Transform(matT);
