@@ -48,6 +48,15 @@ namespace VMAppCore.Tests
 		}
 
 		[Fact]
+		public void ReopenedAssemblyKeepsEveryCadBodyReferenceOfAPlacedPart()
+		{
+			AssembledBody body = BodyTests.Place(out PartDocument part, "b1 1 1 1 0 0 0", "b2 1 1 1 2 0 0", "b3 1 1 1 4 0 0");
+			SubSystemDocument opened = TestHost.Reopen((SubSystemDocument)body.Document);
+			AssembledBody reopened = opened["Body"].OfType<AssembledBody>().Single();
+			Assert.Equal(3, reopened.Instance.References.OfType<IXRANEX.Managed.CAD.ReferenceBody>().Count());
+		}
+
+		[Fact]
 		public void PartReopensWithBodyMassPropertyAndConfiguration()
 		{
 			PartDocument doc = TestHost.NewPart();

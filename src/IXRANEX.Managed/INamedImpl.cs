@@ -15,10 +15,11 @@ namespace IXRANEX.Managed
 
 		/// <summary>
 		/// "/"-path of ob: its own name after the names of its owning entities (documents and unnamed holders skipped).
+		/// An unnamed ob (a part's CAD body) has the name its owner gives it.
 		/// </summary>
 		public static string GetFullName(ObjectBase ob)
 		{
-			string strFullName = NameSeperator + ob.Name;
+			string strFullName = NameSeperator + ((string.IsNullOrEmpty(ob.Name) && ob.Owner != null) ? ob.Owner.GetUnnamedObjectName(ob) : ob.Name);
 			for (ObjectBase owner = ob.Owner; owner != null; owner = owner.Owner)
 			{
 				if ((owner is SubEntity || owner is Reference) && !string.IsNullOrEmpty(owner.Name))
