@@ -150,12 +150,17 @@ namespace VMAppCore.Tests
 			Reference refOld = (Reference)sub.FindLocal("S1");
 			Marker marker = new Marker("M");
 			marker.ParentConnectable = (IConnectable)refOld;
+			host.Add(marker);
 
 			host.ReAssembleForChangeAssembly(ChangeAssemblyType.SubSystem, new List<string> { strOld }, new List<string> { strNew });
 			Reference refNew = (Reference)sub.FindLocal("S1");
 			Assert.NotSame(refOld, refNew);
 			Assert.Same(refNew, marker.ParentConnectable);
 			Assert.Equal(strNew, sub.FilePath);
+			// the marker's navigator entry holds its reference's
+			XmlDocument xml = new XmlDocument();
+			xml.LoadXml(((INavigatorItem)marker).GetModelNavigatorInformation());
+			Assert.Equal("0x" + refNew.Key.ToUInt64().ToString("X"), xml.SelectSingleNode("//EntityInfo[@feat_name='S1']/@key").Value);
 		}
 
 		/// <summary>Names of the entries of one group of the body's navigator information.</summary>

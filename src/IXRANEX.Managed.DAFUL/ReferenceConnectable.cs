@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Xml;
 using IXRANEX.Managed;
 
 namespace IXRANEX.Managed.DAFUL
@@ -7,7 +8,7 @@ namespace IXRANEX.Managed.DAFUL
 	/// <summary>Reference to a body (connectable) of a sub-document: connectors of this document attach to it;
 	/// its centre is the prototype's centre placed by the instance.</summary>
 	[Serializable]
-	public class ReferenceConnectable : Reference, IConnectable, IMarkerParent, IEntityRelation, IHasBody, IBody
+	public class ReferenceConnectable : Reference, IConnectable, IMarkerParent, IEntityRelation, IHasBody, IBody, INavigatorItem
 	{
 		public ReferenceConnectable(ObjectBase connectable)
 			: base(connectable)
@@ -79,5 +80,41 @@ namespace IXRANEX.Managed.DAFUL
 			}
 			return lst;
 		}
+
+		#region INavigatorItem
+
+		/// <summary>Entry of the reference as an entity's (a marker on it shows it under its own entry).</summary>
+		public bool GetModelNavigatorInformationBase(XmlDocument xmlDom, XmlElement xmlEle, bool bHasChild)
+		{
+			string strFullName = this.FullName;
+			xmlEle.SetAttribute("key", "0x" + this.Key.ToUInt64().ToString("X"));
+			xmlEle.SetAttribute("name", strFullName.Substring(1));
+			xmlEle.SetAttribute("full_name", strFullName);
+			xmlEle.SetAttribute("feat_name", this.Name);
+			xmlEle.SetAttribute("type", this.GetType().ToString());
+			xmlEle.SetAttribute("use_name", "feat_name");
+			return true;
+		}
+
+		bool INavigatorItem.GetModelNavigatorInformationImpl(XmlDocument xmlDom, XmlElement xmlEle, bool bHasChild)
+		{
+			return this.GetModelNavigatorInformationBase(xmlDom, xmlEle, bHasChild);
+		}
+
+		string INavigatorItem.GetModelNavigatorInformation()
+		{
+			XmlDocument xmlDom = new XmlDocument();
+			XmlElement xmlEle = xmlDom.CreateElement("EntityInfo");
+			this.GetModelNavigatorInformationBase(xmlDom, xmlEle, false);
+			xmlDom.AppendChild(xmlEle);
+			return xmlDom.OuterXml;
+		}
+
+		string INavigatorItem.GetModelNavigateorRenameRemoveInfo()
+		{
+			return ((INavigatorItem)this).GetModelNavigatorInformation();
+		}
+
+		#endregion
 	}
 }
