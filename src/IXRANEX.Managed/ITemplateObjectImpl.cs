@@ -26,7 +26,8 @@ namespace IXRANEX.Managed
 		}
 
 		/// <summary>
-		/// Reads &lt;strElement&gt; at or after the reader's position into the given variable.
+		/// Reads &lt;strElement&gt; at or after the reader's position into the given variable; leaves the
+		/// reader on the next content node (the following element or the parent's end).
 		/// </summary>
 		public static void ReadVariable(string strElement, Variable target, XmlReader reader)
 		{
@@ -39,6 +40,7 @@ namespace IXRANEX.Managed
 				}
 			}
 			string strText = reader.ReadElementContentAsString();
+			reader.MoveToContent();
 			if (target != null && !string.IsNullOrEmpty(strText))
 			{
 				target.String = strText;
