@@ -120,6 +120,14 @@ namespace VMAppCore.Tests
 		}
 
 		[Fact]
+		public void PartMarkerNameRefusalNamesTheMarker()
+		{
+			// the text IsExistNameInAssemblyBody formats for its message box (not shown here: no display)
+			string strFormat = IXRANEX.Managed.Utility.Resource.GetText("ID_ERR_EntityNameInAssemblyBody");
+			Assert.Contains("M1", string.Format(strFormat, "M1"));
+		}
+
+		[Fact]
 		public void PartMarkerGoesWithItsParentSolid()
 		{
 			SolidBody body = NewBody(out SubSystemDocument doc);

@@ -12,7 +12,7 @@ namespace IXRANEX.Managed.Utility
 		{
 			{ "ID_CAPTION_ERROR", "Error" },
 			{ "ID_CAPTION_WARNING", "Warning" },
-			{ "ID_ERR_EntityNameInAssemblyBody", "An entity with this name already exists in an assembled body that uses this part." },
+			{ "ID_ERR_EntityNameInAssemblyBody", "An entity named {0} already exists in an assembled body that uses this part." },
 			{ "ID_ERR_FileNotExist", "The file does not exist: {0}" },
 			{ "ID_INFORM_UndeletableMaterial", "Default material. It cannot be deleted." },
 			{ "ID_MESH_VersionErrorOfFEModalFile", "The version of the FE modal file is not supported." },
