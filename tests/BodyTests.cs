@@ -56,6 +56,18 @@ namespace VMAppCore.Tests
 		}
 
 		[Fact]
+		public void MovedSolidBodyMovesItsCentreMarkerOnce()
+		{
+			SubSystemDocument doc = TestHost.NewAssembly();
+			doc.ImportCAD(TestHost.Boxes("Pin 0.1 0.1 0.6 7 7 -3"));
+			SolidBody body = (SolidBody)doc.Find("Pin");
+			TMatrix mat = new TMatrix();
+			mat[0, 3] = 2;
+			((ITransformable)body).Transform(mat);
+			Assert.Equal(9.05, body.Property.CenterMarker.Transformation.TransformationMatrix[0, 3], 9);
+		}
+
+		[Fact]
 		public void AnalysisTypeIsKeptPerConfiguration()
 		{
 			AssembledBody body = Place(out PartDocument part, "b1 1 1 1 0 0 0");
@@ -222,12 +234,17 @@ namespace VMAppCore.Tests
 			Reference refOld = (Reference)sub.FindLocal("S1");
 			Marker marker = new Marker("M");
 			marker.ParentConnectable = (IConnectable)refOld;
+			host.Add(marker);
 
 			host.ReAssembleForChangeAssembly(ChangeAssemblyType.SubSystem, new List<string> { strOld }, new List<string> { strNew });
 			Reference refNew = (Reference)sub.FindLocal("S1");
 			Assert.NotSame(refOld, refNew);
 			Assert.Same(refNew, marker.ParentConnectable);
 			Assert.Equal(strNew, sub.FilePath);
+			// the marker's navigator entry holds its reference's
+			XmlDocument xml = new XmlDocument();
+			xml.LoadXml(((INavigatorItem)marker).GetModelNavigatorInformation());
+			Assert.Equal("0x" + refNew.Key.ToUInt64().ToString("X"), xml.SelectSingleNode("//EntityInfo[@feat_name='S1']/@key").Value);
 		}
 
 		/// <summary>Names of the entries of one group of the body's navigator information.</summary>
