@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using IXRANEX.Managed;
 using IXRANEX.Managed.DAFUL;
@@ -117,7 +118,7 @@ namespace VMAppCore.Tests
 			part.Add(partMarker);
 
 			Assert.False(partMarker.IsExistNameInAssemblyBody("M2"));
-			// refused with a message box, closed here as the user would
+			// refused with a message box that names the marker, closed here as the user would
 			var shown = new HashSet<Form>();
 			using (var timer = new Timer { Interval = 100 })
 			{
@@ -132,15 +133,10 @@ namespace VMAppCore.Tests
 				timer.Start();
 				Assert.True(partMarker.IsExistNameInAssemblyBody("M1"));
 			}
-			Assert.Single(shown);
-		}
-
-		[Fact]
-		public void PartMarkerNameRefusalNamesTheMarker()
-		{
-			// the text IsExistNameInAssemblyBody formats for its message box (not shown here: no display)
-			string strFormat = IXRANEX.Managed.Utility.Resource.GetText("ID_ERR_EntityNameInAssemblyBody");
-			Assert.Contains("M1", string.Format(strFormat, "M1"));
+			Form box = Assert.Single(shown);
+			// Mono's message box keeps its text in this field
+			string strText = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
+			Assert.Contains("M1", strText);
 		}
 
 		[Fact]
