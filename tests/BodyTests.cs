@@ -32,6 +32,21 @@ namespace VMAppCore.Tests
 			return body;
 		}
 
+		/// <summary>A switchable body over the bodies of the given boxes, in a new assembly.</summary>
+		private static SwitchableBody NewSwitchable(out SubSystemDocument doc, string strName, params string[] arBox)
+		{
+			doc = TestHost.NewAssembly();
+			doc.ImportCAD(TestHost.Boxes(arBox));
+			SwitchableBody sw = new SwitchableBody(strName);
+			sw.Initialize(doc.InitialConvertFactor);
+			doc.Add(sw);
+			foreach (string strBox in arBox)
+			{
+				sw.AddConnectableObject((SolidBody)doc.Find(strBox.Split(' ')[0]));
+			}
+			return sw;
+		}
+
 		[Fact]
 		public void AssembledBodyGlobalInertiaFromItsPart()
 		{
@@ -103,14 +118,8 @@ namespace VMAppCore.Tests
 		[Fact]
 		public void SwitchingMovesTheMarkersToTheActiveBody()
 		{
-			SubSystemDocument doc = TestHost.NewAssembly();
-			doc.ImportCAD(TestHost.Boxes("A 1 1 1 0 0 0", "B 1 1 1 3 0 0"));
+			SwitchableBody sw = NewSwitchable(out SubSystemDocument doc, "SW", "A 1 1 1 0 0 0", "B 1 1 1 3 0 0");
 			SolidBody a = (SolidBody)doc.Find("A"), b = (SolidBody)doc.Find("B");
-			SwitchableBody sw = new SwitchableBody("SW");
-			sw.Initialize(doc.InitialConvertFactor);
-			doc.Add(sw);
-			sw.AddConnectableObject(a);
-			sw.AddConnectableObject(b);
 			Marker marker = new Marker("M");
 			sw.Markers.Add(marker);
 
@@ -137,15 +146,8 @@ namespace VMAppCore.Tests
 		[Fact]
 		public void SwitchableBodyOutlivesAnInactiveBodyAndIsFoundByPath()
 		{
-			SubSystemDocument doc = TestHost.NewAssembly();
-			doc.ImportCAD(TestHost.Boxes("A 1 1 1 0 0 0", "B 1 1 1 3 0 0", "C 1 1 1 6 0 0"));
+			SwitchableBody sw = NewSwitchable(out SubSystemDocument doc, "Wheel", "A 1 1 1 0 0 0", "B 1 1 1 3 0 0", "C 1 1 1 6 0 0");
 			SolidBody a = (SolidBody)doc.Find("A"), b = (SolidBody)doc.Find("B");
-			SwitchableBody sw = new SwitchableBody("Wheel");
-			sw.Initialize(doc.InitialConvertFactor);
-			doc.Add(sw);
-			sw.AddConnectableObject(a);
-			sw.AddConnectableObject(b);
-			sw.AddConnectableObject((SolidBody)doc.Find("C"));
 			Marker marker = new Marker("M1");
 			sw.Markers.Add(marker);
 			Assert.Same(marker, doc.Find("Wheel/M1"));
@@ -160,12 +162,8 @@ namespace VMAppCore.Tests
 		[Fact]
 		public void SwitchableBodyTemplateWithOtherBodiesPostsAMessage()
 		{
-			SubSystemDocument doc = TestHost.NewAssembly();
-			doc.ImportCAD(TestHost.Boxes("A 1 1 1 0 0 0", "B 1 1 1 3 0 0"));
-			SwitchableBody sw = new SwitchableBody("SW");
-			sw.Initialize(doc.InitialConvertFactor);
-			doc.Add(sw);
-			sw.AddConnectableObject((SolidBody)doc.Find("A"));
+			SwitchableBody sw = NewSwitchable(out SubSystemDocument doc, "SW", "A 1 1 1 0 0 0");
+			doc.ImportCAD(TestHost.Boxes("B 1 1 1 3 0 0"));
 			// the template as written (indented) lists a body this one does not hold
 			string strTemplate = "<SwitchableBody active=\"/B\">\n <Body>/A</Body>\n <Body>/B</Body>\n</SwitchableBody>";
 			TextWriter console = System.Console.Out;
