@@ -1,4 +1,7 @@
+using System;
+using System.IO;
 using System.Linq;
+using System.Xml.Serialization;
 using IXRANEX.Managed;
 using IXRANEX.Managed.DAFUL;
 using IXRANEX.Managed.Simulation;
@@ -68,6 +71,26 @@ namespace VMAppCore.Tests
 			AttributeSurfaceOption surface = (AttributeSurfaceOption)copy.Attributes["SurfaceOption"];
 			Assert.Equal(0.2, surface.HalfThickness.Value);
 			Assert.Equal(SurfaceSmoothing.SMOOTHING, surface.SurfaceSmoothingType);
+		}
+
+		[Fact]
+		public void TypesThatADocumentDoesNotHoldAreNotRead()
+		{
+			// an attribute entry of another type is skipped like an unknown one
+			Configuration config = TestHost.NewAssembly().ActiveSimulationConfiguration;
+			config.Attributes.Add("MaxPenetration", new AttributeMaxPenetration(new Variable("0.01")));
+			StringWriter writer = new StringWriter();
+			new XmlSerializer(config.GetType()).Serialize(writer, config);
+			string strXml = writer.ToString().Replace("<Attribute key=\"MaxPenetration\"",
+				"<Attribute key=\"Exception\" type=\"System.Exception\"><Exception /></Attribute><Attribute key=\"MaxPenetration\"");
+			Configuration copy = config.DeserializeConfiguration(strXml);
+			Assert.Equal(0.01, ((AttributeMaxPenetration)copy.Attributes["MaxPenetration"]).Value.Value);
+			Assert.False(copy.Attributes.ContainsKey("Exception"));
+
+			// a document file that holds a value of another type is not opened
+			SubSystemDocument doc = TestHost.NewAssembly();
+			doc.Attributes.Add("Version", new AttributeValue<Version>(new Version(1, 2)));
+			Assert.Null(TestHost.Reopen(doc));
 		}
 	}
 }

@@ -7,7 +7,7 @@ namespace IXRANEX.Managed
 {
 	/// <summary>
 	/// XML surrogate for a polymorphic member: writes attribute "type" (assembly-qualified name of the
-	/// concrete type) and the object's own XML inside; reads it back by creating that type.
+	/// concrete type) and the object's own XML inside; reads it back by creating that type, which must be a T.
 	/// </summary>
 	public class AbstractXmlSerializer<T> : IXmlSerializable where T : class
 	{
@@ -55,7 +55,12 @@ namespace IXRANEX.Managed
 			}
 			reader.ReadStartElement();
 			reader.MoveToContent();
-			m_Data = (T)new XmlSerializer(Type.GetType(strType, true)).Deserialize(reader);
+			Type type = Type.GetType(strType, true);
+			if (!typeof(T).IsAssignableFrom(type))
+			{
+				throw new InvalidCastException(type.FullName + " is not a " + typeof(T).FullName + ".");
+			}
+			m_Data = (T)new XmlSerializer(type).Deserialize(reader);
 			reader.MoveToContent();
 			reader.ReadEndElement();
 		}

@@ -110,7 +110,7 @@ namespace IXRANEX.Managed
 			{
 				string strKey = reader.GetAttribute("key");
 				Type type = Type.GetType(reader.GetAttribute("type") ?? string.Empty);
-				if (reader.Name != "Attribute" || strKey == null || type == null || reader.IsEmptyElement)
+				if (reader.Name != "Attribute" || strKey == null || type == null || !typeof(AttributeBase).IsAssignableFrom(type) || reader.IsEmptyElement)
 				{
 					reader.Skip();
 					continue;

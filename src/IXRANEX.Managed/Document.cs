@@ -327,6 +327,7 @@ namespace IXRANEX.Managed
 				using (FileStream stream = new FileStream(strPath, FileMode.Open, FileAccess.Read))
 				{
 					BinaryFormatter formatter = new BinaryFormatter();
+					formatter.Binder = new DocumentSerializationBinder();
 					string strVersion = (string)formatter.Deserialize(stream);
 					LoadSerializeContext.OpeningFileVersionInfo.Push(strVersion);
 					try
