@@ -57,6 +57,52 @@ namespace VMAppCore.Tests
 			doc.HistoryManager.Redo();
 			Assert.Equal(new[] { second }, doc.Configurations);
 			Assert.Same(second, doc.ActiveSimulationConfiguration);
+
+			// also when the configuration add-on is registered after the navigator add-on
+			doc.HistoryManager.RegisterAddon(new IXRANEX.Managed.History.UpdateSimulationConfigurationAddon());
+			doc.AddConfiguration(general);
+			nRefresh = 0;
+			doc.HistoryManager.Undo();
+			Assert.Equal(1, nRefresh);
+		}
+
+		private class MergedOperation : IXRANEX.Managed.Operation.OperationBase
+		{
+			public System.Action Action;
+
+			public override bool IsHistoryMerge
+			{
+				get { return true; }
+			}
+
+			public override void Execute()
+			{
+				Action();
+			}
+		}
+
+		[Fact]
+		public void OperationInAMergedSessionJoinsThePreviousUndoStep()
+		{
+			SubSystemDocument doc = TestHost.NewAssembly();
+			Configuration general = doc.ActiveSimulationConfiguration;
+			Configuration second = NewConfig("Second");
+			Configuration third = NewConfig("Third");
+			doc.AddConfiguration(second);
+			IXRANEX.Managed.Operation.OperationBase.StartSessionAndWait(new MergedOperation
+			{
+				Action = () =>
+				{
+					doc.OperationBegin();
+					doc.AddConfiguration(third);
+					doc.OperationEnd();
+					doc.ActiveSimulationConfiguration = third;
+				}
+			});
+
+			doc.HistoryManager.Undo();
+			Assert.Equal(new[] { general }, doc.Configurations);
+			Assert.Same(general, doc.ActiveSimulationConfiguration);
 		}
 
 		[Fact]

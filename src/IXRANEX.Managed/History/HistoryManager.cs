@@ -114,12 +114,17 @@ namespace IXRANEX.Managed.History
 			if (m_nDepth == 0 && m_current == null)
 			{
 				m_current = new Step();
+				if (s_nSessionDepth > 0)
+				{
+					m_current.Merge = s_bSessionMerge;
+				}
 			}
 			m_nDepth++;
 		}
 
 		/// <summary>
-		/// Closes an operation; the outermost close records the step and runs the add-ons.
+		/// Closes an operation; the outermost close records the step and runs the add-ons
+		/// (inside an OperationBase session, when the session ends).
 		/// </summary>
 		public void EndOperation()
 		{
@@ -127,9 +132,19 @@ namespace IXRANEX.Managed.History
 			{
 				m_nDepth--;
 			}
-			if (m_nDepth == 0 && !s_lstSessionManager.Contains(this))
+			if (m_nDepth == 0)
 			{
-				Commit();
+				if (s_nSessionDepth > 0)
+				{
+					if (!s_lstSessionManager.Contains(this))
+					{
+						s_lstSessionManager.Add(this);
+					}
+				}
+				else
+				{
+					Commit();
+				}
 			}
 		}
 

@@ -18,6 +18,8 @@ namespace IXRANEX.Managed.History
 				{
 					navigator.AddEntity(key);
 				}
+				// the navigator add-on may have run already in this step
+				navigator.Run(sender, args);
 			}
 			base.Process(sender, args);
 		}
