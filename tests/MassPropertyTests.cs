@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using IXRANEX.Managed;
 using IXRANEX.Managed.CAD;
 using IXRANEX.Managed.DAFUL;
@@ -31,6 +33,25 @@ namespace VMAppCore.Tests
 			Assert.Equal(1.0, prop.CenterMarker.Transformation.TransformationMatrix[0, 3], 9);
 			Assert.Equal(5.5, arBody[1].Property.CenterMarker.Transformation.TransformationMatrix[0, 3], 9);
 			Assert.Equal(string.Empty, doc.CheckMassPropForCADImport());
+		}
+
+		[Fact]
+		public void MassPropertiesCalculatedUnderACommaCultureReadBackUnderAnother()
+		{
+			SubSystemDocument doc = TestHost.NewAssembly();
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			try
+			{
+				Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+				Import(doc, "Plate 2 1 0.5 0 0 0");
+				Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+				SolidBody body = TestHost.Reopen(doc)["Body"].OfType<SolidBody>().Single();
+				Assert.Equal(7830.0 * (1 + 0.25) / 12, body.Property.MomentOfInertia[0].Value, 6);
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
 		}
 
 		[Fact]

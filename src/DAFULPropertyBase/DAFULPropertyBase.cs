@@ -4,6 +4,7 @@ using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
 using System.Windows.Forms;
+using System.Globalization;
 using IXRANEX.Managed.UndoManager;
 using IXRANEX.Managed.SchemaBinding;
 
@@ -624,10 +625,10 @@ namespace IXRANEX.Managed.DAFUL
         {
             base.Initialize(factor);
 
-            Mass = new Variable((factor == null) ? "1.0" : (1.0*factor["M"]).ToString());
+            Mass = new Variable((factor == null) ? "1.0" : (1.0*factor["M"]).ToString(CultureInfo.InvariantCulture));
             for(int i=0; i<6; i++)
                 m_arMomentOfInertia[i].Object = new Variable(
-                    (i<3) ? ((factor == null) ? "1.0" : (1.0*factor["ML^2"]).ToString()) : " 0.0");
+                    (i<3) ? ((factor == null) ? "1.0" : (1.0*factor["ML^2"]).ToString(CultureInfo.InvariantCulture)) : " 0.0");
         }
 
         #region member variables

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.Globalization;
 using IXRANEX.Managed;
 using IXRANEX.Managed.Utility;
 using Body = IXRANEX.Managed.CAD.Body;
@@ -70,7 +71,7 @@ namespace IXRANEX.Managed.DAFUL
 		{
 			base.Initialize(factor);
 
-			Density = new Variable(factor != null ? (7830.0 * factor["M/L^3"]).ToString() : "1.0");
+			Density = new Variable(factor != null ? (7830.0 * factor["M/L^3"]).ToString(CultureInfo.InvariantCulture) : "1.0");
 			if (0.0 == Density.Value) Density.Value = 1.0; //대입.
 		}
 

@@ -23,7 +23,7 @@ namespace IXRANEX.Managed
 
 		public Variable(double dValue)
 		{
-			m_strExpression = dValue.ToString("R");
+			m_strExpression = dValue.ToString("R", CultureInfo.InvariantCulture);
 		}
 
 		/// <summary>The expression text.</summary>
@@ -53,8 +53,8 @@ namespace IXRANEX.Managed
 
 		public double Value
 		{
-			get { return double.Parse(m_strExpression.Trim(), NumberStyles.Float, CultureInfo.CurrentCulture); }
-			set { String = value.ToString("R"); }
+			get { return double.Parse(m_strExpression.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture); }
+			set { String = value.ToString("R", CultureInfo.InvariantCulture); }
 		}
 
 		#region IXmlSerializable

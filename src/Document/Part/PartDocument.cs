@@ -4,6 +4,7 @@ using System.IO;
 using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Serialization;
+using System.Globalization;
 
 using IXRANEX.Managed;
 using IXRANEX.Managed.Material;
@@ -1351,12 +1352,12 @@ namespace IXRANEX.Managed.DAFUL
             {
                 m_Density.Object = new Variable(
                  (factor != null) ?
-                 (7830d * factor["M"] / factor["L^3"]).ToString() :
+                 (7830d * factor["M"] / factor["L^3"]).ToString(CultureInfo.InvariantCulture) :
                  "7830");
 
                 m_Mass.Object = new Variable(
                     (factor != null) ?
-                    (1d * factor["M"]).ToString() :
+                    (1d * factor["M"]).ToString(CultureInfo.InvariantCulture) :
                     "1.0");
 
 
@@ -1365,7 +1366,7 @@ namespace IXRANEX.Managed.DAFUL
                     m_arMomentOfInertia[i].Object = new Variable(
                         (i < 3) ?
                             ((factor != null) ?
-                            (1d * factor["ML^2"]).ToString() :
+                            (1d * factor["ML^2"]).ToString(CultureInfo.InvariantCulture) :
                             "1.0") :
                             "0.0");
                 }
@@ -1585,7 +1586,7 @@ namespace IXRANEX.Managed.DAFUL
 
                         this.m_Density.Object = new Variable(
                          (fctr != null) ?
-                         (7830d * fctr["M"] / fctr["L^3"]).ToString() :
+                         (7830d * fctr["M"] / fctr["L^3"]).ToString(CultureInfo.InvariantCulture) :
                          "7830");
                         fctr.Dispose();
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace IXRANEX.Managed.Material
 {
@@ -23,7 +24,7 @@ namespace IXRANEX.Managed.Material
 			base.Initialize(factor);
 			if (m_density.Object == null)
 			{
-				m_density.Object = new Variable(factor != null ? (7830.0 * factor["M/L^3"]).ToString() : "7830");
+				m_density.Object = new Variable(factor != null ? (7830.0 * factor["M/L^3"]).ToString(CultureInfo.InvariantCulture) : "7830");
 			}
 		}
 

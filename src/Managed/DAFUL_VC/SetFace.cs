@@ -399,7 +399,7 @@ namespace IXRANEX.Managed.DAFUL
                 {
                     double value = 0.0;
                     this.GetDefaultMaxPenetration(ref value,null);
-                    this.Attributes.Add("MaxPenetration", new AttributeMaxPenetration(new Variable(value.ToString())));
+                    this.Attributes.Add("MaxPenetration", new AttributeMaxPenetration(new Variable(value)));
                     return (this.Attributes["MaxPenetration"] as AttributeMaxPenetration).Value;
                 }
             }
