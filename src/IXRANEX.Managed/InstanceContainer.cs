@@ -213,6 +213,10 @@ namespace IXRANEX.Managed
 		/// <summary>A container is referenced through the references of its instance.</summary>
 		protected virtual void MakeReferenceImpl(LinkedList<Reference> lstRef)
 		{
+			if (this.Instance == null)
+			{
+				return;
+			}
 			foreach (Reference reference in this.Instance.References)
 			{
 				reference.MakeReference(lstRef);

@@ -140,7 +140,7 @@ namespace IXRANEX.Managed.Collections
 		{
 			if (m_owner != null)
 			{
-				m_owner.LinkRequestUpdate(target, arg ?? new DestroyEventArgs(DestroyType.Auto));
+				m_owner.LinkRequestUpdate(target, (arg as DestroyEventArgs) ?? new DestroyEventArgs(DestroyType.Auto));
 			}
 			bool bRemoved = false;
 			for (int i = m_lstLinks.Count - 1; i >= 0; i--)
