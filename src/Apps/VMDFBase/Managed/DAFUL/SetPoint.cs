@@ -326,7 +326,7 @@ namespace IXRANEX.Managed.DAFUL
                     // Parent Body 의 파괴는 광역적으로 일어납니다.
                     // 이 경우는 반드시 Master 에서 Slave 로 일어나는 경우이기 때문에 PointSet 은 Body 에서 파괴되는 방식을 따릅니다.
                     // Push-down 
-                    Owner.LinkRequestDestroy(this, arg);
+                    if (null != Owner) Owner.LinkRequestDestroy(this, arg);
                 }
             }
             else if (null != arg && NotifyReason.Shown == arg.Reason)
