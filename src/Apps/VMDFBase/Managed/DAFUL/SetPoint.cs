@@ -536,7 +536,9 @@ namespace IXRANEX.Managed.DAFUL
                         else if (node.Name.Equals("RANGE"))
                         {
                             XmlNode TransformNode = node.SelectSingleNode("Transform");
-                            XmlSerializer Serializer = new XmlSerializer(Type.GetType(TransformNode.ChildNodes[0].Attributes["type"].Value));
+                            Type TransformType = Type.GetType(TransformNode.ChildNodes[0].Attributes["type"].Value);
+                            if (!typeof(TransformBase).IsAssignableFrom(TransformType)) return null;
+                            XmlSerializer Serializer = new XmlSerializer(TransformType);
                             System.IO.TextReader Reader = new System.IO.StringReader(TransformNode.InnerXml);
                             TransformBase transform = Serializer.Deserialize(Reader) as TransformBase;
 
