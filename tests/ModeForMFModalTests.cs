@@ -56,6 +56,12 @@ namespace VMAppCore.Tests
 			Assert.Equal(new[] { 0, 2 }, info.Levels);
 
 			Assert.Equal(9.5, ModeForMFModal.GetMassPropFromDFMFFile(path)[9]);
+
+			// a file another program holds open for reading is read as well
+			using (new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
+			{
+				Assert.Equal(3, ModeForMFModal.GetModesFromDFMFFile(path).Length);
+			}
 		}
 
 		[Fact]

@@ -84,7 +84,7 @@ namespace IXRANEX.Managed.DAFUL
         }
         private static void ReadDFMF( String strDFMFFile, bool bMode, ref double[] ardEig, ref int nNode, ref int[] arnLevel, ref double[] ardMassProp )
         {
-            FileStream fileStream = new FileStream( strDFMFFile, FileMode.Open );
+            FileStream fileStream = new FileStream( strDFMFFile, FileMode.Open, FileAccess.Read );
             BinaryReader binaryReader = new BinaryReader( fileStream );
             try
             {
