@@ -119,6 +119,11 @@ namespace VMAppCore.Tests
 			doc.ActiveSimulationConfiguration = copy;
 			Assert.Equal(BodyAnalysisType.Nodal, body.AnalysisType);
 			Assert.False(doc.IsEnabled(body));
+
+			// the source keeps its own settings
+			body.AnalysisType = BodyAnalysisType.Rigid;
+			doc.ActiveSimulationConfiguration = general;
+			Assert.Equal(BodyAnalysisType.Nodal, body.AnalysisType);
 		}
 
 		[Fact]

@@ -1662,12 +1662,20 @@ namespace IXRANEX.Managed.Simulation
             {
                 config.m_dicChildToolkitSetting = new Dictionary<string, Child<ToolKitSettingBase, LinkContainer.Update>>();
                 List<ToolKitSettingBase> lstTokit = new List<ToolKitSettingBase>();
-                //nullify to avoid link event
+                //copy each setting, so that this configuration keeps its own
 
                 foreach (string key in m_dicChildToolkitSetting.Keys)
                 {
-                    lstTokit.Add(m_dicChildToolkitSetting[key].Object);
-                    m_dicChildToolkitSetting[key].Object = null;
+                    ToolKitSettingBase setting = m_dicChildToolkitSetting[key].Object;
+                    if (setting != null)
+                    {
+                        serial = new XmlSerializer(setting.GetType());
+                        stream = new MemoryStream();
+                        serial.Serialize(stream, setting);
+                        stream.Seek(0, SeekOrigin.Begin);
+                        setting = serial.Deserialize(stream) as ToolKitSettingBase;
+                    }
+                    lstTokit.Add(setting);
                 }
 
                 int nIx = 0;
