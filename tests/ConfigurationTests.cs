@@ -193,6 +193,13 @@ namespace VMAppCore.Tests
 			doc.HistoryManager.Redo();
 			Assert.True(doc.GetStateFromActiveSimulationScenarioMap(scenario));
 
+			// the obsolete target of older files is taken as the scenario's target
+			Scenario old = new Scenario("SS2");
+#pragma warning disable 618
+			old._EnableTarget = new Linker<IEnableForSimulationScenario>();
+#pragma warning restore 618
+			Assert.Null(old.EnableTarget);
+
 			// a deleted scenario leaves the map; a deleted target takes its scenario with it
 			doc.Delete(body);
 			Assert.Empty(doc["SimulationScenario"]);

@@ -282,13 +282,13 @@ namespace IXRANEX.Managed.Simulation
         }
 
         /// <summary>
-        /// for backward compatability (v4.0 or earlier).
+        /// for backward compatability (v4.0 or earlier); a target set here becomes the scenario target.
         /// </summary>
         [System.Obsolete()]
         public Linker<IEnableForSimulationScenario> _EnableTarget
         {
             get { return this.m_lnkEnableTarget; }
-            set { this.m_lnkEnableTarget.Object = value.Object; }
+            set { this.m_lnkScenarioTarget.Object = value.Object as ObjectBase; }
         }
 
         /// <summary>
