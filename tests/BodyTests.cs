@@ -99,6 +99,30 @@ namespace VMAppCore.Tests
 			Assert.Equal(BodyAnalysisType.Modal, body.AnalysisType);
 		}
 
+		/// <summary>A 3D document that is no analysis document.</summary>
+		private class Plain3D : Document3D
+		{
+			public Plain3D() : base(DocumentCore.Create()) { }
+			protected override Assembly CreateAssemblyImpl() { return null; }
+			protected override void ImportCADBody(IXRANEX.Managed.CAD.BuilderImport[] arBuilder) { }
+			protected override List<string> InitialCategories { get { return new List<string> { "Body" }; } }
+			public override string FindCategory(string strType) { return "Body"; }
+		}
+
+		[Fact]
+		public void AssembledBodyInAPlain3DDocumentIsRigidAndIsDestroyed()
+		{
+			PartDocument part = TestHost.NewPart();
+			part.ImportCAD(TestHost.Boxes("b1 1 1 1 0 0 0"));
+			Plain3D doc = new Plain3D();
+			AssembledBody body = new AssembledBody("P1", NewInstance(part.CreateAssembly()));
+			doc.Add(body);
+			Assert.Equal(BodyAnalysisType.Rigid, body.AnalysisType);
+
+			body.LinkRequestDestroy(null, null);
+			Assert.Null(body.Document);
+		}
+
 		[Fact]
 		public void PartModesAndDfmfPathReachTheAssembledBody()
 		{

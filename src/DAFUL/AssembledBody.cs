@@ -140,7 +140,9 @@ namespace IXRANEX.Managed.DAFUL
                     DocumentAnalysis doc = this.Document as DocumentAnalysis;
                     if (doc == null)
                     {
-                        throw new Exception("The document can not be converted to DocumentAnalysis type.");
+                        // a plain 3D document holds no analysis settings
+                        base.LinkRequestDestroy(objNotifier, arg);
+                        return;
                     }
 
                     BodyAnalysisSetting setting = null;
