@@ -165,6 +165,16 @@ namespace VMAppCore.Tests
 				((ITemplateObject)sw).ReadTemplate(reader);
 			}
 			Assert.Same(b, sw.ActiveConnectableObject);
+
+			// one without bodies reads a template that lists no body
+			SwitchableBody empty = new SwitchableBody("E");
+			empty.Initialize(doc.InitialConvertFactor);
+			doc.Add(empty);
+			using (XmlReader reader = XmlReader.Create(new StringReader("<SwitchableBody></SwitchableBody>")))
+			{
+				((ITemplateObject)empty).ReadTemplate(reader);
+			}
+			Assert.Null(empty.ActiveConnectableObject);
 		}
 
 		[Fact]

@@ -810,9 +810,9 @@ namespace IXRANEX.Managed.DAFUL
                     strActive = subReader.Value;
                     subReader.MoveToElement();
                 }
-                subReader.ReadToDescendant("Body");
+                bool bBody = subReader.ReadToDescendant("Body");
                 List<string> oblist = new List<string>();
-                do
+                while (bBody)
                 {
                     string strGetBodyName = string.Empty;
                     try
@@ -824,7 +824,8 @@ namespace IXRANEX.Managed.DAFUL
                         throw e;
                     }
                     oblist.Add(strGetBodyName);
-                } while (subReader.ReadToNextSibling("Body"));
+                    bBody = subReader.ReadToNextSibling("Body");
+                }
                 strBodies = new string[oblist.Count];
                 int iCnt = 0;
                 foreach (var item in oblist)
