@@ -944,7 +944,7 @@ namespace IXRANEX.Managed.DAFUL
                 ObjectBase fo = Document.Find(strName);
                 if (fo != null)
                     return fo;
-                if (this.Markers != null)
+                if (this.Markers != null && Markers.Find(strName) != null)
                     return Markers.Find(strName);
                 if (this.SymmetricManagers != null)
                     return SymmetricManagers.Find(strName);
@@ -961,7 +961,7 @@ namespace IXRANEX.Managed.DAFUL
                 ObjectBase fo = Document.FindLocal(strName);
                 if (fo != null)
                     return fo;
-                if (this.Markers != null)
+                if (this.Markers != null && Markers.Find(strName) != null)
                     return Markers.Find(strName);
                 if (this.SymmetricManagers != null)
                     return SymmetricManagers.Find(strName);
