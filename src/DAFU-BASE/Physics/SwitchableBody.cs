@@ -273,6 +273,7 @@ namespace IXRANEX.Managed.DAFUL
                                 if(sbMarker != null) 
                                 {
                                     sb.Markers.Remove(sbMarker);
+                                    strResult = sbMarker.GetModelNavigateorRenameRemoveInfo();
                                     if ((strResult != null && !strResult.Trim().Equals(string.Empty)))
                                         (Document as Document3D).ChildRemove(sbMarker, strResult);
                                     sbMarker.DestroyObject();
