@@ -97,6 +97,7 @@ namespace IXRANEX.Managed.DAFUL
                 if (m_dicSymmetricManagers == null)
                 {
                     m_dicSymmetricManagers = new Child<NamedObjectDictionary<SymmetricManager>, ObjectBase.Update>(this);
+                    m_dicSymmetricManagers.Object = new NamedObjectDictionary<SymmetricManager>(this);
                 }
             }
             catch (System.Exception excep)
