@@ -214,6 +214,10 @@ namespace IXRANEX.Managed.DAFUL
 
         public override bool GetPointDirection(ref VectorBase point, ref VectorBase direction,IReferencable reference)
         {
+            if (2 > Points.Length)
+            {
+                return false;
+            }
             point = new Vector(Points[0].Value);
             direction = new Vector(Points[0].Value - Points[1].Value);
             direction.MakeUnitVector();
