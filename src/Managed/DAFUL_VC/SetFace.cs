@@ -755,10 +755,10 @@ namespace IXRANEX.Managed.DAFUL
 
         private void RegisterFaceset()
         {
+            Document3D document = this.Document as Document3D;
+            document.RegisterFaceset(this.Key, UIntPtr.Zero, false);
             if (0 != this.TopologyList.Count)
             {
-                Document3D document = this.Document as Document3D;
-                document.RegisterFaceset(this.Key, UIntPtr.Zero, false);
                 for (int i = 0; i < this.TopologyList.LstLnkTopology.Count; i++)
                 {
                     document.RegisterFaceset(this.Key, this.TopologyList.LstLnkTopology[i].Object.Key, true);
