@@ -706,6 +706,10 @@ namespace IXRANEX.Managed.DAFUL
 					bodies.Add( obj as CAD.Body );
 				}
 			}
+			if ( 0 == bodies.Count )
+			{
+				return false;
+			}
 			CAD.Body body = bodies[0];
 			point = new Vector();
 			direction = new Vector();
