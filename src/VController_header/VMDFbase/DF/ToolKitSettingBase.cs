@@ -354,6 +354,10 @@ namespace IXRANEX.Managed.DAFUL
             }
             try
             {
+                if (false == Contains(body))
+                {
+                    return false;
+                }
                 RemoveBodyLink(body);
                 return true ;
             }
