@@ -165,6 +165,11 @@ namespace VMAppCore.Tests
 			doc.ActiveSimulationConfiguration = copy;
 			Assert.Equal(BodyAnalysisType.Nodal, body.AnalysisType);
 			Assert.False(doc.IsEnabled(body));
+
+			// the source keeps its own settings
+			body.AnalysisType = BodyAnalysisType.Rigid;
+			doc.ActiveSimulationConfiguration = general;
+			Assert.Equal(BodyAnalysisType.Nodal, body.AnalysisType);
 		}
 
 		[Fact]
@@ -233,6 +238,13 @@ namespace VMAppCore.Tests
 			Assert.False(doc.GetStateFromActiveSimulationScenarioMap(scenario));
 			doc.HistoryManager.Redo();
 			Assert.True(doc.GetStateFromActiveSimulationScenarioMap(scenario));
+
+			// the obsolete target of older files is taken as the scenario's target
+			Scenario old = new Scenario("SS2");
+#pragma warning disable 618
+			old._EnableTarget = new Linker<IEnableForSimulationScenario>();
+#pragma warning restore 618
+			Assert.Null(old.EnableTarget);
 
 			// a deleted scenario leaves the map; a deleted target takes its scenario with it
 			doc.Delete(body);

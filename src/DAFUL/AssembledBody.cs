@@ -140,7 +140,9 @@ namespace IXRANEX.Managed.DAFUL
                     DocumentAnalysis doc = this.Document as DocumentAnalysis;
                     if (doc == null)
                     {
-                        throw new Exception("The document can not be converted to DocumentAnalysis type.");
+                        // a plain 3D document holds no analysis settings
+                        base.LinkRequestDestroy(objNotifier, arg);
+                        return;
                     }
 
                     BodyAnalysisSetting setting = null;
@@ -703,6 +705,10 @@ namespace IXRANEX.Managed.DAFUL
 				{
 					bodies.Add( obj as CAD.Body );
 				}
+			}
+			if ( 0 == bodies.Count )
+			{
+				return false;
 			}
 			CAD.Body body = bodies[0];
 			point = new Vector();

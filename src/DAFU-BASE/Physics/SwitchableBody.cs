@@ -97,6 +97,7 @@ namespace IXRANEX.Managed.DAFUL
                 if (m_dicSymmetricManagers == null)
                 {
                     m_dicSymmetricManagers = new Child<NamedObjectDictionary<SymmetricManager>, ObjectBase.Update>(this);
+                    m_dicSymmetricManagers.Object = new NamedObjectDictionary<SymmetricManager>(this);
                 }
             }
             catch (System.Exception excep)
@@ -273,6 +274,7 @@ namespace IXRANEX.Managed.DAFUL
                                 if(sbMarker != null) 
                                 {
                                     sb.Markers.Remove(sbMarker);
+                                    strResult = sbMarker.GetModelNavigateorRenameRemoveInfo();
                                     if ((strResult != null && !strResult.Trim().Equals(string.Empty)))
                                         (Document as Document3D).ChildRemove(sbMarker, strResult);
                                     sbMarker.DestroyObject();
@@ -810,9 +812,9 @@ namespace IXRANEX.Managed.DAFUL
                     strActive = subReader.Value;
                     subReader.MoveToElement();
                 }
-                subReader.ReadToDescendant("Body");
+                bool bBody = subReader.ReadToDescendant("Body");
                 List<string> oblist = new List<string>();
-                do
+                while (bBody)
                 {
                     string strGetBodyName = string.Empty;
                     try
@@ -824,7 +826,8 @@ namespace IXRANEX.Managed.DAFUL
                         throw e;
                     }
                     oblist.Add(strGetBodyName);
-                } while (subReader.ReadToNextSibling("Body"));
+                    bBody = subReader.ReadToNextSibling("Body");
+                }
                 strBodies = new string[oblist.Count];
                 int iCnt = 0;
                 foreach (var item in oblist)
@@ -943,7 +946,7 @@ namespace IXRANEX.Managed.DAFUL
                 ObjectBase fo = Document.Find(strName);
                 if (fo != null)
                     return fo;
-                if (this.Markers != null)
+                if (this.Markers != null && Markers.Find(strName) != null)
                     return Markers.Find(strName);
                 if (this.SymmetricManagers != null)
                     return SymmetricManagers.Find(strName);
@@ -960,7 +963,7 @@ namespace IXRANEX.Managed.DAFUL
                 ObjectBase fo = Document.FindLocal(strName);
                 if (fo != null)
                     return fo;
-                if (this.Markers != null)
+                if (this.Markers != null && Markers.Find(strName) != null)
                     return Markers.Find(strName);
                 if (this.SymmetricManagers != null)
                     return SymmetricManagers.Find(strName);

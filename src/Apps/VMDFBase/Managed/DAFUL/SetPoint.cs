@@ -326,7 +326,7 @@ namespace IXRANEX.Managed.DAFUL
                     // Parent Body 의 파괴는 광역적으로 일어납니다.
                     // 이 경우는 반드시 Master 에서 Slave 로 일어나는 경우이기 때문에 PointSet 은 Body 에서 파괴되는 방식을 따릅니다.
                     // Push-down 
-                    Owner.LinkRequestDestroy(this, arg);
+                    if (null != Owner) Owner.LinkRequestDestroy(this, arg);
                 }
             }
             else if (null != arg && NotifyReason.Shown == arg.Reason)
@@ -536,7 +536,9 @@ namespace IXRANEX.Managed.DAFUL
                         else if (node.Name.Equals("RANGE"))
                         {
                             XmlNode TransformNode = node.SelectSingleNode("Transform");
-                            XmlSerializer Serializer = new XmlSerializer(Type.GetType(TransformNode.ChildNodes[0].Attributes["type"].Value));
+                            Type TransformType = Type.GetType(TransformNode.ChildNodes[0].Attributes["type"].Value);
+                            if (!typeof(TransformBase).IsAssignableFrom(TransformType)) return null;
+                            XmlSerializer Serializer = new XmlSerializer(TransformType);
                             System.IO.TextReader Reader = new System.IO.StringReader(TransformNode.InnerXml);
                             TransformBase transform = Serializer.Deserialize(Reader) as TransformBase;
 
