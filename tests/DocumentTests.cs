@@ -97,6 +97,10 @@ namespace VMAppCore.Tests
 			ObjectBase material = doc["Material"].Single();
 			body.Property.Geometry.Material = null;
 			doc.Remove(material);
+			// an ordinary material is no default one
+			IXRANEX.Managed.Material.ISO steel = new IXRANEX.Managed.Material.ISO("Steel");
+			steel.Initialize(doc.InitialConvertFactor);
+			doc.Add(steel);
 			AddFaceSet(doc, "FS");
 			MoveToOldCategory(doc, "Region", "ContactGeometry");
 			doc.AddConfiguration(doc.ActiveSimulationConfiguration.Clone("General"));
@@ -111,7 +115,8 @@ namespace VMAppCore.Tests
 			Assert.Equal("FS", ((SetFace)opened["Region"].Single()).Name);
 			Assert.Single(opened.Configurations);
 			SolidBody openedBody = (SolidBody)opened.Find("/box");
-			Assert.Same(opened["Material"].Single(), openedBody.Property.Geometry.Material);
+			Assert.Equal(2, opened["Material"].Count());
+			Assert.Same(opened.GetDefaultMaterial(false), openedBody.Property.Geometry.Material);
 			Assert.IsType<AttributeGeometryRepresentation>(openedBody.Attributes["GeometryRepresentation"]);
 			Assert.True(openedBody.Attributes.ContainsKey("RigidOnly"));
 		}

@@ -478,10 +478,10 @@ namespace IXRANEX.Managed.DAFUL
                 smaterial = material as ISO;
                 if ((smaterial != null) && smaterial.Attributes.ContainsKey("AttributeNotDeleteFromNavigator"))
                 {
-                    break;
+                    return true;
                 }
             }
-            return (smaterial != null);
+            return false;
         }
 
         public override void LinkRequestUpdate(object objNotifier, LinkEventArgs arg)
