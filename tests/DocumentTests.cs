@@ -248,6 +248,9 @@ namespace VMAppCore.Tests
 			Assert.Equal(3, z.Lines.Count);
 			Assert.Equal(2.0, z.Lines[0].To.Z, 6);
 			Assert.Equal(2.0, doc.Canvas.SubCanvases.Single(c => c.Name == "X").Lines[0].To.X, 6);
+			// with no target design the search goes on into the document
+			SetFace set = AddFaceSet(doc, "FS");
+			Assert.Same(set, doc.FindLocal("FS"));
 		}
 	}
 }

@@ -138,7 +138,7 @@ namespace IXRANEX.Managed.DAFUL
         #region INavigatorItem
         public override ObjectBase FindLocal(string strName)
         {
-            if ((this.TargetDesign as INamed).Name.Equals(strName)) return this.TargetDesign as ObjectBase;
+            if (this.TargetDesign is INamed named && named.Name.Equals(strName)) return this.TargetDesign as ObjectBase;
             return base.FindLocal(strName);
         }
         #endregion
