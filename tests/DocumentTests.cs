@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Xml;
 using IXRANEX.Managed;
 using IXRANEX.Managed.DAFUL;
@@ -180,6 +182,19 @@ namespace VMAppCore.Tests
 			Assert.Equal(-9.8, asmCopy.Gravity.Vector.Z, 6);
 			Assert.True(asmCopy.UseIncrementTime);
 			Assert.Equal(0.125, asmCopy.IncrementTime);
+			// a comma culture reads back the block it wrote
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			try
+			{
+				Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+				asmCopy = TestHost.NewAssembly();
+				asmCopy.SetData(GetData(asm));
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
+			Assert.Equal(-9.8, asmCopy.Gravity.Vector.Z, 6);
 
 			PartDocument part = TestHost.NewPart();
 			part.MaxDistance = 2.5;

@@ -4,6 +4,7 @@ namespace IXRANEX.Managed.DAFUL
     using System.Collections;
     using System.Collections.Generic;
     using System.Diagnostics;
+    using System.Globalization;
     using System.Reflection;
     using System.Windows.Forms;
     using System.Xml;
@@ -152,7 +153,7 @@ namespace IXRANEX.Managed.DAFUL
                     if (this.Gravity != null)
                     {
                         string str;
-                        object[] objArray = new object[] { this.Gravity.Vector.X, ", ", this.Gravity.Vector.Y, ", ", this.Gravity.Vector.Z };
+                        object[] objArray = new object[] { this.Gravity.Vector.X.ToString(CultureInfo.InvariantCulture), ", ", this.Gravity.Vector.Y.ToString(CultureInfo.InvariantCulture), ", ", this.Gravity.Vector.Z.ToString(CultureInfo.InvariantCulture) };
                         str = string.Concat(objArray);
                         node.Value = str;
                         writer.Attributes.Append(node);
@@ -192,7 +193,7 @@ namespace IXRANEX.Managed.DAFUL
                 {
                     try
                     {
-                        numArray[i] = System.Convert.ToDouble(strArray[i]);
+                        numArray[i] = System.Convert.ToDouble(strArray[i], CultureInfo.InvariantCulture);
                     }
                     catch
                     {
