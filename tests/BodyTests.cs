@@ -229,6 +229,9 @@ namespace VMAppCore.Tests
 			SubSystemDocument host = TestHost.NewAssembly();
 			SubSystem sub = new SubSystem("Sub", NewInstance(subOld.CreateAssembly()));
 			host.Add(sub);
+			// a second placement of the same file
+			SubSystem sub2 = new SubSystem("Sub2", NewInstance(subOld.CreateAssembly()));
+			host.Add(sub2);
 			Reference refOld = (Reference)sub.FindLocal("S1");
 			Marker marker = new Marker("M");
 			marker.ParentConnectable = (IConnectable)refOld;
@@ -239,6 +242,7 @@ namespace VMAppCore.Tests
 			Assert.NotSame(refOld, refNew);
 			Assert.Same(refNew, marker.ParentConnectable);
 			Assert.Equal(strNew, sub.FilePath);
+			Assert.Equal(strNew, sub2.FilePath);
 			// the marker's navigator entry holds its reference's
 			XmlDocument xml = new XmlDocument();
 			xml.LoadXml(((INavigatorItem)marker).GetModelNavigatorInformation());

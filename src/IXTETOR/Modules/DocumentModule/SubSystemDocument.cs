@@ -1160,7 +1160,8 @@ namespace IXRANEX.Managed.DAFUL
 							return false;
 						}
 						else
-							lstNewDocMesh.Add(pNewDoc);
+							while (lstNewDocMesh.Count < lstOldInstance.Count)
+								lstNewDocMesh.Add(pNewDoc);
 					}
 					return true;
 				}
