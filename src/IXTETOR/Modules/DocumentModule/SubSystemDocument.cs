@@ -1280,8 +1280,8 @@ namespace IXRANEX.Managed.DAFUL
 		/// </summary>
 		public void ReAssembleForChangeAssembly( ChangeAssemblyType assmType, List<string> lstOldAssemblyPath, List<string> lstNewAssemblyPath )
 		{
-			ChangeOldFilePaths = lstOldAssemblyPath;
-			ChangeNewFilePaths = lstNewAssemblyPath;
+			ChangeOldFilePaths = new List<string>(lstOldAssemblyPath);
+			ChangeNewFilePaths = new List<string>(lstNewAssemblyPath);
 			ReAssembleForChangeAssembly( assmType );			
 		}
 		#endregion
