@@ -972,7 +972,7 @@ namespace IXRANEX.Managed.DAFUL
             {
                 if (null == lnkAsm)
                 {
-                    throw new Exception(Resource.GetText(Resource.GetText("ID_MSG_AssemblyLinkIsNull")));
+                    throw new Exception(Resource.GetText("ID_MSG_AssemblyLinkIsNull"));
                 }
 
                 if (null == lnkAsm.Object)
