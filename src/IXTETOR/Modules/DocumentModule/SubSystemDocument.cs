@@ -63,9 +63,9 @@ namespace IXRANEX.Managed.DAFUL
 		{
 			try
 			{
-				base.OnDeserialization(sender);
 				ChangeNewFilePaths = new List<string>();
 				ChangeOldFilePaths = new List<string>();
+				base.OnDeserialization(sender);
 			}
 			catch (Exception ex)
 			{
