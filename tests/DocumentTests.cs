@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Xml;
 using IXRANEX.Managed;
 using IXRANEX.Managed.DAFUL;
@@ -97,6 +99,10 @@ namespace VMAppCore.Tests
 			ObjectBase material = doc["Material"].Single();
 			body.Property.Geometry.Material = null;
 			doc.Remove(material);
+			// an ordinary material is no default one
+			IXRANEX.Managed.Material.ISO steel = new IXRANEX.Managed.Material.ISO("Steel");
+			steel.Initialize(doc.InitialConvertFactor);
+			doc.Add(steel);
 			AddFaceSet(doc, "FS");
 			MoveToOldCategory(doc, "Region", "ContactGeometry");
 			doc.AddConfiguration(doc.ActiveSimulationConfiguration.Clone("General"));
@@ -111,7 +117,8 @@ namespace VMAppCore.Tests
 			Assert.Equal("FS", ((SetFace)opened["Region"].Single()).Name);
 			Assert.Single(opened.Configurations);
 			SolidBody openedBody = (SolidBody)opened.Find("/box");
-			Assert.Same(opened["Material"].Single(), openedBody.Property.Geometry.Material);
+			Assert.Equal(2, opened["Material"].Count());
+			Assert.Same(opened.GetDefaultMaterial(false), openedBody.Property.Geometry.Material);
 			Assert.IsType<AttributeGeometryRepresentation>(openedBody.Attributes["GeometryRepresentation"]);
 			Assert.True(openedBody.Attributes.ContainsKey("RigidOnly"));
 		}
@@ -175,6 +182,19 @@ namespace VMAppCore.Tests
 			Assert.Equal(-9.8, asmCopy.Gravity.Vector.Z, 6);
 			Assert.True(asmCopy.UseIncrementTime);
 			Assert.Equal(0.125, asmCopy.IncrementTime);
+			// a comma culture reads back the block it wrote
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			try
+			{
+				Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+				asmCopy = TestHost.NewAssembly();
+				asmCopy.SetData(GetData(asm));
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
+			Assert.Equal(-9.8, asmCopy.Gravity.Vector.Z, 6);
 
 			PartDocument part = TestHost.NewPart();
 			part.MaxDistance = 2.5;
@@ -243,6 +263,9 @@ namespace VMAppCore.Tests
 			Assert.Equal(3, z.Lines.Count);
 			Assert.Equal(2.0, z.Lines[0].To.Z, 6);
 			Assert.Equal(2.0, doc.Canvas.SubCanvases.Single(c => c.Name == "X").Lines[0].To.X, 6);
+			// with no target design the search goes on into the document
+			SetFace set = AddFaceSet(doc, "FS");
+			Assert.Same(set, doc.FindLocal("FS"));
 		}
 	}
 }

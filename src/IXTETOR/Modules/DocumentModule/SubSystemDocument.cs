@@ -63,9 +63,9 @@ namespace IXRANEX.Managed.DAFUL
 		{
 			try
 			{
-				base.OnDeserialization(sender);
 				ChangeNewFilePaths = new List<string>();
 				ChangeOldFilePaths = new List<string>();
+				base.OnDeserialization(sender);
 			}
 			catch (Exception ex)
 			{
@@ -1160,7 +1160,8 @@ namespace IXRANEX.Managed.DAFUL
 							return false;
 						}
 						else
-							lstNewDocMesh.Add(pNewDoc);
+							while (lstNewDocMesh.Count < lstOldInstance.Count)
+								lstNewDocMesh.Add(pNewDoc);
 					}
 					return true;
 				}
@@ -1279,8 +1280,8 @@ namespace IXRANEX.Managed.DAFUL
 		/// </summary>
 		public void ReAssembleForChangeAssembly( ChangeAssemblyType assmType, List<string> lstOldAssemblyPath, List<string> lstNewAssemblyPath )
 		{
-			ChangeOldFilePaths = lstOldAssemblyPath;
-			ChangeNewFilePaths = lstNewAssemblyPath;
+			ChangeOldFilePaths = new List<string>(lstOldAssemblyPath);
+			ChangeNewFilePaths = new List<string>(lstNewAssemblyPath);
 			ReAssembleForChangeAssembly( assmType );			
 		}
 		#endregion
