@@ -182,19 +182,25 @@ namespace VMAppCore.Tests
 			Assert.Equal(-9.8, asmCopy.Gravity.Vector.Z, 6);
 			Assert.True(asmCopy.UseIncrementTime);
 			Assert.Equal(0.125, asmCopy.IncrementTime);
-			// a comma culture reads back the block it wrote
+			// a comma culture reads back the block it wrote, and so does a dot culture
 			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
 			try
 			{
 				Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+				XmlElement block = GetData(asm);
 				asmCopy = TestHost.NewAssembly();
-				asmCopy.SetData(GetData(asm));
+				asmCopy.SetData(block);
+				Assert.Equal(-9.8, asmCopy.Gravity.Vector.Z, 6);
+				Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+				asmCopy = TestHost.NewAssembly();
+				asmCopy.SetData(block);
 			}
 			finally
 			{
 				Thread.CurrentThread.CurrentCulture = culture;
 			}
 			Assert.Equal(-9.8, asmCopy.Gravity.Vector.Z, 6);
+			Assert.Equal(0.125, asmCopy.IncrementTime);
 
 			PartDocument part = TestHost.NewPart();
 			part.MaxDistance = 2.5;

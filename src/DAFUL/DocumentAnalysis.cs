@@ -162,7 +162,7 @@ namespace IXRANEX.Managed.DAFUL
                     attribute2.Value = string.Format("{0}", this.UseIncrementTime ? "true" : "false");
                     writer.Attributes.Append(attribute2);
                     XmlAttribute attribute3 = writer.OwnerDocument.CreateAttribute("increment_time");
-                    attribute3.Value = string.Format("{0}", this.IncrementTime);
+                    attribute3.Value = string.Format(CultureInfo.InvariantCulture, "{0}", this.IncrementTime);
                     writer.Attributes.Append(attribute3);
                 }
             }
@@ -234,13 +234,13 @@ namespace IXRANEX.Managed.DAFUL
                 }
                 try
                 {
-                    System.Convert.ToDouble(str3);
+                    System.Convert.ToDouble(str3, CultureInfo.InvariantCulture);
                 }
                 catch
                 {
                     throw new Exception(Resource.GetText("ID_MSG_GravityValuesAreNotNumber"));
                 }
-                this.IncrementTime = System.Convert.ToDouble(str3);
+                this.IncrementTime = System.Convert.ToDouble(str3, CultureInfo.InvariantCulture);
             }
         }
 

@@ -713,7 +713,7 @@ namespace IXRANEX.Managed.DAFUL
 
 
             XmlAttribute atrMaxDistance = writer.OwnerDocument.CreateAttribute("max_distance");
-            atrMaxDistance.Value = this.MaxDistance.ToString();
+            atrMaxDistance.Value = this.MaxDistance.ToString(CultureInfo.InvariantCulture);
             writer.Attributes.Append(atrMaxDistance);
 
             XmlElement eleMassPropertyInfo = writer.OwnerDocument.CreateElement("MassProperty");
@@ -779,7 +779,7 @@ namespace IXRANEX.Managed.DAFUL
             double maxDistance = 0.0;
             try
             {
-                maxDistance = System.Convert.ToDouble(strMaxDistance);
+                maxDistance = System.Convert.ToDouble(strMaxDistance, CultureInfo.InvariantCulture);
             }
             catch
             {
