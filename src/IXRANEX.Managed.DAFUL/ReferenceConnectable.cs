@@ -27,12 +27,12 @@ namespace IXRANEX.Managed.DAFUL
 
 		public string ConnectableName
 		{
-			get { return ((INamed)this).Name; }
+			get { return this.Name; }
 		}
 
 		public string ConnectableFullName
 		{
-			get { return ((INamed)this).FullName; }
+			get { return this.FullName; }
 		}
 
 		public string ConnectablePostfixName

@@ -25,7 +25,7 @@ namespace IXRANEX.Managed.DAFUL
 
 		string IMarker.FullName
 		{
-			get { return ((INamed)this).FullName; }
+			get { return this.FullName; }
 		}
 
 		string IMarker.ParentConnectableName

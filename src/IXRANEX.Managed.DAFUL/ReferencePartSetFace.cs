@@ -16,13 +16,12 @@ namespace IXRANEX.Managed.DAFUL
 		/// <summary>Navigator entry of the face set as seen in the assembly.</summary>
 		public bool GetGeometryNavigatorInformation(XmlDocument xmlDom, XmlElement xmlEle)
 		{
-			INamed named = this;
-			if (String.IsNullOrEmpty(named.Name))
+			if (String.IsNullOrEmpty(this.Name))
 			{
 				return false;
 			}
-			xmlEle.SetAttribute("name", named.Name);
-			xmlEle.SetAttribute("full_name", named.FullName);
+			xmlEle.SetAttribute("name", this.Name);
+			xmlEle.SetAttribute("full_name", this.FullName);
 			xmlEle.SetAttribute("type", this.GetType().ToString());
 			xmlEle.SetAttribute("use_name", "name");
 			xmlEle.SetAttribute("key", "0x" + this.Key.ToUInt64().ToString("X"));

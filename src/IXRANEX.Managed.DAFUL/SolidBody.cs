@@ -99,7 +99,7 @@ namespace IXRANEX.Managed.DAFUL
 			Layer layer = doc.LayerManager.ActiveLayer;
 			foreach (Body body in this.Geometry)
 			{
-				if (((IVisible)body).Layer == layer)
+				if (body.Layer == layer)
 				{
 					return layer;
 				}
@@ -123,7 +123,7 @@ namespace IXRANEX.Managed.DAFUL
 			base.SetLayerImpl(layer);
 			foreach (Body body in this.Geometry)
 			{
-				((IVisible)body).Layer = layer;
+				body.Layer = layer;
 			}
 		}
 

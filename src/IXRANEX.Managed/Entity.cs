@@ -50,7 +50,7 @@ namespace IXRANEX.Managed
 
 		public override void LinkRequestUpdate(object objNotifier, LinkEventArgs arg)
 		{
-			if (objNotifier != null && objNotifier == (object)this.Property)
+			if (objNotifier != null && objNotifier == this.Property)
 			{
 				this.OnUpdatePropertyImpl(this.Property, arg);
 				return;

@@ -16,9 +16,9 @@ namespace IXRANEX.Managed
 		/// <summary>Pairs two objects; master is the one the pair was made from (its side becomes SymType).
 		/// Their names decide which is Left and which is Right.</summary>
 		public SymmetricManager(ObjectBase master, ObjectBase mirror)
-			: base(INamedImpl.GetNonSymmetricName(((INamed)master).Name))
+			: base(INamedImpl.GetNonSymmetricName(master.Name))
 		{
-			m_symType = INamedImpl.GetSymmetricTypeFromName(((INamed)master).Name);
+			m_symType = INamedImpl.GetSymmetricTypeFromName(master.Name);
 			ObjectBase left = master;
 			ObjectBase right = mirror;
 			if (m_symType == SymmetricType.Right)

@@ -104,7 +104,7 @@ namespace IXRANEX.Managed.CAD
 			get { return m_lnkMaterial.Object; }
 			set
 			{
-				if ((object)m_lnkMaterial.Object == (object)value)
+				if (m_lnkMaterial.Object == value)
 				{
 					return;
 				}
@@ -380,7 +380,7 @@ namespace IXRANEX.Managed.CAD
 		public override void LinkRequestUpdate(object objNotifier, LinkEventArgs arg)
 		{
 			base.LinkRequestUpdate(objNotifier, arg);
-			if (objNotifier != null && objNotifier == (object)Material)
+			if (objNotifier != null && objNotifier == Material)
 			{
 				raise_OnUpdate(objNotifier, arg);
 			}
