@@ -191,7 +191,7 @@ namespace IXRANEX.Managed.DAFUL
 			}
 			xmlEle.SetAttribute("type", strType);
             xmlEle.SetAttribute("use_name", "name");
-			string strKey = "0x" + ((UIntPtr)base.Key).ToUInt64().ToString("X");
+			string strKey = "0x" + base.Key.ToUInt64().ToString("X");
 			if (strKey == null || strKey.Equals(string.Empty))
 			{
 				return false;

@@ -146,7 +146,7 @@ namespace IXRANEX.Managed.DAFUL
             DestroyEventArgs argDestroyEvent = argEvent as DestroyEventArgs;
             if (null != argDestroyEvent)
             {
-                if (DestroyType.DESTROY == (DestroyType)argDestroyEvent.Type)
+                if (DestroyType.DESTROY == argDestroyEvent.Type)
                 {
                     if (objNotifier == this.MaxPenetration)
                     {

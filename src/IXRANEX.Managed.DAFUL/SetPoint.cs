@@ -401,7 +401,7 @@ namespace IXRANEX.Managed.DAFUL
                 Range[] rArray = new Range[nRange];
                 for (int i = 0; i < nRange; i++)
                 {
-                    rArray[i] = m_lstRange[i].Object as Range;
+                    rArray[i] = m_lstRange[i].Object;
                 }
                 return rArray;
             }

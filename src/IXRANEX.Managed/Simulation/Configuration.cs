@@ -47,9 +47,9 @@ namespace IXRANEX.Managed.Simulation
 
         public Configuration()
         {
-            m_DisableCollection = new LinkListCollection<ObjectBase, Link<ObjectBase, LinkContainer.None, Update, LinkContainer.None>, List<Link<ObjectBase, LinkContainer.None, Update, LinkContainer.None>>>((ILinkContainer)this);
-            m_NodalOutputCollection = new LinkListCollection<ObjectBase, Link<ObjectBase, LinkContainer.None, Update, LinkContainer.None>, List<Link<ObjectBase, LinkContainer.None, Update, LinkContainer.None>>>((ILinkContainer)this);
-            m_ExtraConfigs = new Child<ConfigurationExtraCollection, LinkContainer.Update>((ILinkContainer)this);
+            m_DisableCollection = new LinkListCollection<ObjectBase, Link<ObjectBase, LinkContainer.None, Update, LinkContainer.None>, List<Link<ObjectBase, LinkContainer.None, Update, LinkContainer.None>>>(this);
+            m_NodalOutputCollection = new LinkListCollection<ObjectBase, Link<ObjectBase, LinkContainer.None, Update, LinkContainer.None>, List<Link<ObjectBase, LinkContainer.None, Update, LinkContainer.None>>>(this);
+            m_ExtraConfigs = new Child<ConfigurationExtraCollection, LinkContainer.Update>(this);
             m_ExtraConfigs.Object = new ConfigurationExtraCollection();
             m_dicChildToolkitSetting = new Dictionary<string, Child<ToolKitSettingBase, LinkContainer.Update>>();
             CheckedLevel = new bool[7];
@@ -64,7 +64,7 @@ namespace IXRANEX.Managed.Simulation
             ThermalAnalysisParameter = new AnalysisParameterThermal();
             ThermalAnalysisParameter.UseSteadyStateAnalysis = false;
             ThermalAnalysisParameter.OwnerLinkContainer = this;
-            m_attrs = new Child<AttributeCollection, LinkContainer.Update>((ILinkContainer)this);
+            m_attrs = new Child<AttributeCollection, LinkContainer.Update>(this);
         }
 
         [Obsolete()]
@@ -99,7 +99,7 @@ namespace IXRANEX.Managed.Simulation
                 {
                     if (ob == null)
                         continue;
-                    lstKeys.Add((nuint)ob.Key);
+                    lstKeys.Add(ob.Key);
                 }
                 return lstKeys;
             }
@@ -126,7 +126,7 @@ namespace IXRANEX.Managed.Simulation
                 List<nuint> lstKeys = new List<nuint>();
                 foreach (var ob in m_NodalOutputCollection)
                 {
-                    lstKeys.Add((nuint)ob.Key);
+                    lstKeys.Add(ob.Key);
                 }
                 return lstKeys;
             }
@@ -970,7 +970,7 @@ namespace IXRANEX.Managed.Simulation
         {
             get
             {
-                return m_ExtraConfigs.Object as ConfigurationExtraCollection;
+                return m_ExtraConfigs.Object;
             }
             set
             {
@@ -1313,13 +1313,13 @@ namespace IXRANEX.Managed.Simulation
 
                 if (m_lstLnkDisable != null)
                 {
-                    this.m_DisableCollection = new LinkListCollection<ObjectBase, Link<ObjectBase, LinkContainer.None, Update, LinkContainer.None>, List<Link<ObjectBase, LinkContainer.None, Update, LinkContainer.None>>>((ILinkContainer)this, m_lstLnkDisable);
+                    this.m_DisableCollection = new LinkListCollection<ObjectBase, Link<ObjectBase, LinkContainer.None, Update, LinkContainer.None>, List<Link<ObjectBase, LinkContainer.None, Update, LinkContainer.None>>>(this, m_lstLnkDisable);
                     m_lstLnkDisable = null;
                 }
                 else
                 {
                     if (this.m_DisableCollection == null)
-                        this.m_DisableCollection = new LinkListCollection<ObjectBase, Link<ObjectBase, LinkContainer.None, Update, LinkContainer.None>, List<Link<ObjectBase, LinkContainer.None, Update, LinkContainer.None>>>((ILinkContainer)this);
+                        this.m_DisableCollection = new LinkListCollection<ObjectBase, Link<ObjectBase, LinkContainer.None, Update, LinkContainer.None>, List<Link<ObjectBase, LinkContainer.None, Update, LinkContainer.None>>>(this);
                 }
 
                 if (this.m_ExtraConfigs == null)
@@ -1338,14 +1338,14 @@ namespace IXRANEX.Managed.Simulation
 
                 if (m_lstNodalOutput != null)
                 {
-                    this.m_NodalOutputCollection = new LinkListCollection<ObjectBase, Link<ObjectBase, LinkContainer.None, Update, LinkContainer.None>, List<Link<ObjectBase, LinkContainer.None, Update, LinkContainer.None>>>((ILinkContainer)this, m_lstNodalOutput);
+                    this.m_NodalOutputCollection = new LinkListCollection<ObjectBase, Link<ObjectBase, LinkContainer.None, Update, LinkContainer.None>, List<Link<ObjectBase, LinkContainer.None, Update, LinkContainer.None>>>(this, m_lstNodalOutput);
                     m_lstNodalOutput = null;
                 }
                 else
                 {
                     if (this.m_NodalOutputCollection == null)
                     {
-                        this.m_NodalOutputCollection = new LinkListCollection<ObjectBase, Link<ObjectBase, LinkContainer.None, Update, LinkContainer.None>, List<Link<ObjectBase, LinkContainer.None, Update, LinkContainer.None>>>((ILinkContainer)this);
+                        this.m_NodalOutputCollection = new LinkListCollection<ObjectBase, Link<ObjectBase, LinkContainer.None, Update, LinkContainer.None>, List<Link<ObjectBase, LinkContainer.None, Update, LinkContainer.None>>>(this);
                         this.IsUsePLT = false;
                         this.SimulationStepPLT = 1;
                     }
@@ -1365,7 +1365,7 @@ namespace IXRANEX.Managed.Simulation
 
                 if (this.m_attrs == null)
                 {
-                    this.m_attrs = new Child<AttributeCollection, LinkContainer.Update>((ILinkContainer)this);
+                    this.m_attrs = new Child<AttributeCollection, LinkContainer.Update>(this);
                     m_attrs.Object = new AttributeCollection();
                 }
 
@@ -1640,7 +1640,7 @@ namespace IXRANEX.Managed.Simulation
             serial = new XmlSerializer(this.GetType());
             Configuration config = serial.Deserialize(stream) as Configuration;
             config.Name = strName;
-            config.m_DisableCollection = new LinkListCollection<ObjectBase, Link<ObjectBase, LinkContainer.None, Update, LinkContainer.None>, List<Link<ObjectBase, LinkContainer.None, Update, LinkContainer.None>>>((ILinkContainer)config);
+            config.m_DisableCollection = new LinkListCollection<ObjectBase, Link<ObjectBase, LinkContainer.None, Update, LinkContainer.None>, List<Link<ObjectBase, LinkContainer.None, Update, LinkContainer.None>>>(config);
             if (this.m_DisableCollection != null)
             {
                 foreach (ObjectBase ob in this.m_DisableCollection)
@@ -1649,7 +1649,7 @@ namespace IXRANEX.Managed.Simulation
                 }
             }
 
-            config.m_NodalOutputCollection = new LinkListCollection<ObjectBase, Link<ObjectBase, LinkContainer.None, Update, LinkContainer.None>, List<Link<ObjectBase, LinkContainer.None, Update, LinkContainer.None>>>((ILinkContainer)config);
+            config.m_NodalOutputCollection = new LinkListCollection<ObjectBase, Link<ObjectBase, LinkContainer.None, Update, LinkContainer.None>, List<Link<ObjectBase, LinkContainer.None, Update, LinkContainer.None>>>(config);
             if (this.m_NodalOutputCollection != null)
             {
                 foreach (ObjectBase ob in this.m_NodalOutputCollection)
@@ -1825,7 +1825,7 @@ namespace IXRANEX.Managed.Simulation
 
         public AttributeCollection Attributes
         {
-            get { return (m_attrs.Object as AttributeCollection); }
+            get { return m_attrs.Object; }
             set { m_attrs.Object = value; }
         }
 
