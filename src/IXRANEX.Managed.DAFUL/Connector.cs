@@ -298,8 +298,7 @@ namespace IXRANEX.Managed.DAFUL
         {
             get
             {
-                INamed iname = this.ActionMarker.ParentConnectable as INamed;
-                return iname;
+                return this.ActionMarker.ParentConnectable as INamed;
             }
         }
 
@@ -307,8 +306,7 @@ namespace IXRANEX.Managed.DAFUL
         {
             get
             {
-                INamed iname = this.BaseMarker.ParentConnectable as INamed;
-                return iname;
+                return this.BaseMarker.ParentConnectable as INamed;
             }
         }
         Marker IConnector.BaseMarker

@@ -161,8 +161,7 @@ namespace IXRANEX.Managed.DAFUL
 
             IconInfo icon = new IconInfo();
             icon.Type = this.GetType().ToString();
-            TMatrix[] tmp = { new TMatrix() };
-            icon.Transforms = tmp;
+            icon.Transforms = new TMatrix[] { new TMatrix() };
             icon.Key = "0x" + Key.ToUInt64().ToString("X");
             canvas.DrawIcon(icon);
         }

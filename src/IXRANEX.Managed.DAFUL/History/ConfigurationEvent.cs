@@ -105,9 +105,7 @@ namespace IXRANEX.Managed.DAFUL.History
             {
                 XmlSerializer serializer = new XmlSerializer(typeof(IXRANEX.Managed.Simulation.Configuration));
                 stringReader = new StringReader(strConfig);
-                IXRANEX.Managed.Simulation.Configuration config = 
-                    serializer.Deserialize(stringReader) as Managed.Simulation.Configuration;
-                return config;
+                return serializer.Deserialize(stringReader) as Managed.Simulation.Configuration;
             }
             catch (Exception e)
             {

@@ -1300,9 +1300,7 @@ namespace IXRANEX.Managed.Simulation
             XmlSerializer serializer = new XmlSerializer(this.GetType());
             StringReader reader = new StringReader(strReader);
 
-            Configuration config = serializer.Deserialize(reader) as Configuration;
-
-            return config;
+            return serializer.Deserialize(reader) as Configuration;
         }
 
         protected override void OnDeserialization(object sender)
