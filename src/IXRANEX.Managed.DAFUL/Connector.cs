@@ -45,17 +45,17 @@ namespace IXRANEX.Managed.DAFUL
 
         public override List<IEventProvider> GetTargetListForUpdate()
         {
-            List<IEventProvider> list = base.GetTargetListForUpdate();
-            List<IEventProvider> list2 = BaseMarker.GetTargetListForUpdate();
-            list2.Remove(this.EventCore);
-            List<IEventProvider> list3 = ActionMarker.GetTargetListForUpdate();
-            list3.Remove(this.EventCore);
+            List<IEventProvider> lstEventProvider = base.GetTargetListForUpdate();
+            List<IEventProvider> lstBaseMarker = BaseMarker.GetTargetListForUpdate();
+            lstBaseMarker.Remove(this.EventCore);
+            List<IEventProvider> lstActionMarker = ActionMarker.GetTargetListForUpdate();
+            lstActionMarker.Remove(this.EventCore);
 
-            List<IEventProvider> list4 = new List<IEventProvider>();
-            list4.AddRange(list);
-            list4.AddRange(list2);
-            list4.AddRange(list3);
-            return list4;
+            List<IEventProvider> lstAll = new List<IEventProvider>();
+            lstAll.AddRange(lstEventProvider);
+            lstAll.AddRange(lstBaseMarker);
+            lstAll.AddRange(lstActionMarker);
+            return lstAll;
         }
 
         #region Data members
@@ -368,15 +368,15 @@ namespace IXRANEX.Managed.DAFUL
 
             if (this.BaseMarker.ParentConnectable is IContactableRigid)
             {
-                IContactableRigid connector = this.BaseMarker.ParentConnectable as IContactableRigid;
-                objList.Add(connector.Connectable as ObjectBase);
+                IContactableRigid contactable = this.BaseMarker.ParentConnectable as IContactableRigid;
+                objList.Add(contactable.Connectable as ObjectBase);
             }
             else if (this.BaseMarker.ParentConnectable != null)
             {
-                IConnectable ret = this.BaseMarker.ParentConnectable;
+                IConnectable connectable = this.BaseMarker.ParentConnectable;
                 try
                 {
-                    objList.Add(ret.ConnectableBody as ObjectBase);
+                    objList.Add(connectable.ConnectableBody as ObjectBase);
                 }
                 catch (NotImplementedException)
                 { }
@@ -384,15 +384,15 @@ namespace IXRANEX.Managed.DAFUL
 
             if (this.ActionMarker.ParentConnectable is IContactableRigid)
             {
-                IContactableRigid connector = this.ActionMarker.ParentConnectable as IContactableRigid;
-                objList.Add(connector.Connectable as ObjectBase);
+                IContactableRigid contactable = this.ActionMarker.ParentConnectable as IContactableRigid;
+                objList.Add(contactable.Connectable as ObjectBase);
             }
             else if (this.ActionMarker.ParentConnectable != null)
             {
-                IConnectable ret = this.ActionMarker.ParentConnectable;
+                IConnectable connectable = this.ActionMarker.ParentConnectable;
                 try
                 {
-                    objList.Add(ret.ConnectableBody as ObjectBase);
+                    objList.Add(connectable.ConnectableBody as ObjectBase);
                 }
                 catch (NotImplementedException)
                 { }
