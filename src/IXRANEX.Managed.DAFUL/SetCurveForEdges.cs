@@ -267,10 +267,10 @@ namespace IXRANEX.Managed.DAFUL
 				{
 					linkEvent = arg.InnerEventArgument;
 				}
-				DestroyEventArgs arg2 = linkEvent as DestroyEventArgs;
-				if (arg2 != null)
+				DestroyEventArgs argDestroy = linkEvent as DestroyEventArgs;
+				if (argDestroy != null)
 				{
-					if (DestroyType.Group == arg2.Type)
+					if (DestroyType.Group == argDestroy.Type)
 					{
 						return;
 					}

@@ -189,8 +189,8 @@ namespace IXRANEX.Managed.DAFUL
                 }
                 else if ((arg.Reason == NotifyReason.GET_RELATIONINFO) && (objNotifier == Connectable))
                 {
-                    GetRelationInfoEventArgs a = arg as GetRelationInfoEventArgs;
-                    a.AddSubEntityList(this);
+                    GetRelationInfoEventArgs argRelationInfo = arg as GetRelationInfoEventArgs;
+                    argRelationInfo.AddSubEntityList(this);
                 }
             }
         }
@@ -947,9 +947,9 @@ namespace IXRANEX.Managed.DAFUL
 
                 if (true == this.Attributes.ContainsKey("FacetRefinement"))
                 {
-                    bool input = xmlSub.ReadToDescendant("UseMaximumGridLine");
+                    bool bHasMaximumGridLine = xmlSub.ReadToDescendant("UseMaximumGridLine");
                     bool bUseMaximumGridLine = false;
-                    if (input == true)
+                    if (bHasMaximumGridLine == true)
                     {
                         bUseMaximumGridLine = bool.Parse(xmlSub.ReadElementString());
                     }
@@ -968,7 +968,7 @@ namespace IXRANEX.Managed.DAFUL
                     bool bUseFacetAspectRatio = bool.Parse(xmlSub.ReadElementString());
                     (this.Attributes["FacetRefinement"] as AttributeFacetRefinement).UseFacetAspectRatio = bUseFacetAspectRatio;
 
-                    if (input == true)
+                    if (bHasMaximumGridLine == true)
                     {
                         ITemplateObjectImpl.ReadVariable("MaximumGridLine", (this.Attributes["FacetRefinement"] as AttributeFacetRefinement).MaximumGridLine, xmlSub);
                     }
