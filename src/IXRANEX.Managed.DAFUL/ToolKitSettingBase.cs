@@ -201,20 +201,20 @@ namespace IXRANEX.Managed.DAFUL
                 if (null != m_dicBodyLink && 0 < m_dicBodyLink.Count)
                 {
                     string strBodyInfo = string.Empty;
-                    foreach (KeyValuePair<ILink, BodyAnalysisType> key in m_dicBodyLink)
+                    foreach (KeyValuePair<ILink, BodyAnalysisType> kv in m_dicBodyLink)
                     {
-                        if (null == key.Key)
+                        if (null == kv.Key)
                         {
                             throw new Exception("The ILink object is null.");
                         }
-                        ObjectBase ob = key.Key.LinkedObject as ObjectBase;
+                        ObjectBase ob = kv.Key.LinkedObject as ObjectBase;
                         if (null == ob)
                         {
                             throw new Exception("The Body object is null.");
                         }
                         strBodyInfo = "0x" + ob.Key.ToUInt64().ToString("X");
                         strBodyInfo += "|";
-                        strBodyInfo += key.Value.ToString();
+                        strBodyInfo += kv.Value.ToString();
                         lstBodyAnalysisString.Add(strBodyInfo);
                     }
                 }
@@ -508,10 +508,10 @@ namespace IXRANEX.Managed.DAFUL
             {
             }
         }
-        private object PreExecute(object objParam1, object objParam2)
+        private object PreExecute(object objKeyList, object objDictionary)
         {
-            List<UIntPtr> lstKey = objParam1 as List<UIntPtr>;
-            DictionaryBodyLink dic = objParam2 as DictionaryBodyLink;
+            List<UIntPtr> lstKey = objKeyList as List<UIntPtr>;
+            DictionaryBodyLink dic = objDictionary as DictionaryBodyLink;
             if (null == dic)
             {
                 return null;

@@ -1429,12 +1429,12 @@ namespace IXRANEX.Managed.Simulation
 
                 if (LoadSerializeContext.OpeningFileVersionInfo.Count != 0)
                 {
-                    string[] temp = LoadSerializeContext.OpeningFileVersionInfo.Peek().Split('.');
+                    string[] arVersion = LoadSerializeContext.OpeningFileVersionInfo.Peek().Split('.');
                     int nVersion = 0;
-                    if (1 == temp.Length)
+                    if (1 == arVersion.Length)
                         nVersion = 100;
                     else
-                        nVersion = System.Convert.ToInt32(temp[0] + temp[1]);
+                        nVersion = System.Convert.ToInt32(arVersion[0] + arVersion[1]);
 
 
                     if (nVersion <= 610)
@@ -1659,7 +1659,7 @@ namespace IXRANEX.Managed.Simulation
             if (m_dicChildToolkitSetting != null)
             {
                 config.m_dicChildToolkitSetting = new Dictionary<string, Child<ToolKitSettingBase, LinkContainer.Update>>();
-                List<ToolKitSettingBase> lstTokit = new List<ToolKitSettingBase>();
+                List<ToolKitSettingBase> lstToolkit = new List<ToolKitSettingBase>();
                 //copy each setting, so that this configuration keeps its own
 
                 foreach (string key in m_dicChildToolkitSetting.Keys)
@@ -1673,13 +1673,13 @@ namespace IXRANEX.Managed.Simulation
                         stream.Seek(0, SeekOrigin.Begin);
                         setting = serial.Deserialize(stream) as ToolKitSettingBase;
                     }
-                    lstTokit.Add(setting);
+                    lstToolkit.Add(setting);
                 }
 
                 int nIx = 0;
                 foreach (string key in m_dicChildToolkitSetting.Keys)
                 {
-                    config.AddToolkitSetting(key, lstTokit[nIx++]);
+                    config.AddToolkitSetting(key, lstToolkit[nIx++]);
                 }
             }
 
