@@ -302,8 +302,8 @@ namespace IXRANEX.Managed.DAFUL
             {
                 UpdateSimulationConfigurationAddon addon = historySupport.HistoryManager.GetAddon(typeof(UpdateSimulationConfigurationAddon)) as UpdateSimulationConfigurationAddon;
                 IUpdateDocAddOn[] addOns = new IUpdateDocAddOn[] { addon };
-                List<Child<Configuration, LinkContainer.Update>> postValue = new List<Child<Configuration, LinkContainer.Update>>(this.m_lstConfiguration);
-                DocumentSimpleValueModifiedEvent<List<Child<Configuration, LinkContainer.Update>>>.DocumentSimpleValueModified(this, this, "m_lstConfiguration", postValue, addOns);
+                List<Child<Configuration, LinkContainer.Update>> preValue = new List<Child<Configuration, LinkContainer.Update>>(this.m_lstConfiguration);
+                DocumentSimpleValueModifiedEvent<List<Child<Configuration, LinkContainer.Update>>>.DocumentSimpleValueModified(this, this, "m_lstConfiguration", preValue, addOns);
             }
         }
 
