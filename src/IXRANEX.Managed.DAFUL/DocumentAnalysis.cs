@@ -133,7 +133,7 @@ namespace IXRANEX.Managed.DAFUL
             this.UseIncrementTime = info.UseIncrementTime;
             if (typeof(IInterfaceSupport).IsInstanceOfType(this))
             {
-                ((IInterfaceSupport)(object)this).Initialize();
+                ((IInterfaceSupport)this).Initialize();
             }
             this.InitializeSimParam();
         }
@@ -336,7 +336,7 @@ namespace IXRANEX.Managed.DAFUL
             List<nuint> eventArgs = new List<nuint>();
             foreach (Link<Scenario, LinkContainer.None, LinkContainer.Update, LinkContainer.None> link in this.m_dicSimulationScenarioToActive.Keys)
             {
-                nuint item = (nuint)((ObjectBase)link.Object).Key;
+                nuint item = link.Object.Key;
                 eventArgs.Add(item);
             }
             Dictionary<Link<Scenario, LinkContainer.None, LinkContainer.Update, LinkContainer.None>, bool> preValue = new Dictionary<Link<Scenario, LinkContainer.None, LinkContainer.Update, LinkContainer.None>, bool>(this.m_dicSimulationScenarioToActive);
@@ -459,7 +459,7 @@ namespace IXRANEX.Managed.DAFUL
             }
             smaterial = new ISO(base.GetNewEntityName("MAT"));
 
-            ((ObjectBase)smaterial).Initialize(base.InitialConvertFactor);
+            smaterial.Initialize(base.InitialConvertFactor);
 
             smaterial.Attributes.Add("AttributeNotDeleteFromNavigator", new AttributeNotDeleteFromNavigator());
             smaterial.Comment = Resource.GetText("ID_INFORM_UndeletableMaterial");

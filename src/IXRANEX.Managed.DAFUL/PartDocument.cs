@@ -564,7 +564,7 @@ namespace IXRANEX.Managed.DAFUL
         public override void Add(ObjectBase obj)
         {
             base.Add(obj);
-            IXRANEX.Managed.DAFUL.History.AddBodyToPartEvent.AddBodyToPart(this, (nuint)obj.Key);
+            IXRANEX.Managed.DAFUL.History.AddBodyToPartEvent.AddBodyToPart(this, obj.Key);
 
             // 部品Propertyが追加されたら、アセンブリをアップデートする。
             if ((obj is PartSetFace) || (obj is PartMarker) || (obj is PartSetCurveForEdges) || (obj is PartSetCurveForImport))

@@ -702,7 +702,7 @@ namespace IXRANEX.Managed.DAFUL
 				if (ob is IChangableAssembly)
 					( ob as IChangableAssembly ).RemoveDuplicatedReference();
 
-				InstanceContainer pInsCon = (InstanceContainer)(ob as InstanceContainer);
+				InstanceContainer pInsCon = ob as InstanceContainer;
 				if (pInsCon == null)
 					return false;
 
@@ -716,11 +716,11 @@ namespace IXRANEX.Managed.DAFUL
 					{
 						try
 						{
-                            ((AssembledBody)ob).PropertyOfAssembledBody.RecalcMassProperty();
+                            ab.PropertyOfAssembledBody.RecalcMassProperty();
 						}
 						finally
 						{
-                            ((AssembledBody)ob).PropertyOfAssembledBody.FailedRecalcMassOnDeserialization = false;
+                            ab.PropertyOfAssembledBody.FailedRecalcMassOnDeserialization = false;
 						}
 					}
 				}
@@ -782,7 +782,7 @@ namespace IXRANEX.Managed.DAFUL
 								{
 									if (pIso.Attributes.ContainsKey(@"AttributeNotDeleteFromNavigator"))
 									{
-										pNewRef = (Reference)dicName[strName];
+										pNewRef = dicName[strName];
 										bNewAssm = false;
 									}
 								}
@@ -1216,7 +1216,7 @@ namespace IXRANEX.Managed.DAFUL
 					if (dicName.ContainsKey(refObj.Name))
 					{
 						ChangeRefData oldBinding = new ChangeRefData();
-						oldBinding.OldLink = ((ObjectBase)refObj).UntypedEventCore;
+						oldBinding.OldLink = refObj.UntypedEventCore;
 						oldBinding.NewLink = dicName[refObj.Name].UntypedEventCore;
 
 						dicOldBinding.Add(refObj, oldBinding);
@@ -1243,19 +1243,19 @@ namespace IXRANEX.Managed.DAFUL
 
 				foreach (Reference refObj in lstOldInstance[i].References)
 				{
-					((ObjectBase)refObj).DestroyObject();
+					refObj.DestroyObject();
 				}
 
 				lstOldInstance[i].References = arr;
 
-				InstanceContainer insCon = ((ObjectBase)lstOldInstance[i]).Owner as InstanceContainer;
+				InstanceContainer insCon = lstOldInstance[i].Owner as InstanceContainer;
 				foreach (Reference refObj in insCon.Instance.References)
 				{
-					((ObjectBase)refObj).raise_OnUpdate(refObj, new LinkEventArgs(NotifyReason.EntityAttributeChanged));
+					refObj.raise_OnUpdate(refObj, new LinkEventArgs(NotifyReason.EntityAttributeChanged));
 				}
-				((ObjectBase)insCon).LinkRequestUpdate(insCon, new LinkEventArgs(NotifyReason.DeleteEntity));
+				insCon.LinkRequestUpdate(insCon, new LinkEventArgs(NotifyReason.DeleteEntity));
 
-				Document3D doc = ((ObjectBase)insCon).Document as Document3D;
+				Document3D doc = insCon.Document as Document3D;
 
 				IEnumerable<string> iterCate = doc.Categories;
 				foreach (string strCategory in iterCate)
@@ -1268,7 +1268,7 @@ namespace IXRANEX.Managed.DAFUL
 						{
 							string strKey = navObj.GetModelNavigatorInformation();
 							if (strKey != null)
-								((Document)doc).raise_OnChildUpdated(obj, new DocumentEventArgs(strKey));
+								doc.raise_OnChildUpdated(obj, new DocumentEventArgs(strKey));
 						}
 					}
 				}
