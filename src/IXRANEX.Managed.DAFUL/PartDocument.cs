@@ -1639,7 +1639,7 @@ namespace IXRANEX.Managed.DAFUL
 
                     List<IXRANEX.Managed.VectorBase> plstPos = new List<IXRANEX.Managed.VectorBase>();
                     List<IXRANEX.Managed.OMatrix> plstOri = new List<IXRANEX.Managed.OMatrix>();
-                    List<double> plstParVol = new List<double>();
+                    List<double> plstParMass = new List<double>();
 
                     double totalVol = 0.0;
 
@@ -1649,11 +1649,11 @@ namespace IXRANEX.Managed.DAFUL
                         {
                             IXRANEX.Managed.CAD.Body pm = p as IXRANEX.Managed.CAD.Body;
                             // Initialize out parameters.
-                            double dVolume = 0.0;
+                            double dMass = 0.0;
                             TMatrix tmCenter = new TMatrix();
 
                             double[] arMomentOfInertia = new double[6];
-                            double dArea = 0.0;
+                            double dVolume = 0.0;
                             bool catcheMassException = false;
                             bool calculatedLastMassException = false;
                             if (pm.Attributes.ContainsKey("SkipException") == true && pm.Attributes["SkipException"] is IXRANEX.Managed.AttributeValue<bool>)
@@ -1662,7 +1662,7 @@ namespace IXRANEX.Managed.DAFUL
                             }
                             if (MassPropertyType.Density == this.SolidPropertyType)
                             {
-                                pm.CalculateMassProperty(ref dVolume, ref dArea, ref tmCenter, ref arMomentOfInertia, ref calculatedLastMassException, this.Density.Value, true);
+                                pm.CalculateMassProperty(ref dMass, ref dVolume, ref tmCenter, ref arMomentOfInertia, ref calculatedLastMassException, this.Density.Value, true);
                             }
                             else if (MassPropertyType.Solid == SolidPropertyType)
                             {
@@ -1671,7 +1671,7 @@ namespace IXRANEX.Managed.DAFUL
                                 {
                                     material = doc.GetDefaultMaterial();
                                 }
-                                pm.CalculateMassProperty(ref dVolume, ref dArea, ref tmCenter, ref arMomentOfInertia, ref calculatedLastMassException, material.DensityValue, true);
+                                pm.CalculateMassProperty(ref dMass, ref dVolume, ref tmCenter, ref arMomentOfInertia, ref calculatedLastMassException, material.DensityValue, true);
                             }
 
                             if (catcheMassException == false)
@@ -1689,7 +1689,7 @@ namespace IXRANEX.Managed.DAFUL
                                 }
                             }
 
-                            if (dVolume < (1e-100))
+                            if (dMass < (1e-100))
                             {
                                 --nSizeBody;
                             }
@@ -1707,8 +1707,8 @@ namespace IXRANEX.Managed.DAFUL
 
                                 plstOri.Add(omtx);
 
-                                plstParVol.Add(dVolume);
-                                totalVol += dArea;
+                                plstParMass.Add(dMass);
+                                totalVol += dVolume;
 
                             }
                         }
@@ -1728,7 +1728,7 @@ namespace IXRANEX.Managed.DAFUL
                             return;
                         }
                         MultiBodyCalculation.GetTotalMassInertiaForAseembledBody(
-                                                     plstPos, plstOri, plstParVol, nSizeBody,
+                                                     plstPos, plstOri, plstParMass, nSizeBody,
                                                      ref ret);
                     }
                     else
