@@ -1144,24 +1144,24 @@ namespace IXRANEX.Managed.DAFUL
                                     XmlDocument doc = new XmlDocument();
                                     doc.LoadXml(info);
                                     XmlNode root = doc.SelectSingleNode("EntityInfo");
-                                    XmlNodeList rooot = null;
-                                    string null_object = null;
+                                    XmlNodeList entityNodes = null;
+                                    string strEntityName = null;
                                     foreach (XmlNode group in doc.SelectNodes("EntityInfo/GroupInfo"))
                                     {
-                                        rooot = group.SelectNodes("EntityInfo");
-                                        foreach (XmlNode n_oiko in rooot)
+                                        entityNodes = group.SelectNodes("EntityInfo");
+                                        foreach (XmlNode entityNode in entityNodes)
                                         {
-                                            null_object = n_oiko.Attributes["name"].Value;
-                                            null_object = null_object.Substring(null_object.LastIndexOf("/") + 1);
-                                            if ((obj as INamed).Name == null_object)
+                                            strEntityName = entityNode.Attributes["name"].Value;
+                                            strEntityName = strEntityName.Substring(strEntityName.LastIndexOf("/") + 1);
+                                            if ((obj as INamed).Name == strEntityName)
                                             {
-                                                if (rooot.Count == 1)
+                                                if (entityNodes.Count == 1)
                                                 {
                                                     root.RemoveChild(group);
                                                 }
                                                 else
                                                 {
-                                                    group.RemoveChild(n_oiko);
+                                                    group.RemoveChild(entityNode);
                                                 }
 
                                                 info = doc.InnerXml;
