@@ -1201,14 +1201,12 @@ namespace IXRANEX.Managed.DAFUL
             List<ObjectBase> enabled = new List<ObjectBase>();
 
             uint count = 0;
-            IEnable enb = null;
             foreach (ObjectBase body in bodys)
             {
                 IEnable en = body as IEnable;
-                enb = en;
                 if (en != null)
                 {
-                    if (enb.Enabled == true)
+                    if (en.Enabled == true)
                     {
                         enabled.Add(body);
                         count++;
