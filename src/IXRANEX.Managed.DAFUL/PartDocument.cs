@@ -805,77 +805,77 @@ namespace IXRANEX.Managed.DAFUL
             string strDensityValue = string.Empty;
             string strMassPropType = string.Empty;
 
-            XmlNode node2 = nodeMassProperty.SelectSingleNode("Density");
-            if (null == node2)
+            XmlNode nodeDensity = nodeMassProperty.SelectSingleNode("Density");
+            if (null == nodeDensity)
             {
                 throw new Exception(Resource.GetText("ID_MSG_XmlNodeOfDensityIsNull"));
             }
-            strDensityValue = node2.InnerText;
+            strDensityValue = nodeDensity.InnerText;
 
-            XmlNode node3 = nodeMassProperty.SelectSingleNode("Mass");
-            if (null == node3)
+            XmlNode nodeMass = nodeMassProperty.SelectSingleNode("Mass");
+            if (null == nodeMass)
             {
                 throw new Exception(Resource.GetText("ID_MSG_XmlNodeOfMassIsNull"));
             }
-            strMassPropertyValue = node3.InnerText;
+            strMassPropertyValue = nodeMass.InnerText;
 
-            XmlNode node5 = nodeMassProperty.SelectSingleNode("Ixx");
-            if (null == node5)
+            XmlNode nodeIxx = nodeMassProperty.SelectSingleNode("Ixx");
+            if (null == nodeIxx)
             {
                 throw new Exception(Resource.GetText("ID_MSG_XmlNodeOfIxxIsNull"));
             }
-            strMomentOfInertiaValueXx = node5.InnerText;
+            strMomentOfInertiaValueXx = nodeIxx.InnerText;
 
-            XmlNode node6 = nodeMassProperty.SelectSingleNode("Iyy");
-            if (null == node6)
+            XmlNode nodeIyy = nodeMassProperty.SelectSingleNode("Iyy");
+            if (null == nodeIyy)
             {
                 throw new Exception(Resource.GetText("ID_MSG_XmlNodeOfIyyIsNull"));
             }
-            strMomentOfInertiaValueYy = node6.InnerText;
+            strMomentOfInertiaValueYy = nodeIyy.InnerText;
 
-            XmlNode node7 = nodeMassProperty.SelectSingleNode("Izz");
-            if (null == node7)
+            XmlNode nodeIzz = nodeMassProperty.SelectSingleNode("Izz");
+            if (null == nodeIzz)
             {
                 throw new Exception(Resource.GetText("ID_MSG_XmlNodeOfIzzIsNull"));
             }
-            strMomentOfInertiaValueZz = node7.InnerText;
+            strMomentOfInertiaValueZz = nodeIzz.InnerText;
 
-            XmlNode node8 = nodeMassProperty.SelectSingleNode("Ixy");
-            if (null == node8)
+            XmlNode nodeIxy = nodeMassProperty.SelectSingleNode("Ixy");
+            if (null == nodeIxy)
             {
                 throw new Exception(Resource.GetText("ID_MSG_XmlNodeOfIxyIsNull"));
             }
-            strMomentOfInertiaValueXy = node8.InnerText;
+            strMomentOfInertiaValueXy = nodeIxy.InnerText;
 
-            XmlNode node9 = nodeMassProperty.SelectSingleNode("Izx");
-            if (null == node9)
+            XmlNode nodeIzx = nodeMassProperty.SelectSingleNode("Izx");
+            if (null == nodeIzx)
             {
                 throw new Exception(Resource.GetText("ID_MSG_XmlNodeOfIzxIsNull"));
             }
-            strMomentOfInertiaValueZx = node9.InnerText;
+            strMomentOfInertiaValueZx = nodeIzx.InnerText;
 
-            XmlNode node10 = nodeMassProperty.SelectSingleNode("Iyz");
-            if (null == node10)
+            XmlNode nodeIyz = nodeMassProperty.SelectSingleNode("Iyz");
+            if (null == nodeIyz)
             {
                 throw new Exception(Resource.GetText("ID_MSG_XmlNodeOfIyzIsNull"));
             }
-            strMomentOfInertiaValueYz = node10.InnerText;
+            strMomentOfInertiaValueYz = nodeIyz.InnerText;
 
-            XmlNode node11 = nodeMassProperty.SelectSingleNode("MassCenter");
-            if (null == node11)
+            XmlNode nodeMassCenter = nodeMassProperty.SelectSingleNode("MassCenter");
+            if (null == nodeMassCenter)
             {
                 throw new Exception(Resource.GetText("ID_MSG_XmlNodeOfMassCenterIsNull"));
             }
 
-            string strMassCenter = node11.InnerText;
+            string strMassCenter = nodeMassCenter.InnerText;
 
             int pos = strMassCenter.IndexOf("<");
 
             strMassCenterValue = strMassCenter.Substring(pos);
 
 
-            XmlNode node12 = nodeMassProperty.SelectSingleNode("SolidPropertyType");
-            strMassPropType = node12.InnerText;
+            XmlNode nodeSolidPropertyType = nodeMassProperty.SelectSingleNode("SolidPropertyType");
+            strMassPropType = nodeSolidPropertyType.InnerText;
 
             if (this.Equals(this.MassPropertyInfo.Density, strDensityValue) == false)
             {
