@@ -578,14 +578,14 @@ namespace IXRANEX.Managed.DAFUL
 
 			this.m_lstCADImportBodyForCheckMass = new List<ObjectBase>();
 
-			Unit unit1 = GetCopyOfUnit();
-			Unit unit2 = GetCopyOfKernelUnit();
-			Unit.ConvertFactor cf = new Unit.ConvertFactor(unit2, unit1);
+			Unit docUnit = GetCopyOfUnit();
+			Unit kernelUnit = GetCopyOfKernelUnit();
+			Unit.ConvertFactor factor = new Unit.ConvertFactor(kernelUnit, docUnit);
 
-			cf.Dispose();
+			factor.Dispose();
 
-			unit1.Dispose();
-			unit2.Dispose();
+			docUnit.Dispose();
+			kernelUnit.Dispose();
 
 			string strName = Resource.GetText("ID_NAME_ImportedSolidBodyCore");
 			int ikey = 1;
@@ -729,14 +729,14 @@ namespace IXRANEX.Managed.DAFUL
 				lstOldRef.AddRange(pInsCon.Instance.References);
 
 				{
-					LinkedList<Reference> pDelegate = pInsCon.Instance.Assembly.Instantiate();
+					LinkedList<Reference> lstNewRef = pInsCon.Instance.Assembly.Instantiate();
 					int i = 0;
 					bool bNewAssm = true;
 					Reference pNewRef = null;
 					bool bChangedImportFileReference = false;
 
 					Dictionary<string, Reference> dicName = new Dictionary<string, Reference>();
-					foreach (Reference refObj in pDelegate)
+					foreach (Reference refObj in lstNewRef)
 					{
 						if (!dicName.ContainsKey(refObj.Name))
 							dicName.Add(refObj.Name, refObj);
@@ -1200,11 +1200,11 @@ namespace IXRANEX.Managed.DAFUL
 				lstOldInstance[i].Assembly = pAssm;
 
 				//file reference and Entity, Marker satisfied by substituting the binding key for each.
-				LinkedList<Reference> pDelegate = pAssm.Instantiate();
-				Reference[] arr = new Reference[pDelegate.Count];
+				LinkedList<Reference> lstNewRef = pAssm.Instantiate();
+				Reference[] arr = new Reference[lstNewRef.Count];
 				int j = 0;
 				Dictionary<string, ObjectBase> dicName = new Dictionary<string, ObjectBase>();
-				foreach (Reference refObj in pDelegate)
+				foreach (Reference refObj in lstNewRef)
 				{
 					arr[j++] = refObj;
 					dicName.Add(refObj.Name, refObj);
@@ -1302,8 +1302,8 @@ namespace IXRANEX.Managed.DAFUL
                 if (objGround != null)
                 {
                     Ground ground = objGround as Ground;
-                    ObjectBase objGrounCenterMarker = ground.Property.CenterMarker;
-                    if (objGrounCenterMarker == obj)
+                    ObjectBase objGroundCenterMarker = ground.Property.CenterMarker;
+                    if (objGroundCenterMarker == obj)
                         return true;
                 }
             }
@@ -1470,31 +1470,31 @@ namespace IXRANEX.Managed.DAFUL
 			//to set attribute "RigidOnly" to SolidBody in legacy beam group
 			if (m_dicCategory.ContainsKey(@"ContactGeometry"))
 			{
-				Dictionary<string, LinkedList<Child<ObjectBase, LinkContainer.Update>>> arrCategoryName
+				Dictionary<string, LinkedList<Child<ObjectBase, LinkContainer.Update>>> copyOfCategory
 						= new Dictionary<string, LinkedList<Child<ObjectBase, LinkContainer.Update>>>();
 				foreach (string strKey in m_dicCategory.Keys)
 				{
-					arrCategoryName.Add(strKey, m_dicCategory[strKey]);
+					copyOfCategory.Add(strKey, m_dicCategory[strKey]);
 				}
 				m_dicCategory.Clear();
-				LinkedList<Child<ObjectBase, LinkContainer.Update>> linkCIst = arrCategoryName[@"ContactGeometry"];
-				if (linkCIst.Count > 0)
+				LinkedList<Child<ObjectBase, LinkContainer.Update>> geomList = copyOfCategory[@"ContactGeometry"];
+				if (geomList.Count > 0)
 				{
-					arrCategoryName.Remove(@"ContactGeometry");
-					arrCategoryName.Remove(@"Region");
-					foreach (string strKey in arrCategoryName.Keys)
+					copyOfCategory.Remove(@"ContactGeometry");
+					copyOfCategory.Remove(@"Region");
+					foreach (string strKey in copyOfCategory.Keys)
 					{
-						m_dicCategory.Add(strKey, arrCategoryName[strKey]);
+						m_dicCategory.Add(strKey, copyOfCategory[strKey]);
 						if (strKey == @"NodalBody")
-							m_dicCategory.Add(@"Region", linkCIst);
+							m_dicCategory.Add(@"Region", geomList);
 					}
 				}
 				else
 				{
-					arrCategoryName.Remove(@"ContactGeometry");
-					foreach (string strKey in arrCategoryName.Keys)
+					copyOfCategory.Remove(@"ContactGeometry");
+					foreach (string strKey in copyOfCategory.Keys)
 					{
-						m_dicCategory.Add(strKey, arrCategoryName[strKey]);
+						m_dicCategory.Add(strKey, copyOfCategory[strKey]);
 					}
 				}
 			}
@@ -1558,12 +1558,12 @@ namespace IXRANEX.Managed.DAFUL
 									AttributeFacetRefinementBase pFacetRefi = null;
 									AttributeFacetRefinementBase.Copy(pGR, ref pFacetRefi);
 
-									string strProtects = AttributeFacetRefinementBase.GetXml(pFacetRefi);
+									string strDisplayXml = AttributeFacetRefinementBase.GetXml(pFacetRefi);
 
 									pFacetRefi.SetDefaultValue(null);
-									string strDefaults = AttributeFacetRefinementBase.GetXml(pFacetRefi);
+									string strMeshXml = AttributeFacetRefinementBase.GetXml(pFacetRefi);
 
-									(obj as SolidBody).Property.Geometry.SetGeometryRepresentation(strProtects, strDefaults, false);
+									(obj as SolidBody).Property.Geometry.SetGeometryRepresentation(strDisplayXml, strMeshXml, false);
 									(obj as SolidBody).Property.Geometry.UpdateBody(true);
 
 								}
