@@ -116,10 +116,10 @@ namespace IXRANEX.Managed.DAFUL
         protected sealed override void OnPostMakeDocument(DocCreateInfo info)
         {
             base.OnPostMakeDocument(info);
-            DocCreateAnalysisInfo info2 = info as DocCreateAnalysisInfo;
-            if (info2 != null)
+            DocCreateAnalysisInfo analysisInfo = info as DocCreateAnalysisInfo;
+            if (analysisInfo != null)
             {
-                this.OnPostMakeDocumentImpl(info2);
+                this.OnPostMakeDocumentImpl(analysisInfo);
             }
         }
 
@@ -152,10 +152,8 @@ namespace IXRANEX.Managed.DAFUL
                     XmlAttribute node = writer.OwnerDocument.CreateAttribute("gravity");
                     if (this.Gravity != null)
                     {
-                        string str;
                         object[] objArray = new object[] { this.Gravity.Vector.X.ToString(CultureInfo.InvariantCulture), ", ", this.Gravity.Vector.Y.ToString(CultureInfo.InvariantCulture), ", ", this.Gravity.Vector.Z.ToString(CultureInfo.InvariantCulture) };
-                        str = string.Concat(objArray);
-                        node.Value = str;
+                        node.Value = string.Concat(objArray);
                         writer.Attributes.Append(node);
                     }
                     XmlAttribute attribute2 = writer.OwnerDocument.CreateAttribute("use_increment_time");
@@ -319,14 +317,14 @@ namespace IXRANEX.Managed.DAFUL
             {
                 return dictionary;
             }
-            int num = 0;
-            bool[] array = new bool[dictionary.Count];
-            dictionary.Values.CopyTo(array, 0);
+            int index = 0;
+            bool[] arActive = new bool[dictionary.Count];
+            dictionary.Values.CopyTo(arActive, 0);
             Dictionary<Link<Scenario, LinkContainer.None, LinkContainer.Update, LinkContainer.None>, bool> dictionary2 = new Dictionary<Link<Scenario, LinkContainer.None, LinkContainer.Update, LinkContainer.None>, bool>();
-            foreach (nuint num2 in list)
+            foreach (nuint key in list)
             {
-                dictionary2.Add(new Link<Scenario, LinkContainer.None, LinkContainer.Update, LinkContainer.None>(this, ObjectBase.GetObjectByKey(num2) as Scenario), array[num]);
-                num++;
+                dictionary2.Add(new Link<Scenario, LinkContainer.None, LinkContainer.Update, LinkContainer.None>(this, ObjectBase.GetObjectByKey(key) as Scenario), arActive[index]);
+                index++;
             }
             return dictionary2;
         }
@@ -755,7 +753,7 @@ namespace IXRANEX.Managed.DAFUL
         {
             get
             {
-                int num = 0;
+                int count = 0;
                 Configuration[] configurations = this.Configurations;
                 if (configurations != null)
                 {
@@ -763,11 +761,11 @@ namespace IXRANEX.Managed.DAFUL
                     {
                         if (configuration.TypeOfSimulation == Configuration.Simulation.MeshFreeLinearStatic)
                         {
-                            num++;
+                            count++;
                         }
                     }
                 }
-                return num;
+                return count;
             }
         }
 
