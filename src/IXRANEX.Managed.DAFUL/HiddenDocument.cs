@@ -83,10 +83,10 @@ namespace IXRANEX.Managed.DAFUL
             {
                 subCanvas.Color = Color.Blue;
                 subCanvas.DrawLine(vecOrigin, vecX);
-                Vector vecT1 = new Vector(new Vector(0.8, 0, 0.2) * dSize + vecStartPoint);
-                Vector vecT2 = new Vector(new Vector(0.8, 0, -0.2) * dSize + vecStartPoint);
-                subCanvas.DrawLine(vecT1, vecX);
-                subCanvas.DrawLine(vecT2, vecX);
+                Vector vecX1 = new Vector(new Vector(0.8, 0, 0.2) * dSize + vecStartPoint);
+                Vector vecX2 = new Vector(new Vector(0.8, 0, -0.2) * dSize + vecStartPoint);
+                subCanvas.DrawLine(vecX1, vecX);
+                subCanvas.DrawLine(vecX2, vecX);
             }
         }
 
