@@ -149,19 +149,19 @@ namespace IXRANEX.Managed.DAFUL
                 }
                 if (!this.m_bSkipGravity)
                 {
-                    XmlAttribute node = writer.OwnerDocument.CreateAttribute("gravity");
+                    XmlAttribute attrGravity = writer.OwnerDocument.CreateAttribute("gravity");
                     if (this.Gravity != null)
                     {
                         object[] objArray = new object[] { this.Gravity.Vector.X.ToString(CultureInfo.InvariantCulture), ", ", this.Gravity.Vector.Y.ToString(CultureInfo.InvariantCulture), ", ", this.Gravity.Vector.Z.ToString(CultureInfo.InvariantCulture) };
-                        node.Value = string.Concat(objArray);
-                        writer.Attributes.Append(node);
+                        attrGravity.Value = string.Concat(objArray);
+                        writer.Attributes.Append(attrGravity);
                     }
-                    XmlAttribute attribute2 = writer.OwnerDocument.CreateAttribute("use_increment_time");
-                    attribute2.Value = string.Format("{0}", this.UseIncrementTime ? "true" : "false");
-                    writer.Attributes.Append(attribute2);
-                    XmlAttribute attribute3 = writer.OwnerDocument.CreateAttribute("increment_time");
-                    attribute3.Value = string.Format(CultureInfo.InvariantCulture, "{0}", this.IncrementTime);
-                    writer.Attributes.Append(attribute3);
+                    XmlAttribute attrUseIncrementTime = writer.OwnerDocument.CreateAttribute("use_increment_time");
+                    attrUseIncrementTime.Value = string.Format("{0}", this.UseIncrementTime ? "true" : "false");
+                    writer.Attributes.Append(attrUseIncrementTime);
+                    XmlAttribute attrIncrementTime = writer.OwnerDocument.CreateAttribute("increment_time");
+                    attrIncrementTime.Value = string.Format(CultureInfo.InvariantCulture, "{0}", this.IncrementTime);
+                    writer.Attributes.Append(attrIncrementTime);
                 }
             }
         }
@@ -171,17 +171,17 @@ namespace IXRANEX.Managed.DAFUL
             base.SetData(reader);
             if (!this.m_bSkipGravity)
             {
-                XmlAttribute node = reader.Attributes["gravity"];
-                if (node == null)
+                XmlAttribute attrGravity = reader.Attributes["gravity"];
+                if (attrGravity == null)
                 {
                     throw new Exception(Resource.GetText("ID_MSG_XmlAttributeOfGravityIsNull"));
                 }
-                string s = node.Value;
-                if (s == null)
+                string strGravity = attrGravity.Value;
+                if (strGravity == null)
                 {
                     throw new Exception(Resource.GetText("ID_MSG_GravityStringIsNull"));
                 }
-                string[] strArray = s.Split(new char[] { ',' });
+                string[] strArray = strGravity.Split(new char[] { ',' });
                 if (3 != strArray.Length)
                 {
                     throw new Exception(Resource.GetText("ID_MSG_LengthOfGravityInformationIsNotThree"));
@@ -201,44 +201,44 @@ namespace IXRANEX.Managed.DAFUL
                 Vector gravity = new Vector(numArray[0], numArray[1], numArray[2]);
                 this.Gravity.Vector = gravity;
 
-                XmlAttribute attribute2 = reader.Attributes["use_increment_time"];
-                if (attribute2 == null)
+                XmlAttribute attrUseIncrementTime = reader.Attributes["use_increment_time"];
+                if (attrUseIncrementTime == null)
                 {
                     throw new Exception(Resource.GetText("ID_MSG_XmlAttributeOfIncrementTime"));
                 }
-                string str2 = attribute2.Value;
-                if (str2 == null)
+                string strUseIncrementTime = attrUseIncrementTime.Value;
+                if (strUseIncrementTime == null)
                 {
                     throw new Exception(Resource.GetText("ID_MSG_IncrementTimeIsNull"));
                 }
                 try
                 {
-                    System.Convert.ToBoolean(str2);
+                    System.Convert.ToBoolean(strUseIncrementTime);
                 }
                 catch
                 {
                     throw new Exception(Resource.GetText("ID_MSG_GravityValuesAreNotNumber"));
                 }
-                this.UseIncrementTime = System.Convert.ToBoolean(str2);
-                XmlAttribute attribute3 = reader.Attributes["increment_time"];
-                if (attribute3 == null)
+                this.UseIncrementTime = System.Convert.ToBoolean(strUseIncrementTime);
+                XmlAttribute attrIncrementTime = reader.Attributes["increment_time"];
+                if (attrIncrementTime == null)
                 {
                     throw new Exception(Resource.GetText("ID_MSG_XmlAttributeOfIncrementTime"));
                 }
-                string str3 = attribute3.Value;
-                if (str3 == null)
+                string strIncrementTime = attrIncrementTime.Value;
+                if (strIncrementTime == null)
                 {
                     throw new Exception(Resource.GetText("ID_MSG_IncrementTimeIsNull"));
                 }
                 try
                 {
-                    System.Convert.ToDouble(str3, CultureInfo.InvariantCulture);
+                    System.Convert.ToDouble(strIncrementTime, CultureInfo.InvariantCulture);
                 }
                 catch
                 {
                     throw new Exception(Resource.GetText("ID_MSG_GravityValuesAreNotNumber"));
                 }
-                this.IncrementTime = System.Convert.ToDouble(str3, CultureInfo.InvariantCulture);
+                this.IncrementTime = System.Convert.ToDouble(strIncrementTime, CultureInfo.InvariantCulture);
             }
         }
 
