@@ -527,9 +527,9 @@ namespace IXRANEX.Managed.DAFUL
             if (typeof(ISpline).IsInstanceOfType(obj))
             {
                 List<IEventProvider> targetListForUpdate = obj.GetTargetListForUpdate();
-                foreach (IEventProvider provider2 in targetListForUpdate)
+                foreach (IEventProvider provider in targetListForUpdate)
                 {
-                    ObjectEventCore core = provider2 as ObjectEventCore;
+                    ObjectEventCore core = provider as ObjectEventCore;
                     if (core != null)
                     {
                         IMaterial material = core.Object as IMaterial;
@@ -569,20 +569,20 @@ namespace IXRANEX.Managed.DAFUL
                 return true;
             }
             List<IEventProvider> targetListForUpdate = obj.GetTargetListForUpdate();
-            foreach (IEventProvider provider2 in targetListForUpdate)
+            foreach (IEventProvider provider in targetListForUpdate)
             {
-                if (provider2 is ObjectEventCore)
+                if (provider is ObjectEventCore)
                 {
-                    if ((provider2 as ObjectEventCore).Object as Body != null)
+                    if ((provider as ObjectEventCore).Object as Body != null)
                     {
                         return false;
                     }
                     continue;
                 }
-                if (provider2 != null)
+                if (provider != null)
                 {
                     Type type = Type.GetType("IXRANEX.Managed.DAFUL.Beam.BeamInfo,VMDBeamGroup");
-                    if ((null != type) && type.IsInstanceOfType(provider2))
+                    if ((null != type) && type.IsInstanceOfType(provider))
                     {
                         return false;
                     }
