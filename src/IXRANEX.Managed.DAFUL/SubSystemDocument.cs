@@ -563,18 +563,18 @@ namespace IXRANEX.Managed.DAFUL
 			else if (0 >= arBuild.Length)
 				throw new Exception(Resource.GetText("ID_MSG_CountOfBuilderArrayIsZero"));
 
-			int index = 0;
-			// Log( Count ) = index
-			double count = Math.Log10(arBuild.Length);
-			index = (int)count;
-			// Log( Count ) = index + 1
-			if (0 != count % 10.0)
-				index += 1;
-			else if (0 == count % 10.0 && 0== count)
-				index = 1;
+			int nNumFigure = 0;
+			// Log( Count ) = nNumFigure
+			double dLogCount = Math.Log10(arBuild.Length);
+			nNumFigure = (int)dLogCount;
+			// Log( Count ) = nNumFigure + 1
+			if (0 != dLogCount % 10.0)
+				nNumFigure += 1;
+			else if (0 == dLogCount % 10.0 && 0== dLogCount)
+				nNumFigure = 1;
 
-			if (3 > index)
-				index = 3;
+			if (3 > nNumFigure)
+				nNumFigure = 3;
 
 			this.m_lstCADImportBodyForCheckMass = new List<ObjectBase>();
 
@@ -598,7 +598,7 @@ namespace IXRANEX.Managed.DAFUL
 					Managed.CAD.Body cad = new Managed.CAD.Body(builderImport);
 
 					string strImportedName = INamedImpl.GetImportedCADBodyName(this, builderImport.NameAttribute, false);
-                    if ( string.IsNullOrEmpty(strImportedName)) strImportedName = GetNewEntityName(strName, true, index, ikey++); // for duplicate name check
+                    if ( string.IsNullOrEmpty(strImportedName)) strImportedName = GetNewEntityName(strName, true, nNumFigure, ikey++); // for duplicate name check
 
 					SolidBody pSolidBody = new SolidBody(strImportedName, cad);
 					pSolidBody.Initialize(this.InitialConvertFactor);
