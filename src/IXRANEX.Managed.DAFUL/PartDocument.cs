@@ -315,11 +315,11 @@ namespace IXRANEX.Managed.DAFUL
             if (IsExistDefaultMaterial() == false)
             {
                 IMaterial material = this.GetDefaultMaterial();
-                foreach (ObjectBase load in this["Body"])
+                foreach (ObjectBase objBody in this["Body"])
                 {
-                    if (load is IXRANEX.Managed.CAD.Body)
+                    if (objBody is IXRANEX.Managed.CAD.Body)
                     {
-                        var body = load as IXRANEX.Managed.CAD.Body;
+                        var body = objBody as IXRANEX.Managed.CAD.Body;
                         if (body.Material == null)
                         {
                             body.Material = material;
@@ -358,9 +358,9 @@ namespace IXRANEX.Managed.DAFUL
 
 
                 // Attribute に変更があるものに対して個別の処理
-                foreach (var load in this["Body"])
+                foreach (var objBody in this["Body"])
                 {
-                    var attribBase = load as IXRANEX.Managed.IAttributeContainer;
+                    var attribBase = objBody as IXRANEX.Managed.IAttributeContainer;
                     if (attribBase != null)
                     {
                         // DFG Option 設定
@@ -375,21 +375,21 @@ namespace IXRANEX.Managed.DAFUL
                             IXRANEX.Managed.AttributeBase attrib = attribBase.Attributes["MeshFreeBody"];
                             attrib.OnDeserializationAttribute();
                         }
-                        if (attribBase.Attributes.ContainsKey("GeometryRepresentation") && load is IXRANEX.Managed.CAD.Body)
+                        if (attribBase.Attributes.ContainsKey("GeometryRepresentation") && objBody is IXRANEX.Managed.CAD.Body)
                         {
                             AttributeGeometryRepresentation arFaRe = (attribBase.Attributes["GeometryRepresentation"]) as AttributeGeometryRepresentation;
 
-                            AttributeFacetRefinementBase cms = null;
-                            IXRANEX.Managed.AttributeFacetRefinementBase.Copy(arFaRe, ref cms);
-                            string displayXml = IXRANEX.Managed.AttributeFacetRefinementBase.GetXml(cms);
+                            AttributeFacetRefinementBase facetRefinement = null;
+                            IXRANEX.Managed.AttributeFacetRefinementBase.Copy(arFaRe, ref facetRefinement);
+                            string displayXml = IXRANEX.Managed.AttributeFacetRefinementBase.GetXml(facetRefinement);
 
                             //meshAttr
-                            cms.SetDefaultValue(null);
-                            string meshXml = IXRANEX.Managed.AttributeFacetRefinementBase.GetXml(cms);
+                            facetRefinement.SetDefaultValue(null);
+                            string meshXml = IXRANEX.Managed.AttributeFacetRefinementBase.GetXml(facetRefinement);
                             //displayのmeshAttributeTagにDefaultValueのXMLにある<MESH_ATTR>を記述する。
-                            (load as IXRANEX.Managed.CAD.Body).SetGeometryRepresentation(displayXml, meshXml, false);
+                            (objBody as IXRANEX.Managed.CAD.Body).SetGeometryRepresentation(displayXml, meshXml, false);
                             //形状更新を呼ぶ
-                            (load as IXRANEX.Managed.CAD.Body).UpdateBody(true);
+                            (objBody as IXRANEX.Managed.CAD.Body).UpdateBody(true);
                         }
                         if (attribBase.Attributes.ContainsKey("Volume") == true)
                         {
