@@ -54,7 +54,6 @@ namespace IXRANEX.Managed.DAFUL
         }
         protected void DrawCoordinateCore(VectorBase vecStartPoint, double dIconSize)
         {
-            double dSize = dIconSize;
             // 原点座標表示
             if (m_canvas == null)
             {
@@ -68,14 +67,14 @@ namespace IXRANEX.Managed.DAFUL
                 m_canvas.Clear();
             }
             Vector vecOrigin = new Vector(vecStartPoint);
-            Vector vecX = new Vector(new Vector(1, 0, 0) * dSize + vecStartPoint);
-            Vector vecZ = new Vector(new Vector(0, 0, 1) * dSize + vecStartPoint);
+            Vector vecX = new Vector(new Vector(1, 0, 0) * dIconSize + vecStartPoint);
+            Vector vecZ = new Vector(new Vector(0, 0, 1) * dIconSize + vecStartPoint);
             using (Canvas subCanvas = m_canvas.GetSubCanvas("Z"))
             {
                 subCanvas.Color = Color.Red;
                 subCanvas.DrawLine(vecOrigin, vecZ);
-                Vector vecZ1 = new Vector(new Vector(0.2, 0, 0.8) * dSize + vecStartPoint);
-                Vector vecZ2 = new Vector(new Vector(-0.2, 0, 0.8) * dSize + vecStartPoint);
+                Vector vecZ1 = new Vector(new Vector(0.2, 0, 0.8) * dIconSize + vecStartPoint);
+                Vector vecZ2 = new Vector(new Vector(-0.2, 0, 0.8) * dIconSize + vecStartPoint);
                 subCanvas.DrawLine(vecZ1, vecZ);
                 subCanvas.DrawLine(vecZ2, vecZ);
             }
@@ -83,8 +82,8 @@ namespace IXRANEX.Managed.DAFUL
             {
                 subCanvas.Color = Color.Blue;
                 subCanvas.DrawLine(vecOrigin, vecX);
-                Vector vecX1 = new Vector(new Vector(0.8, 0, 0.2) * dSize + vecStartPoint);
-                Vector vecX2 = new Vector(new Vector(0.8, 0, -0.2) * dSize + vecStartPoint);
+                Vector vecX1 = new Vector(new Vector(0.8, 0, 0.2) * dIconSize + vecStartPoint);
+                Vector vecX2 = new Vector(new Vector(0.8, 0, -0.2) * dIconSize + vecStartPoint);
                 subCanvas.DrawLine(vecX1, vecX);
                 subCanvas.DrawLine(vecX2, vecX);
             }
