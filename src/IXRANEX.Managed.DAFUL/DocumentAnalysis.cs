@@ -639,25 +639,25 @@ namespace IXRANEX.Managed.DAFUL
                 {
                     this.m_lstConfiguration = new List<Child<Configuration, LinkContainer.Update>>();
                 }
-                foreach (ObjectBase obj2 in base["NodalBody"])
+                foreach (ObjectBase obj in base["NodalBody"])
                 {
-                    InstanceContainer container = obj2 as InstanceContainer;
+                    InstanceContainer container = obj as InstanceContainer;
                     Document3D document = container.Instance.Assembly.OriginalDocument;
                     document.AddAssembly(container.Instance.Assembly);
                 }
-                foreach (ObjectBase obj3 in base["SubSystem"])
+                foreach (ObjectBase obj in base["SubSystem"])
                 {
-                    InstanceContainer container2 = obj3 as InstanceContainer;
-                    Document3D document2 = container2.Instance.Assembly.OriginalDocument;
-                    document2.AddAssembly(container2.Instance.Assembly);
+                    InstanceContainer container = obj as InstanceContainer;
+                    Document3D document = container.Instance.Assembly.OriginalDocument;
+                    document.AddAssembly(container.Instance.Assembly);
                 }
-                foreach (ObjectBase obj4 in base["Body"])
+                foreach (ObjectBase obj in base["Body"])
                 {
-                    InstanceContainer container3 = obj4 as InstanceContainer;
-                    if (container3 != null)
+                    InstanceContainer container = obj as InstanceContainer;
+                    if (container != null)
                     {
-                        Document3D document3 = container3.Instance.Assembly.OriginalDocument;
-                        document3.AddAssembly(container3.Instance.Assembly);
+                        Document3D document = container.Instance.Assembly.OriginalDocument;
+                        document.AddAssembly(container.Instance.Assembly);
                     }
                 }
                 if (m_lstConfiguration.Count > 1)
