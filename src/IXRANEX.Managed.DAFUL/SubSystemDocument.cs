@@ -563,29 +563,29 @@ namespace IXRANEX.Managed.DAFUL
 			else if (0 >= arBuild.Length)
 				throw new Exception(Resource.GetText("ID_MSG_CountOfBuilderArrayIsZero"));
 
-			int index = 0;
-			// Log( Count ) = index
-			double count = Math.Log10(arBuild.Length);
-			index = (int)count;
-			// Log( Count ) = index + 1
-			if (0 != count % 10.0)
-				index += 1;
-			else if (0 == count % 10.0 && 0== count)
-				index = 1;
+			int nNumFigure = 0;
+			// Log( Count ) = nNumFigure
+			double dLogCount = Math.Log10(arBuild.Length);
+			nNumFigure = (int)dLogCount;
+			// Log( Count ) = nNumFigure + 1
+			if (0 != dLogCount % 10.0)
+				nNumFigure += 1;
+			else if (0 == dLogCount % 10.0 && 0== dLogCount)
+				nNumFigure = 1;
 
-			if (3 > index)
-				index = 3;
+			if (3 > nNumFigure)
+				nNumFigure = 3;
 
 			this.m_lstCADImportBodyForCheckMass = new List<ObjectBase>();
 
-			Unit unit1 = GetCopyOfUnit();
-			Unit unit2 = GetCopyOfKernelUnit();
-			Unit.ConvertFactor cf = new Unit.ConvertFactor(unit2, unit1);
+			Unit docUnit = GetCopyOfUnit();
+			Unit kernelUnit = GetCopyOfKernelUnit();
+			Unit.ConvertFactor factor = new Unit.ConvertFactor(kernelUnit, docUnit);
 
-			cf.Dispose();
+			factor.Dispose();
 
-			unit1.Dispose();
-			unit2.Dispose();
+			docUnit.Dispose();
+			kernelUnit.Dispose();
 
 			string strName = Resource.GetText("ID_NAME_ImportedSolidBodyCore");
 			int ikey = 1;
@@ -598,7 +598,7 @@ namespace IXRANEX.Managed.DAFUL
 					Managed.CAD.Body cad = new Managed.CAD.Body(builderImport);
 
 					string strImportedName = INamedImpl.GetImportedCADBodyName(this, builderImport.NameAttribute, false);
-                    if ( string.IsNullOrEmpty(strImportedName)) strImportedName = GetNewEntityName(strName, true, index, ikey++); // for duplicate name check
+                    if ( string.IsNullOrEmpty(strImportedName)) strImportedName = GetNewEntityName(strName, true, nNumFigure, ikey++); // for duplicate name check
 
 					SolidBody pSolidBody = new SolidBody(strImportedName, cad);
 					pSolidBody.Initialize(this.InitialConvertFactor);
@@ -702,7 +702,7 @@ namespace IXRANEX.Managed.DAFUL
 				if (ob is IChangableAssembly)
 					( ob as IChangableAssembly ).RemoveDuplicatedReference();
 
-				InstanceContainer pInsCon = (InstanceContainer)(ob as InstanceContainer);
+				InstanceContainer pInsCon = ob as InstanceContainer;
 				if (pInsCon == null)
 					return false;
 
@@ -716,11 +716,11 @@ namespace IXRANEX.Managed.DAFUL
 					{
 						try
 						{
-                            ((AssembledBody)ob).PropertyOfAssembledBody.RecalcMassProperty();
+                            ab.PropertyOfAssembledBody.RecalcMassProperty();
 						}
 						finally
 						{
-                            ((AssembledBody)ob).PropertyOfAssembledBody.FailedRecalcMassOnDeserialization = false;
+                            ab.PropertyOfAssembledBody.FailedRecalcMassOnDeserialization = false;
 						}
 					}
 				}
@@ -729,14 +729,14 @@ namespace IXRANEX.Managed.DAFUL
 				lstOldRef.AddRange(pInsCon.Instance.References);
 
 				{
-					LinkedList<Reference> pDelegate = pInsCon.Instance.Assembly.Instantiate();
+					LinkedList<Reference> lstNewRef = pInsCon.Instance.Assembly.Instantiate();
 					int i = 0;
 					bool bNewAssm = true;
 					Reference pNewRef = null;
 					bool bChangedImportFileReference = false;
 
 					Dictionary<string, Reference> dicName = new Dictionary<string, Reference>();
-					foreach (Reference refObj in pDelegate)
+					foreach (Reference refObj in lstNewRef)
 					{
 						if (!dicName.ContainsKey(refObj.Name))
 							dicName.Add(refObj.Name, refObj);
@@ -782,7 +782,7 @@ namespace IXRANEX.Managed.DAFUL
 								{
 									if (pIso.Attributes.ContainsKey(@"AttributeNotDeleteFromNavigator"))
 									{
-										pNewRef = (Reference)dicName[strName];
+										pNewRef = dicName[strName];
 										bNewAssm = false;
 									}
 								}
@@ -1200,11 +1200,11 @@ namespace IXRANEX.Managed.DAFUL
 				lstOldInstance[i].Assembly = pAssm;
 
 				//file reference and Entity, Marker satisfied by substituting the binding key for each.
-				LinkedList<Reference> pDelegate = pAssm.Instantiate();
-				Reference[] arr = new Reference[pDelegate.Count];
+				LinkedList<Reference> lstNewRef = pAssm.Instantiate();
+				Reference[] arr = new Reference[lstNewRef.Count];
 				int j = 0;
 				Dictionary<string, ObjectBase> dicName = new Dictionary<string, ObjectBase>();
-				foreach (Reference refObj in pDelegate)
+				foreach (Reference refObj in lstNewRef)
 				{
 					arr[j++] = refObj;
 					dicName.Add(refObj.Name, refObj);
@@ -1216,7 +1216,7 @@ namespace IXRANEX.Managed.DAFUL
 					if (dicName.ContainsKey(refObj.Name))
 					{
 						ChangeRefData oldBinding = new ChangeRefData();
-						oldBinding.OldLink = ((ObjectBase)refObj).UntypedEventCore;
+						oldBinding.OldLink = refObj.UntypedEventCore;
 						oldBinding.NewLink = dicName[refObj.Name].UntypedEventCore;
 
 						dicOldBinding.Add(refObj, oldBinding);
@@ -1243,19 +1243,19 @@ namespace IXRANEX.Managed.DAFUL
 
 				foreach (Reference refObj in lstOldInstance[i].References)
 				{
-					((ObjectBase)refObj).DestroyObject();
+					refObj.DestroyObject();
 				}
 
 				lstOldInstance[i].References = arr;
 
-				InstanceContainer insCon = ((ObjectBase)lstOldInstance[i]).Owner as InstanceContainer;
+				InstanceContainer insCon = lstOldInstance[i].Owner as InstanceContainer;
 				foreach (Reference refObj in insCon.Instance.References)
 				{
-					((ObjectBase)refObj).raise_OnUpdate(refObj, new LinkEventArgs(NotifyReason.EntityAttributeChanged));
+					refObj.raise_OnUpdate(refObj, new LinkEventArgs(NotifyReason.EntityAttributeChanged));
 				}
-				((ObjectBase)insCon).LinkRequestUpdate(insCon, new LinkEventArgs(NotifyReason.DeleteEntity));
+				insCon.LinkRequestUpdate(insCon, new LinkEventArgs(NotifyReason.DeleteEntity));
 
-				Document3D doc = ((ObjectBase)insCon).Document as Document3D;
+				Document3D doc = insCon.Document as Document3D;
 
 				IEnumerable<string> iterCate = doc.Categories;
 				foreach (string strCategory in iterCate)
@@ -1268,7 +1268,7 @@ namespace IXRANEX.Managed.DAFUL
 						{
 							string strKey = navObj.GetModelNavigatorInformation();
 							if (strKey != null)
-								((Document)doc).raise_OnChildUpdated(obj, new DocumentEventArgs(strKey));
+								doc.raise_OnChildUpdated(obj, new DocumentEventArgs(strKey));
 						}
 					}
 				}
@@ -1302,8 +1302,8 @@ namespace IXRANEX.Managed.DAFUL
                 if (objGround != null)
                 {
                     Ground ground = objGround as Ground;
-                    ObjectBase objGrounCenterMarker = ground.Property.CenterMarker;
-                    if (objGrounCenterMarker == obj)
+                    ObjectBase objGroundCenterMarker = ground.Property.CenterMarker;
+                    if (objGroundCenterMarker == obj)
                         return true;
                 }
             }
@@ -1470,31 +1470,31 @@ namespace IXRANEX.Managed.DAFUL
 			//to set attribute "RigidOnly" to SolidBody in legacy beam group
 			if (m_dicCategory.ContainsKey(@"ContactGeometry"))
 			{
-				Dictionary<string, LinkedList<Child<ObjectBase, LinkContainer.Update>>> arrCategoryName
+				Dictionary<string, LinkedList<Child<ObjectBase, LinkContainer.Update>>> copyOfCategory
 						= new Dictionary<string, LinkedList<Child<ObjectBase, LinkContainer.Update>>>();
 				foreach (string strKey in m_dicCategory.Keys)
 				{
-					arrCategoryName.Add(strKey, m_dicCategory[strKey]);
+					copyOfCategory.Add(strKey, m_dicCategory[strKey]);
 				}
 				m_dicCategory.Clear();
-				LinkedList<Child<ObjectBase, LinkContainer.Update>> linkCIst = arrCategoryName[@"ContactGeometry"];
-				if (linkCIst.Count > 0)
+				LinkedList<Child<ObjectBase, LinkContainer.Update>> geomList = copyOfCategory[@"ContactGeometry"];
+				if (geomList.Count > 0)
 				{
-					arrCategoryName.Remove(@"ContactGeometry");
-					arrCategoryName.Remove(@"Region");
-					foreach (string strKey in arrCategoryName.Keys)
+					copyOfCategory.Remove(@"ContactGeometry");
+					copyOfCategory.Remove(@"Region");
+					foreach (string strKey in copyOfCategory.Keys)
 					{
-						m_dicCategory.Add(strKey, arrCategoryName[strKey]);
+						m_dicCategory.Add(strKey, copyOfCategory[strKey]);
 						if (strKey == @"NodalBody")
-							m_dicCategory.Add(@"Region", linkCIst);
+							m_dicCategory.Add(@"Region", geomList);
 					}
 				}
 				else
 				{
-					arrCategoryName.Remove(@"ContactGeometry");
-					foreach (string strKey in arrCategoryName.Keys)
+					copyOfCategory.Remove(@"ContactGeometry");
+					foreach (string strKey in copyOfCategory.Keys)
 					{
-						m_dicCategory.Add(strKey, arrCategoryName[strKey]);
+						m_dicCategory.Add(strKey, copyOfCategory[strKey]);
 					}
 				}
 			}
@@ -1558,12 +1558,12 @@ namespace IXRANEX.Managed.DAFUL
 									AttributeFacetRefinementBase pFacetRefi = null;
 									AttributeFacetRefinementBase.Copy(pGR, ref pFacetRefi);
 
-									string strProtects = AttributeFacetRefinementBase.GetXml(pFacetRefi);
+									string strDisplayXml = AttributeFacetRefinementBase.GetXml(pFacetRefi);
 
 									pFacetRefi.SetDefaultValue(null);
-									string strDefaults = AttributeFacetRefinementBase.GetXml(pFacetRefi);
+									string strMeshXml = AttributeFacetRefinementBase.GetXml(pFacetRefi);
 
-									(obj as SolidBody).Property.Geometry.SetGeometryRepresentation(strProtects, strDefaults, false);
+									(obj as SolidBody).Property.Geometry.SetGeometryRepresentation(strDisplayXml, strMeshXml, false);
 									(obj as SolidBody).Property.Geometry.UpdateBody(true);
 
 								}

@@ -116,10 +116,10 @@ namespace IXRANEX.Managed.DAFUL
         protected sealed override void OnPostMakeDocument(DocCreateInfo info)
         {
             base.OnPostMakeDocument(info);
-            DocCreateAnalysisInfo info2 = info as DocCreateAnalysisInfo;
-            if (info2 != null)
+            DocCreateAnalysisInfo analysisInfo = info as DocCreateAnalysisInfo;
+            if (analysisInfo != null)
             {
-                this.OnPostMakeDocumentImpl(info2);
+                this.OnPostMakeDocumentImpl(analysisInfo);
             }
         }
 
@@ -133,7 +133,7 @@ namespace IXRANEX.Managed.DAFUL
             this.UseIncrementTime = info.UseIncrementTime;
             if (typeof(IInterfaceSupport).IsInstanceOfType(this))
             {
-                ((IInterfaceSupport)(object)this).Initialize();
+                ((IInterfaceSupport)this).Initialize();
             }
             this.InitializeSimParam();
         }
@@ -149,21 +149,19 @@ namespace IXRANEX.Managed.DAFUL
                 }
                 if (!this.m_bSkipGravity)
                 {
-                    XmlAttribute node = writer.OwnerDocument.CreateAttribute("gravity");
+                    XmlAttribute attrGravity = writer.OwnerDocument.CreateAttribute("gravity");
                     if (this.Gravity != null)
                     {
-                        string str;
                         object[] objArray = new object[] { this.Gravity.Vector.X.ToString(CultureInfo.InvariantCulture), ", ", this.Gravity.Vector.Y.ToString(CultureInfo.InvariantCulture), ", ", this.Gravity.Vector.Z.ToString(CultureInfo.InvariantCulture) };
-                        str = string.Concat(objArray);
-                        node.Value = str;
-                        writer.Attributes.Append(node);
+                        attrGravity.Value = string.Concat(objArray);
+                        writer.Attributes.Append(attrGravity);
                     }
-                    XmlAttribute attribute2 = writer.OwnerDocument.CreateAttribute("use_increment_time");
-                    attribute2.Value = string.Format("{0}", this.UseIncrementTime ? "true" : "false");
-                    writer.Attributes.Append(attribute2);
-                    XmlAttribute attribute3 = writer.OwnerDocument.CreateAttribute("increment_time");
-                    attribute3.Value = string.Format(CultureInfo.InvariantCulture, "{0}", this.IncrementTime);
-                    writer.Attributes.Append(attribute3);
+                    XmlAttribute attrUseIncrementTime = writer.OwnerDocument.CreateAttribute("use_increment_time");
+                    attrUseIncrementTime.Value = string.Format("{0}", this.UseIncrementTime ? "true" : "false");
+                    writer.Attributes.Append(attrUseIncrementTime);
+                    XmlAttribute attrIncrementTime = writer.OwnerDocument.CreateAttribute("increment_time");
+                    attrIncrementTime.Value = string.Format(CultureInfo.InvariantCulture, "{0}", this.IncrementTime);
+                    writer.Attributes.Append(attrIncrementTime);
                 }
             }
         }
@@ -173,17 +171,17 @@ namespace IXRANEX.Managed.DAFUL
             base.SetData(reader);
             if (!this.m_bSkipGravity)
             {
-                XmlAttribute node = reader.Attributes["gravity"];
-                if (node == null)
+                XmlAttribute attrGravity = reader.Attributes["gravity"];
+                if (attrGravity == null)
                 {
                     throw new Exception(Resource.GetText("ID_MSG_XmlAttributeOfGravityIsNull"));
                 }
-                string s = node.Value;
-                if (s == null)
+                string strGravity = attrGravity.Value;
+                if (strGravity == null)
                 {
                     throw new Exception(Resource.GetText("ID_MSG_GravityStringIsNull"));
                 }
-                string[] strArray = s.Split(new char[] { ',' });
+                string[] strArray = strGravity.Split(new char[] { ',' });
                 if (3 != strArray.Length)
                 {
                     throw new Exception(Resource.GetText("ID_MSG_LengthOfGravityInformationIsNotThree"));
@@ -203,44 +201,44 @@ namespace IXRANEX.Managed.DAFUL
                 Vector gravity = new Vector(numArray[0], numArray[1], numArray[2]);
                 this.Gravity.Vector = gravity;
 
-                XmlAttribute attribute2 = reader.Attributes["use_increment_time"];
-                if (attribute2 == null)
+                XmlAttribute attrUseIncrementTime = reader.Attributes["use_increment_time"];
+                if (attrUseIncrementTime == null)
                 {
                     throw new Exception(Resource.GetText("ID_MSG_XmlAttributeOfIncrementTime"));
                 }
-                string str2 = attribute2.Value;
-                if (str2 == null)
+                string strUseIncrementTime = attrUseIncrementTime.Value;
+                if (strUseIncrementTime == null)
                 {
                     throw new Exception(Resource.GetText("ID_MSG_IncrementTimeIsNull"));
                 }
                 try
                 {
-                    System.Convert.ToBoolean(str2);
+                    System.Convert.ToBoolean(strUseIncrementTime);
                 }
                 catch
                 {
                     throw new Exception(Resource.GetText("ID_MSG_GravityValuesAreNotNumber"));
                 }
-                this.UseIncrementTime = System.Convert.ToBoolean(str2);
-                XmlAttribute attribute3 = reader.Attributes["increment_time"];
-                if (attribute3 == null)
+                this.UseIncrementTime = System.Convert.ToBoolean(strUseIncrementTime);
+                XmlAttribute attrIncrementTime = reader.Attributes["increment_time"];
+                if (attrIncrementTime == null)
                 {
                     throw new Exception(Resource.GetText("ID_MSG_XmlAttributeOfIncrementTime"));
                 }
-                string str3 = attribute3.Value;
-                if (str3 == null)
+                string strIncrementTime = attrIncrementTime.Value;
+                if (strIncrementTime == null)
                 {
                     throw new Exception(Resource.GetText("ID_MSG_IncrementTimeIsNull"));
                 }
                 try
                 {
-                    System.Convert.ToDouble(str3, CultureInfo.InvariantCulture);
+                    System.Convert.ToDouble(strIncrementTime, CultureInfo.InvariantCulture);
                 }
                 catch
                 {
                     throw new Exception(Resource.GetText("ID_MSG_GravityValuesAreNotNumber"));
                 }
-                this.IncrementTime = System.Convert.ToDouble(str3, CultureInfo.InvariantCulture);
+                this.IncrementTime = System.Convert.ToDouble(strIncrementTime, CultureInfo.InvariantCulture);
             }
         }
 
@@ -302,8 +300,8 @@ namespace IXRANEX.Managed.DAFUL
             {
                 UpdateSimulationConfigurationAddon addon = historySupport.HistoryManager.GetAddon(typeof(UpdateSimulationConfigurationAddon)) as UpdateSimulationConfigurationAddon;
                 IUpdateDocAddOn[] addOns = new IUpdateDocAddOn[] { addon };
-                List<Child<Configuration, LinkContainer.Update>> postValue = new List<Child<Configuration, LinkContainer.Update>>(this.m_lstConfiguration);
-                DocumentSimpleValueModifiedEvent<List<Child<Configuration, LinkContainer.Update>>>.DocumentSimpleValueModified(this, this, "m_lstConfiguration", postValue, addOns);
+                List<Child<Configuration, LinkContainer.Update>> preValue = new List<Child<Configuration, LinkContainer.Update>>(this.m_lstConfiguration);
+                DocumentSimpleValueModifiedEvent<List<Child<Configuration, LinkContainer.Update>>>.DocumentSimpleValueModified(this, this, "m_lstConfiguration", preValue, addOns);
             }
         }
 
@@ -319,14 +317,14 @@ namespace IXRANEX.Managed.DAFUL
             {
                 return dictionary;
             }
-            int num = 0;
-            bool[] array = new bool[dictionary.Count];
-            dictionary.Values.CopyTo(array, 0);
+            int index = 0;
+            bool[] arActive = new bool[dictionary.Count];
+            dictionary.Values.CopyTo(arActive, 0);
             Dictionary<Link<Scenario, LinkContainer.None, LinkContainer.Update, LinkContainer.None>, bool> dictionary2 = new Dictionary<Link<Scenario, LinkContainer.None, LinkContainer.Update, LinkContainer.None>, bool>();
-            foreach (nuint num2 in list)
+            foreach (nuint key in list)
             {
-                dictionary2.Add(new Link<Scenario, LinkContainer.None, LinkContainer.Update, LinkContainer.None>(this, ObjectBase.GetObjectByKey(num2) as Scenario), array[num]);
-                num++;
+                dictionary2.Add(new Link<Scenario, LinkContainer.None, LinkContainer.Update, LinkContainer.None>(this, ObjectBase.GetObjectByKey(key) as Scenario), arActive[index]);
+                index++;
             }
             return dictionary2;
         }
@@ -336,7 +334,7 @@ namespace IXRANEX.Managed.DAFUL
             List<nuint> eventArgs = new List<nuint>();
             foreach (Link<Scenario, LinkContainer.None, LinkContainer.Update, LinkContainer.None> link in this.m_dicSimulationScenarioToActive.Keys)
             {
-                nuint item = (nuint)((ObjectBase)link.Object).Key;
+                nuint item = link.Object.Key;
                 eventArgs.Add(item);
             }
             Dictionary<Link<Scenario, LinkContainer.None, LinkContainer.Update, LinkContainer.None>, bool> preValue = new Dictionary<Link<Scenario, LinkContainer.None, LinkContainer.Update, LinkContainer.None>, bool>(this.m_dicSimulationScenarioToActive);
@@ -459,7 +457,7 @@ namespace IXRANEX.Managed.DAFUL
             }
             smaterial = new ISO(base.GetNewEntityName("MAT"));
 
-            ((ObjectBase)smaterial).Initialize(base.InitialConvertFactor);
+            smaterial.Initialize(base.InitialConvertFactor);
 
             smaterial.Attributes.Add("AttributeNotDeleteFromNavigator", new AttributeNotDeleteFromNavigator());
             smaterial.Comment = Resource.GetText("ID_INFORM_UndeletableMaterial");
@@ -529,9 +527,9 @@ namespace IXRANEX.Managed.DAFUL
             if (typeof(ISpline).IsInstanceOfType(obj))
             {
                 List<IEventProvider> targetListForUpdate = obj.GetTargetListForUpdate();
-                foreach (IEventProvider provider2 in targetListForUpdate)
+                foreach (IEventProvider provider in targetListForUpdate)
                 {
-                    ObjectEventCore core = provider2 as ObjectEventCore;
+                    ObjectEventCore core = provider as ObjectEventCore;
                     if (core != null)
                     {
                         IMaterial material = core.Object as IMaterial;
@@ -571,20 +569,20 @@ namespace IXRANEX.Managed.DAFUL
                 return true;
             }
             List<IEventProvider> targetListForUpdate = obj.GetTargetListForUpdate();
-            foreach (IEventProvider provider2 in targetListForUpdate)
+            foreach (IEventProvider provider in targetListForUpdate)
             {
-                if (provider2 is ObjectEventCore)
+                if (provider is ObjectEventCore)
                 {
-                    if ((provider2 as ObjectEventCore).Object as Body != null)
+                    if ((provider as ObjectEventCore).Object as Body != null)
                     {
                         return false;
                     }
                     continue;
                 }
-                if (provider2 != null)
+                if (provider != null)
                 {
                     Type type = Type.GetType("IXRANEX.Managed.DAFUL.Beam.BeamInfo,VMDBeamGroup");
-                    if ((null != type) && type.IsInstanceOfType(provider2))
+                    if ((null != type) && type.IsInstanceOfType(provider))
                     {
                         return false;
                     }
@@ -641,25 +639,25 @@ namespace IXRANEX.Managed.DAFUL
                 {
                     this.m_lstConfiguration = new List<Child<Configuration, LinkContainer.Update>>();
                 }
-                foreach (ObjectBase obj2 in base["NodalBody"])
+                foreach (ObjectBase obj in base["NodalBody"])
                 {
-                    InstanceContainer container = obj2 as InstanceContainer;
+                    InstanceContainer container = obj as InstanceContainer;
                     Document3D document = container.Instance.Assembly.OriginalDocument;
                     document.AddAssembly(container.Instance.Assembly);
                 }
-                foreach (ObjectBase obj3 in base["SubSystem"])
+                foreach (ObjectBase obj in base["SubSystem"])
                 {
-                    InstanceContainer container2 = obj3 as InstanceContainer;
-                    Document3D document2 = container2.Instance.Assembly.OriginalDocument;
-                    document2.AddAssembly(container2.Instance.Assembly);
+                    InstanceContainer container = obj as InstanceContainer;
+                    Document3D document = container.Instance.Assembly.OriginalDocument;
+                    document.AddAssembly(container.Instance.Assembly);
                 }
-                foreach (ObjectBase obj4 in base["Body"])
+                foreach (ObjectBase obj in base["Body"])
                 {
-                    InstanceContainer container3 = obj4 as InstanceContainer;
-                    if (container3 != null)
+                    InstanceContainer container = obj as InstanceContainer;
+                    if (container != null)
                     {
-                        Document3D document3 = container3.Instance.Assembly.OriginalDocument;
-                        document3.AddAssembly(container3.Instance.Assembly);
+                        Document3D document = container.Instance.Assembly.OriginalDocument;
+                        document.AddAssembly(container.Instance.Assembly);
                     }
                 }
                 if (m_lstConfiguration.Count > 1)
@@ -755,7 +753,7 @@ namespace IXRANEX.Managed.DAFUL
         {
             get
             {
-                int num = 0;
+                int count = 0;
                 Configuration[] configurations = this.Configurations;
                 if (configurations != null)
                 {
@@ -763,11 +761,11 @@ namespace IXRANEX.Managed.DAFUL
                     {
                         if (configuration.TypeOfSimulation == Configuration.Simulation.MeshFreeLinearStatic)
                         {
-                            num++;
+                            count++;
                         }
                     }
                 }
-                return num;
+                return count;
             }
         }
 

@@ -315,11 +315,11 @@ namespace IXRANEX.Managed.DAFUL
             if (IsExistDefaultMaterial() == false)
             {
                 IMaterial material = this.GetDefaultMaterial();
-                foreach (ObjectBase load in this["Body"])
+                foreach (ObjectBase objBody in this["Body"])
                 {
-                    if (load is IXRANEX.Managed.CAD.Body)
+                    if (objBody is IXRANEX.Managed.CAD.Body)
                     {
-                        var body = load as IXRANEX.Managed.CAD.Body;
+                        var body = objBody as IXRANEX.Managed.CAD.Body;
                         if (body.Material == null)
                         {
                             body.Material = material;
@@ -358,9 +358,9 @@ namespace IXRANEX.Managed.DAFUL
 
 
                 // Attribute に変更があるものに対して個別の処理
-                foreach (var load in this["Body"])
+                foreach (var objBody in this["Body"])
                 {
-                    var attribBase = load as IXRANEX.Managed.IAttributeContainer;
+                    var attribBase = objBody as IXRANEX.Managed.IAttributeContainer;
                     if (attribBase != null)
                     {
                         // DFG Option 設定
@@ -375,21 +375,21 @@ namespace IXRANEX.Managed.DAFUL
                             IXRANEX.Managed.AttributeBase attrib = attribBase.Attributes["MeshFreeBody"];
                             attrib.OnDeserializationAttribute();
                         }
-                        if (attribBase.Attributes.ContainsKey("GeometryRepresentation") && load is IXRANEX.Managed.CAD.Body)
+                        if (attribBase.Attributes.ContainsKey("GeometryRepresentation") && objBody is IXRANEX.Managed.CAD.Body)
                         {
                             AttributeGeometryRepresentation arFaRe = (attribBase.Attributes["GeometryRepresentation"]) as AttributeGeometryRepresentation;
 
-                            AttributeFacetRefinementBase cms = null;
-                            IXRANEX.Managed.AttributeFacetRefinementBase.Copy(arFaRe, ref cms);
-                            string displayXml = IXRANEX.Managed.AttributeFacetRefinementBase.GetXml(cms);
+                            AttributeFacetRefinementBase facetRefinement = null;
+                            IXRANEX.Managed.AttributeFacetRefinementBase.Copy(arFaRe, ref facetRefinement);
+                            string displayXml = IXRANEX.Managed.AttributeFacetRefinementBase.GetXml(facetRefinement);
 
                             //meshAttr
-                            cms.SetDefaultValue(null);
-                            string meshXml = IXRANEX.Managed.AttributeFacetRefinementBase.GetXml(cms);
+                            facetRefinement.SetDefaultValue(null);
+                            string meshXml = IXRANEX.Managed.AttributeFacetRefinementBase.GetXml(facetRefinement);
                             //displayのmeshAttributeTagにDefaultValueのXMLにある<MESH_ATTR>を記述する。
-                            (load as IXRANEX.Managed.CAD.Body).SetGeometryRepresentation(displayXml, meshXml, false);
+                            (objBody as IXRANEX.Managed.CAD.Body).SetGeometryRepresentation(displayXml, meshXml, false);
                             //形状更新を呼ぶ
-                            (load as IXRANEX.Managed.CAD.Body).UpdateBody(true);
+                            (objBody as IXRANEX.Managed.CAD.Body).UpdateBody(true);
                         }
                         if (attribBase.Attributes.ContainsKey("Volume") == true)
                         {
@@ -564,7 +564,7 @@ namespace IXRANEX.Managed.DAFUL
         public override void Add(ObjectBase obj)
         {
             base.Add(obj);
-            IXRANEX.Managed.DAFUL.History.AddBodyToPartEvent.AddBodyToPart(this, (nuint)obj.Key);
+            IXRANEX.Managed.DAFUL.History.AddBodyToPartEvent.AddBodyToPart(this, obj.Key);
 
             // 部品Propertyが追加されたら、アセンブリをアップデートする。
             if ((obj is PartSetFace) || (obj is PartMarker) || (obj is PartSetCurveForEdges) || (obj is PartSetCurveForImport))
@@ -805,77 +805,77 @@ namespace IXRANEX.Managed.DAFUL
             string strDensityValue = string.Empty;
             string strMassPropType = string.Empty;
 
-            XmlNode node2 = nodeMassProperty.SelectSingleNode("Density");
-            if (null == node2)
+            XmlNode nodeDensity = nodeMassProperty.SelectSingleNode("Density");
+            if (null == nodeDensity)
             {
                 throw new Exception(Resource.GetText("ID_MSG_XmlNodeOfDensityIsNull"));
             }
-            strDensityValue = node2.InnerText;
+            strDensityValue = nodeDensity.InnerText;
 
-            XmlNode node3 = nodeMassProperty.SelectSingleNode("Mass");
-            if (null == node3)
+            XmlNode nodeMass = nodeMassProperty.SelectSingleNode("Mass");
+            if (null == nodeMass)
             {
                 throw new Exception(Resource.GetText("ID_MSG_XmlNodeOfMassIsNull"));
             }
-            strMassPropertyValue = node3.InnerText;
+            strMassPropertyValue = nodeMass.InnerText;
 
-            XmlNode node5 = nodeMassProperty.SelectSingleNode("Ixx");
-            if (null == node5)
+            XmlNode nodeIxx = nodeMassProperty.SelectSingleNode("Ixx");
+            if (null == nodeIxx)
             {
                 throw new Exception(Resource.GetText("ID_MSG_XmlNodeOfIxxIsNull"));
             }
-            strMomentOfInertiaValueXx = node5.InnerText;
+            strMomentOfInertiaValueXx = nodeIxx.InnerText;
 
-            XmlNode node6 = nodeMassProperty.SelectSingleNode("Iyy");
-            if (null == node6)
+            XmlNode nodeIyy = nodeMassProperty.SelectSingleNode("Iyy");
+            if (null == nodeIyy)
             {
                 throw new Exception(Resource.GetText("ID_MSG_XmlNodeOfIyyIsNull"));
             }
-            strMomentOfInertiaValueYy = node6.InnerText;
+            strMomentOfInertiaValueYy = nodeIyy.InnerText;
 
-            XmlNode node7 = nodeMassProperty.SelectSingleNode("Izz");
-            if (null == node7)
+            XmlNode nodeIzz = nodeMassProperty.SelectSingleNode("Izz");
+            if (null == nodeIzz)
             {
                 throw new Exception(Resource.GetText("ID_MSG_XmlNodeOfIzzIsNull"));
             }
-            strMomentOfInertiaValueZz = node7.InnerText;
+            strMomentOfInertiaValueZz = nodeIzz.InnerText;
 
-            XmlNode node8 = nodeMassProperty.SelectSingleNode("Ixy");
-            if (null == node8)
+            XmlNode nodeIxy = nodeMassProperty.SelectSingleNode("Ixy");
+            if (null == nodeIxy)
             {
                 throw new Exception(Resource.GetText("ID_MSG_XmlNodeOfIxyIsNull"));
             }
-            strMomentOfInertiaValueXy = node8.InnerText;
+            strMomentOfInertiaValueXy = nodeIxy.InnerText;
 
-            XmlNode node9 = nodeMassProperty.SelectSingleNode("Izx");
-            if (null == node9)
+            XmlNode nodeIzx = nodeMassProperty.SelectSingleNode("Izx");
+            if (null == nodeIzx)
             {
                 throw new Exception(Resource.GetText("ID_MSG_XmlNodeOfIzxIsNull"));
             }
-            strMomentOfInertiaValueZx = node9.InnerText;
+            strMomentOfInertiaValueZx = nodeIzx.InnerText;
 
-            XmlNode node10 = nodeMassProperty.SelectSingleNode("Iyz");
-            if (null == node10)
+            XmlNode nodeIyz = nodeMassProperty.SelectSingleNode("Iyz");
+            if (null == nodeIyz)
             {
                 throw new Exception(Resource.GetText("ID_MSG_XmlNodeOfIyzIsNull"));
             }
-            strMomentOfInertiaValueYz = node10.InnerText;
+            strMomentOfInertiaValueYz = nodeIyz.InnerText;
 
-            XmlNode node11 = nodeMassProperty.SelectSingleNode("MassCenter");
-            if (null == node11)
+            XmlNode nodeMassCenter = nodeMassProperty.SelectSingleNode("MassCenter");
+            if (null == nodeMassCenter)
             {
                 throw new Exception(Resource.GetText("ID_MSG_XmlNodeOfMassCenterIsNull"));
             }
 
-            string strMassCenter = node11.InnerText;
+            string strMassCenter = nodeMassCenter.InnerText;
 
             int pos = strMassCenter.IndexOf("<");
 
             strMassCenterValue = strMassCenter.Substring(pos);
 
 
-            XmlNode node12 = nodeMassProperty.SelectSingleNode("SolidPropertyType");
-            strMassPropType = node12.InnerText;
+            XmlNode nodeSolidPropertyType = nodeMassProperty.SelectSingleNode("SolidPropertyType");
+            strMassPropType = nodeSolidPropertyType.InnerText;
 
             if (this.Equals(this.MassPropertyInfo.Density, strDensityValue) == false)
             {
@@ -1144,24 +1144,24 @@ namespace IXRANEX.Managed.DAFUL
                                     XmlDocument doc = new XmlDocument();
                                     doc.LoadXml(info);
                                     XmlNode root = doc.SelectSingleNode("EntityInfo");
-                                    XmlNodeList rooot = null;
-                                    string null_object = null;
+                                    XmlNodeList entityNodes = null;
+                                    string strEntityName = null;
                                     foreach (XmlNode group in doc.SelectNodes("EntityInfo/GroupInfo"))
                                     {
-                                        rooot = group.SelectNodes("EntityInfo");
-                                        foreach (XmlNode n_oiko in rooot)
+                                        entityNodes = group.SelectNodes("EntityInfo");
+                                        foreach (XmlNode entityNode in entityNodes)
                                         {
-                                            null_object = n_oiko.Attributes["name"].Value;
-                                            null_object = null_object.Substring(null_object.LastIndexOf("/") + 1);
-                                            if ((obj as INamed).Name == null_object)
+                                            strEntityName = entityNode.Attributes["name"].Value;
+                                            strEntityName = strEntityName.Substring(strEntityName.LastIndexOf("/") + 1);
+                                            if ((obj as INamed).Name == strEntityName)
                                             {
-                                                if (rooot.Count == 1)
+                                                if (entityNodes.Count == 1)
                                                 {
                                                     root.RemoveChild(group);
                                                 }
                                                 else
                                                 {
-                                                    group.RemoveChild(n_oiko);
+                                                    group.RemoveChild(entityNode);
                                                 }
 
                                                 info = doc.InnerXml;
@@ -1201,14 +1201,12 @@ namespace IXRANEX.Managed.DAFUL
             List<ObjectBase> enabled = new List<ObjectBase>();
 
             uint count = 0;
-            IEnable enb = null;
             foreach (ObjectBase body in bodys)
             {
                 IEnable en = body as IEnable;
-                enb = en;
                 if (en != null)
                 {
-                    if (enb.Enabled == true)
+                    if (en.Enabled == true)
                     {
                         enabled.Add(body);
                         count++;
@@ -1639,7 +1637,7 @@ namespace IXRANEX.Managed.DAFUL
 
                     List<IXRANEX.Managed.VectorBase> plstPos = new List<IXRANEX.Managed.VectorBase>();
                     List<IXRANEX.Managed.OMatrix> plstOri = new List<IXRANEX.Managed.OMatrix>();
-                    List<double> plstParVol = new List<double>();
+                    List<double> plstParMass = new List<double>();
 
                     double totalVol = 0.0;
 
@@ -1649,11 +1647,11 @@ namespace IXRANEX.Managed.DAFUL
                         {
                             IXRANEX.Managed.CAD.Body pm = p as IXRANEX.Managed.CAD.Body;
                             // Initialize out parameters.
-                            double dVolume = 0.0;
+                            double dMass = 0.0;
                             TMatrix tmCenter = new TMatrix();
 
                             double[] arMomentOfInertia = new double[6];
-                            double dArea = 0.0;
+                            double dVolume = 0.0;
                             bool catcheMassException = false;
                             bool calculatedLastMassException = false;
                             if (pm.Attributes.ContainsKey("SkipException") == true && pm.Attributes["SkipException"] is IXRANEX.Managed.AttributeValue<bool>)
@@ -1662,7 +1660,7 @@ namespace IXRANEX.Managed.DAFUL
                             }
                             if (MassPropertyType.Density == this.SolidPropertyType)
                             {
-                                pm.CalculateMassProperty(ref dVolume, ref dArea, ref tmCenter, ref arMomentOfInertia, ref calculatedLastMassException, this.Density.Value, true);
+                                pm.CalculateMassProperty(ref dMass, ref dVolume, ref tmCenter, ref arMomentOfInertia, ref calculatedLastMassException, this.Density.Value, true);
                             }
                             else if (MassPropertyType.Solid == SolidPropertyType)
                             {
@@ -1671,7 +1669,7 @@ namespace IXRANEX.Managed.DAFUL
                                 {
                                     material = doc.GetDefaultMaterial();
                                 }
-                                pm.CalculateMassProperty(ref dVolume, ref dArea, ref tmCenter, ref arMomentOfInertia, ref calculatedLastMassException, material.DensityValue, true);
+                                pm.CalculateMassProperty(ref dMass, ref dVolume, ref tmCenter, ref arMomentOfInertia, ref calculatedLastMassException, material.DensityValue, true);
                             }
 
                             if (catcheMassException == false)
@@ -1689,7 +1687,7 @@ namespace IXRANEX.Managed.DAFUL
                                 }
                             }
 
-                            if (dVolume < (1e-100))
+                            if (dMass < (1e-100))
                             {
                                 --nSizeBody;
                             }
@@ -1707,8 +1705,8 @@ namespace IXRANEX.Managed.DAFUL
 
                                 plstOri.Add(omtx);
 
-                                plstParVol.Add(dVolume);
-                                totalVol += dArea;
+                                plstParMass.Add(dMass);
+                                totalVol += dVolume;
 
                             }
                         }
@@ -1728,7 +1726,7 @@ namespace IXRANEX.Managed.DAFUL
                             return;
                         }
                         MultiBodyCalculation.GetTotalMassInertiaForAseembledBody(
-                                                     plstPos, plstOri, plstParVol, nSizeBody,
+                                                     plstPos, plstOri, plstParMass, nSizeBody,
                                                      ref ret);
                     }
                     else
