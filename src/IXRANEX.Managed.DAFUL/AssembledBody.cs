@@ -604,7 +604,7 @@ namespace IXRANEX.Managed.DAFUL
 					return false;
 				}
 
-				UIntPtr u = (UIntPtr) marker.Key;
+				UIntPtr u = marker.Key;
 				String keyValue = "0x" + u.ToUInt64().ToString("X");
 				xmlEleChild.SetAttribute( "display_key", keyValue );
 				xmlEle.AppendChild( xmlEleChild );
@@ -674,7 +674,7 @@ namespace IXRANEX.Managed.DAFUL
 			xmlEle.SetAttribute( "type", typeName );
 			xmlEle.SetAttribute( "use_name", "name" );
 
-			UIntPtr u = (UIntPtr) this.Key;
+			UIntPtr u = this.Key;
 			String keyString = "0x" + u.ToUInt64().ToString("X");
 			if ( keyString == null || keyString.Equals( String.Empty ) )
 			{

@@ -96,7 +96,7 @@ namespace IXRANEX.Managed.DAFUL
 
 			if (body != null)
 			{
-				string strId = "0x" + ((UIntPtr)body.Key).ToUInt64().ToString("X");
+				string strId = "0x" + body.Key.ToUInt64().ToString("X");
 				string strType = body.GetType().Name;
 
 

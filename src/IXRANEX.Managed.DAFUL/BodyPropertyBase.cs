@@ -479,7 +479,7 @@ namespace IXRANEX.Managed.DAFUL
                             (Document as Document3D).ChildRemove(aMarker, strInfo);
                         }
 
-                        try { sm = (SymmetricManager)SymmetricManagers[aMarker.NonSymmetricName]; }
+                        try { sm = SymmetricManagers[aMarker.NonSymmetricName]; }
                         catch(System.Exception)
                         {
                             return;

@@ -245,7 +245,7 @@ namespace IXRANEX.Managed.DAFUL
                 xmlEle.AppendChild(xmlGroupEle);
                 if (pty.Markers.Count > 0)
                 {
-                    NamedObjectDictionary<Marker> arMarkers = (NamedObjectDictionary<Marker>)pty.Markers;
+                    NamedObjectDictionary<Marker> arMarkers = pty.Markers;
                     foreach (Marker marker in arMarkers)
                     {
                         if (!GetGeneralMarkerInfo(xmlDom, xmlGroupEle, marker))

@@ -130,7 +130,7 @@ namespace IXRANEX.Managed.DAFUL
 
 			if (null != b)
 			{
-				return "Solid(" + ((UIntPtr)b.Key).ToUInt64().ToString() + ")";
+				return "Solid(" + b.Key.ToUInt64().ToString() + ")";
 			}
 
 			return base.GetUnnamedObjectName(obUnnamed);

@@ -162,7 +162,7 @@ namespace IXRANEX.Managed.DAFUL
         {
             get
             {
-                if ((this.m_ObjectCollection != null) && ((Collections.LinkCollection<ObjectBase, Link<ObjectBase, ObjectBase.Update, ObjectBase.Destroy, ObjectBase.None>, List<Link<ObjectBase, ObjectBase.Update, ObjectBase.Destroy, ObjectBase.None>>>)this.m_ObjectCollection).Count <= 0)
+                if ((this.m_ObjectCollection != null) && this.m_ObjectCollection.Count <= 0)
                 {
                     return new ObjectBase[0];
                 }
@@ -174,10 +174,10 @@ namespace IXRANEX.Managed.DAFUL
 
             set
             {
-                ((Collections.LinkCollection<ObjectBase, Link<ObjectBase, ObjectBase.Update, ObjectBase.Destroy, ObjectBase.None>, List<Link<ObjectBase, ObjectBase.Update, ObjectBase.Destroy, ObjectBase.None>>>)this.m_ObjectCollection).Clear();
+                this.m_ObjectCollection.Clear();
                 foreach (ObjectBase ob in value)
                 {
-                    ((Collections.LinkCollection<ObjectBase, Link<ObjectBase, ObjectBase.Update, ObjectBase.Destroy, ObjectBase.None>, List<Link<ObjectBase, ObjectBase.Update, ObjectBase.Destroy, ObjectBase.None>>>)this.m_ObjectCollection).Add(ob);
+                    this.m_ObjectCollection.Add(ob);
                 }
             }
         }
@@ -186,12 +186,12 @@ namespace IXRANEX.Managed.DAFUL
         #region 型登録・問い合わせ・実行
         public void AddObject(   ObjectBase ob   )
         {
-            ((Collections.LinkCollection<ObjectBase, Link<ObjectBase, ObjectBase.Update, ObjectBase.Destroy, ObjectBase.None>, List<Link<ObjectBase, ObjectBase.Update, ObjectBase.Destroy, ObjectBase.None>>>)this.m_ObjectCollection).Add(ob);
+            this.m_ObjectCollection.Add(ob);
         }   
 
         public bool RemoveObject(   ObjectBase ob   )
         {
-            return ((Collections.LinkCollection<ObjectBase, Link<ObjectBase, ObjectBase.Update, ObjectBase.Destroy, ObjectBase.None>, List<Link<ObjectBase, ObjectBase.Update, ObjectBase.Destroy, ObjectBase.None>>>)this.m_ObjectCollection).Remove(ob);
+            return this.m_ObjectCollection.Remove(ob);
         }   
 
         public static void AddAction(GroupActionBase action)

@@ -59,7 +59,7 @@ namespace IXRANEX.Managed.DAFUL
 		{
 			// ParentConnectableが親、自分がOwnerの時に、親が先に消滅した場合は、Ownerのみの消滅で処理を行うようにする
 			DestroyEventArgs DestrArg = arg as DestroyEventArgs;
-			if( ( this.ParentConnectable != objNotifier ) && ( DestrArg != null ) && ( (int)DestroyType.WithoutOwner == (int)(DestroyType)DestrArg.Type ) )
+			if( ( this.ParentConnectable != objNotifier ) && ( DestrArg != null ) && ( (int)DestroyType.WithoutOwner == (int)DestrArg.Type ) )
 			{
 				// 親を削除して、親ごと消される場合には消滅しない
 				// 親を消してしまうと不整合が発生するので、親を消す前にMarkerの所有者を消しておくべき
@@ -164,7 +164,7 @@ namespace IXRANEX.Managed.DAFUL
 				}
 				// WithOwner、Onlyの場合に、Bodyの所有する場合には、Deleteをさせない
 				// Ownerから削除命令が来る場合も、しない。
-				if( ( (int)DestroyType.WithOwner == (int)DtEvArg.Type ) || ( (int)DestroyType.WithoutOwner == (int)(DestroyType)DtEvArg.Type ) )
+				if( ( (int)DestroyType.WithOwner == (int)DtEvArg.Type ) || ( (int)DestroyType.WithoutOwner == (int)DtEvArg.Type ) )
 				{
 					if( typeof( BodyProperty ).IsInstanceOfType( this.Owner ) || typeof( SwitchableBody ).IsInstanceOfType( this.Owner ) )
 					{
@@ -192,7 +192,7 @@ namespace IXRANEX.Managed.DAFUL
 					return;
 				}
 			}
-			if( ( ( OriDtEvArg != null && (int)DestroyType.WithOwner == (int)(DestroyType)OriDtEvArg.Type ) || ( arg != null && (int)NotifyReason.ConnectState == (int)arg.Reason ) ) &&
+			if( ( ( OriDtEvArg != null && (int)DestroyType.WithOwner == (int)OriDtEvArg.Type ) || ( arg != null && (int)NotifyReason.ConnectState == (int)arg.Reason ) ) &&
 				( objNotifier != null ) )
 			{
 				if( ( typeof( DirectionLink ).Equals( objNotifier.GetType() ) || typeof( PointLink ).Equals( objNotifier.GetType() ) ) )
@@ -274,7 +274,7 @@ namespace IXRANEX.Managed.DAFUL
                     {
                         if ("" == caEle.GetAttribute("display_key"))
                         {
-                            nuint nukKey = (nuint)((ObjectBase)namParent).Key;
+                            nuint nukKey = ((ObjectBase)namParent).Key;
                             //16進数で保存のため
                             String key = "0x" + ((UIntPtr)nukKey).ToUInt64().ToString("X");
                             if (key == null || key.Equals(""))
@@ -351,14 +351,14 @@ namespace IXRANEX.Managed.DAFUL
                 }
                 else if (this.ParentConnectable is IConnectable)
                 {
-                    IConnectable icParent = (IConnectable)this.ParentConnectable;
+                    IConnectable icParent = this.ParentConnectable;
                     if (icParent.ConnectableBody == null)
                     {
                         return UIntPtr.Zero;
                     }
-                    return (nuint)icParent.ConnectableBody.Key;
+                    return icParent.ConnectableBody.Key;
                 }
-                return (nuint)((ObjectBase)this.ParentConnectable).Key;   //バーチャルメンバー・バーチャルポイント
+                return ((ObjectBase)this.ParentConnectable).Key;   //バーチャルメンバー・バーチャルポイント
             }
         }
         #endregion

@@ -46,7 +46,7 @@ namespace IXRANEX.Managed.DAFUL
                 XmlTextWriter xmlTextWriter = new XmlTextWriter( memoryStream, System.Text.Encoding.UTF8 );
                 memoryStream.Seek( 0, SeekOrigin.Begin );
                 TextReader textReader = new StreamReader( memoryStream );
-                String stemp = (String)textReader.ReadToEnd();
+                String stemp = textReader.ReadToEnd();
 
                 xmlTextWriter.Close();
 

@@ -438,14 +438,14 @@ namespace IXRANEX.Managed.DAFUL
                     return false;
                 if (bHasChild)
                 {
-                    XmlElement connectorsBranch = xmlDom.CreateElement("GroupInfo") as XmlElement;
+                    XmlElement connectorsBranch = xmlDom.CreateElement("GroupInfo");
                     connectorsBranch.SetAttribute("type", "Bodies");
                     connectorsBranch.SetAttribute("use_name", "type");
                     foreach (IConnectable connector in Connectors)
                     {
                         if (connector != null && connector is INavigatorItem)
                         {
-                            XmlElement connectorBranch = xmlDom.CreateElement("EntityInfo") as XmlElement;
+                            XmlElement connectorBranch = xmlDom.CreateElement("EntityInfo");
                             (connector as INavigatorItem).GetModelNavigatorInformationBase(xmlDom, connectorBranch, false);
                             connectorsBranch.AppendChild(connectorBranch);
                         }
@@ -454,15 +454,15 @@ namespace IXRANEX.Managed.DAFUL
                     xmlEle.AppendChild(connectorsBranch);
 
                     XmlElement markerBranch;
-                    XmlElement markerGroup = xmlDom.CreateElement("GroupInfo") as XmlElement;
+                    XmlElement markerGroup = xmlDom.CreateElement("GroupInfo");
                     markerGroup.SetAttribute("name", "Marker");
                     markerGroup.SetAttribute("type", typeof(Marker).ToString());
                     markerGroup.SetAttribute("use_name", "name");
                     if (Markers != null && Markers.Count > 0)
                     {
-                        foreach (Marker item in (Markers as NamedObjectDictionary<Marker>))
+                        foreach (Marker item in Markers)
                         {
-                            markerBranch = xmlDom.CreateElement("EntityInfo") as XmlElement;
+                            markerBranch = xmlDom.CreateElement("EntityInfo");
                             if (item.GetModelNavigatorInformationBase(xmlDom, markerBranch, true))
                                 markerGroup.AppendChild(markerBranch);
                         }
@@ -489,7 +489,7 @@ namespace IXRANEX.Managed.DAFUL
                 int i = 0;
                 foreach (var item in m_lstLnkConnectable)
                 {
-                    newConnectors[i++] = item.Object as IConnectable;
+                    newConnectors[i++] = item.Object;
                 }
                 return newConnectors;
             }
@@ -542,7 +542,7 @@ namespace IXRANEX.Managed.DAFUL
                 {
                     foreach (var item in value)
                     {
-                        Document doc = Document as Document;
+                        Document doc = Document;
                         ObjectBase ob = doc.Find(item);
                         IConnectable connectable = ob as IConnectable;
                         this.AddConnectableObject(connectable);
