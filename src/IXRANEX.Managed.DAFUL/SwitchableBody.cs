@@ -203,17 +203,17 @@ namespace IXRANEX.Managed.DAFUL
 
                     string strResult = null;
                     SymmetricManager sm = null;
-                    SymmetricType mt = (m.Owner as INamed).Name.GetSymmetricTypeFromName();
-                    SymmetricType nst = m.Name.GetSymmetricTypeFromName();
+                    SymmetricType stOwnerType = (m.Owner as INamed).Name.GetSymmetricTypeFromName();
+                    SymmetricType stMarkerType = m.Name.GetSymmetricTypeFromName();
 
-                    if (mt == SymmetricType.NonSymmetric && nst == SymmetricType.NonSymmetric)
+                    if (stOwnerType == SymmetricType.NonSymmetric && stMarkerType == SymmetricType.NonSymmetric)
                     {
                         Markers.Remove(m);
                         strResult = m.GetModelNavigateorRenameRemoveInfo();
                         if ((strResult != null && !strResult.Trim().Equals(string.Empty)))
                             (Document as Document3D).ChildRemove(m, strResult);
                     }
-                    else if (mt == SymmetricType.NonSymmetric && nst != SymmetricType.NonSymmetric)
+                    else if (stOwnerType == SymmetricType.NonSymmetric && stMarkerType != SymmetricType.NonSymmetric)
                     {
                         Markers.Remove(m);
                         strResult = m.GetModelNavigateorRenameRemoveInfo();
@@ -247,7 +247,7 @@ namespace IXRANEX.Managed.DAFUL
                                 (Document as Document3D).ChildRemove(sm, strResult);
                         }
                     }
-                    else if (mt != SymmetricType.NonSymmetric && nst == SymmetricType.NonSymmetric)
+                    else if (stOwnerType != SymmetricType.NonSymmetric && stMarkerType == SymmetricType.NonSymmetric)
                     {
                         // Currently Connectble Object를 삭제하였을 경우
                         try
@@ -260,11 +260,11 @@ namespace IXRANEX.Managed.DAFUL
                             if ((strResult != null && !strResult.Trim().Equals(string.Empty)))
                                 (Document as Document3D).ChildRemove(m, strResult);
                             SwitchableBody sb = null;
-                            if (mt.Equals(SymmetricType.Left))
+                            if (stOwnerType.Equals(SymmetricType.Left))
                             {
                                 sb = sm.Right as SwitchableBody;
                             }
-                            else if(mt.Equals(SymmetricType.Right))
+                            else if(stOwnerType.Equals(SymmetricType.Right))
                             {
                                 sb = sm.Left as SwitchableBody;
                             }
@@ -844,8 +844,8 @@ namespace IXRANEX.Managed.DAFUL
 
             bool rollback = false;
             string[] strOriginConnList = this.ConnectableObjectNames;
-            SortedSet<string> ss1 = new SortedSet<string>();
-            SortedSet<string> ss2 = new SortedSet<string>();
+            SortedSet<string> ssOriginNames = new SortedSet<string>();
+            SortedSet<string> ssTemplateNames = new SortedSet<string>();
             if (strOriginConnList.Length != strBodies.Length)
                 rollback = true;
             else
@@ -855,20 +855,20 @@ namespace IXRANEX.Managed.DAFUL
 
                 foreach (var item in strOriginConnList)
                 {
-                    ss1.Add(item);
+                    ssOriginNames.Add(item);
                 }
 
                 foreach (var item in strBodies)
                 {
-                    ss2.Add(item);
+                    ssTemplateNames.Add(item);
                 }
 
-                foreach (var item in ss1)
+                foreach (var item in ssOriginNames)
                 {
                     BeforeB += item;
                 }
 
-                foreach (var item in ss2)
+                foreach (var item in ssTemplateNames)
                 {
                     AfterB += item;
                 }
