@@ -352,7 +352,7 @@ namespace IXRANEX.Managed.DAFUL
 		}
 
 		#region interface IMassProp
-		void IMassProp.GetMassProp( ref Double dMass, VectorBase vecCenterPosition, OMatrix vecOrientation, Double[] arTensor, bool bGlobal )
+		void IMassProp.GetMassProp( ref Double dMass, VectorBase vecCenterPosition, OMatrix matOrientation, Double[] arTensor, bool bGlobal )
 		{
 			dMass = PropertyOfAssembledBody.Mass.Value;
 
@@ -362,17 +362,17 @@ namespace IXRANEX.Managed.DAFUL
 			vecCenterPosition.Z = vecCenter.Z;
 
 			OMatrix matOrient = this.PropertyOfAssembledBody.CenterMarker.Orientation;
-			vecOrientation.XVector.X = matOrient.XVector.X;
-			vecOrientation.XVector.Y = matOrient.XVector.Y;
-			vecOrientation.XVector.Z = matOrient.XVector.Z;
+			matOrientation.XVector.X = matOrient.XVector.X;
+			matOrientation.XVector.Y = matOrient.XVector.Y;
+			matOrientation.XVector.Z = matOrient.XVector.Z;
 
-			vecOrientation.YVector.X = matOrient.YVector.X;
-			vecOrientation.YVector.Y = matOrient.YVector.Y;
-			vecOrientation.YVector.Z = matOrient.YVector.Z;
+			matOrientation.YVector.X = matOrient.YVector.X;
+			matOrientation.YVector.Y = matOrient.YVector.Y;
+			matOrientation.YVector.Z = matOrient.YVector.Z;
 
-			vecOrientation.ZVector.X = matOrient.ZVector.X;
-			vecOrientation.ZVector.Y = matOrient.ZVector.Y;
-			vecOrientation.ZVector.Z = matOrient.ZVector.Z;
+			matOrientation.ZVector.X = matOrient.ZVector.X;
+			matOrientation.ZVector.Y = matOrient.ZVector.Y;
+			matOrientation.ZVector.Z = matOrient.ZVector.Z;
 
 			Double[] arInertia = this.PropertyOfAssembledBody.MomentOfInertiaValue;
 			if ( !bGlobal )
@@ -410,7 +410,7 @@ namespace IXRANEX.Managed.DAFUL
 			}
 		}
 
-		void IMassProp.SetMassProp( Double dMass, VectorBase vecCenterPosition, OMatrix vecOrientation, Double[] arTensor, bool bGlobal )
+		void IMassProp.SetMassProp( Double dMass, VectorBase vecCenterPosition, OMatrix matOrientation, Double[] arTensor, bool bGlobal )
 		{
 			PropertyOfAssembledBody.SolidMassPropertyType = SolidBodyProperty.MassPropertyType.User;
 			this.PropertyOfAssembledBody.Mass.Value = dMass;
@@ -421,17 +421,17 @@ namespace IXRANEX.Managed.DAFUL
 			vecCenter.Z = vecCenterPosition.Z;
 
 			OMatrix matOrient = this.PropertyOfAssembledBody.CenterMarker.Orientation;
-			matOrient.XVector.X = vecOrientation.XVector.X;
-			matOrient.XVector.Y = vecOrientation.XVector.Y;
-			matOrient.XVector.Z = vecOrientation.XVector.Z;
+			matOrient.XVector.X = matOrientation.XVector.X;
+			matOrient.XVector.Y = matOrientation.XVector.Y;
+			matOrient.XVector.Z = matOrientation.XVector.Z;
 
-			matOrient.YVector.X = vecOrientation.YVector.X;
-			matOrient.YVector.Y = vecOrientation.YVector.Y;
-			matOrient.YVector.Z = vecOrientation.YVector.Z;
+			matOrient.YVector.X = matOrientation.YVector.X;
+			matOrient.YVector.Y = matOrientation.YVector.Y;
+			matOrient.YVector.Z = matOrientation.YVector.Z;
 
-			matOrient.ZVector.X = vecOrientation.ZVector.X;
-			matOrient.ZVector.Y = vecOrientation.ZVector.Y;
-			matOrient.ZVector.Z = vecOrientation.ZVector.Z;
+			matOrient.ZVector.X = matOrientation.ZVector.X;
+			matOrient.ZVector.Y = matOrientation.ZVector.Y;
+			matOrient.ZVector.Z = matOrientation.ZVector.Z;
 
 			PropertyOfAssembledBody.CenterMarker.LinkRequestUpdate( null, new LinkEventArgs( NotifyReason.Transform ) );
 
@@ -509,9 +509,9 @@ namespace IXRANEX.Managed.DAFUL
 					if ( this.PropertyOfAssembledBody.Markers.Count > 0 )
 					{
 						Collections.NamedObjectDictionary<Marker> markers = this.PropertyOfAssembledBody.Markers;
-						foreach ( Marker strObj in markers )
+						foreach ( Marker marker in markers )
 						{
-							if ( !GetGeneralMarkerInfo( xmlDom, xmlEleChild1, strObj ) )
+							if ( !GetGeneralMarkerInfo( xmlDom, xmlEleChild1, marker ) )
 							{
 								return false;
 							}
@@ -814,10 +814,10 @@ namespace IXRANEX.Managed.DAFUL
 				listMarkers.AddRange( list );
 			}
 
-			List<IEventProvider> list1 = new List<IEventProvider>();
-			list1.AddRange( targetList );
-			list1.AddRange( listMarker );
-			list1.AddRange( listMarkers );
+			List<IEventProvider> listResult = new List<IEventProvider>();
+			listResult.AddRange( targetList );
+			listResult.AddRange( listMarker );
+			listResult.AddRange( listMarkers );
 
 			List<ObjectBase> objList = new List<ObjectBase>();
 			objList.Add( this.PropertyOfAssembledBody );
@@ -828,11 +828,11 @@ namespace IXRANEX.Managed.DAFUL
 			{
 				if ( !objList.Contains( obj ) && !obj.SkipUpdateObjectImpl() )
 				{
-					list1.Add( obj );
+					listResult.Add( obj );
 				}
 			}
 
-			return list1;
+			return listResult;
 
 		}
 

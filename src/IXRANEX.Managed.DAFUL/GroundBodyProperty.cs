@@ -138,14 +138,14 @@ namespace IXRANEX.Managed.DAFUL
 
 		private void CalcMassProperty(Body body)
 		{
-			double dvm = 0.0;
+			double mass = 0.0;
 			TMatrix pos = new TMatrix();
 			double[] Iv = new double[3];
 			double volume = 0.0;
 			bool bClockWise = false;
 			try
 			{
-				body.CalculateMassProperty(ref dvm, ref volume, ref pos, ref Iv, ref bClockWise);
+				body.CalculateMassProperty(ref mass, ref volume, ref pos, ref Iv, ref bClockWise);
 			}
             catch (Body.CalculateMassPropertyExeption ex)
 			{

@@ -90,9 +90,9 @@ namespace IXRANEX.Managed.DAFUL
                         continue;
                     }
 
-                    foreach (Marker var in rb.PropertyOfAssembledBody.Markers)
+                    foreach (Marker marker in rb.PropertyOfAssembledBody.Markers)
                     {
-                        if (var.Name.Equals(strMarName))
+                        if (marker.Name.Equals(strMarName))
                         {
                             string strErrorHeader = IXRANEX.Managed.Utility.Resource.GetText("ID_CAPTION_ERROR");
                             string strFormat = IXRANEX.Managed.Utility.Resource.GetText("ID_ERR_EntityNameInAssemblyBody");
