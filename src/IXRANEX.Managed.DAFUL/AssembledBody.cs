@@ -957,8 +957,7 @@ namespace IXRANEX.Managed.DAFUL
                 throw new Exception( "The Document type object can not be converted to DocumentAnalysis type" );
             }
 
-			var res = simConf.GetToolkitSetting( "BodyAnalysisSetting" ) as BodyAnalysisSetting;
-			return res;
+			return simConf.GetToolkitSetting( "BodyAnalysisSetting" ) as BodyAnalysisSetting;
 		}
 
 		private void InitAnlaysisSetting()

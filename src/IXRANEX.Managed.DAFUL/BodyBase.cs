@@ -354,8 +354,7 @@ namespace IXRANEX.Managed.DAFUL
 		{
 			get 
 			{
-				List<IXRANEX.Managed.CAD.Body> body = new List<IXRANEX.Managed.CAD.Body>();
-				return body;
+				return new List<IXRANEX.Managed.CAD.Body>();
 			}
 		}
 

@@ -222,8 +222,7 @@ namespace IXRANEX.Managed.DAFUL
             int nStokeCount = arnLevel.Length;
             for ( int nStroke = 0; nStroke < nStokeCount; ++nStroke )
                 --arnLevel[ nStroke ];      // infoの値は１から始まるが、EOSHALでは０から始まっている
-            DFMFUIInfo info = new DFMFUIInfo( nNode, arnLevel );
-            return info;
+            return new DFMFUIInfo( nNode, arnLevel );
         }
         // Mode情報
         public double Eigenvalue { get; set; }

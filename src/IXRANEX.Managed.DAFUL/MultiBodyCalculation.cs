@@ -165,7 +165,7 @@ namespace IXRANEX.Managed.DAFUL
                 bodyInf.Inertia = new double[6];
             }
 
-			double dTemp, dTemp2;
+			double dTemp;
 			double dMassUnit, dPosUnit, dInertiaUnit;
 			double[] GDist = new double[3];
 
