@@ -494,66 +494,66 @@ namespace IXRANEX.Managed.DAFUL
 				if ( bHasChild )
 				{
 					//通常のマーカージョイント設定を処理
-					XmlElement xmlEleChild1 = xmlDom.CreateElement( "GroupInfo" );
-					xmlEleChild1.SetAttribute( "name", "Marker" );
-					xmlEleChild1.SetAttribute( "type", typeof( Marker ).FullName );
-					xmlEleChild1.SetAttribute( "use_name", "name" );
+					XmlElement xmlMarkerGroupEle = xmlDom.CreateElement( "GroupInfo" );
+					xmlMarkerGroupEle.SetAttribute( "name", "Marker" );
+					xmlMarkerGroupEle.SetAttribute( "type", typeof( Marker ).FullName );
+					xmlMarkerGroupEle.SetAttribute( "use_name", "name" );
 					//--Because this PropertyOfAssembledBody have one and only one CenterMarker, so we must have only one.
-					if ( !GetMarkerModelNavigatorInfo( xmlDom, xmlEleChild1, this.PropertyOfAssembledBody.CenterMarker ) )
+					if ( !GetMarkerModelNavigatorInfo( xmlDom, xmlMarkerGroupEle, this.PropertyOfAssembledBody.CenterMarker ) )
 					{
 						return false;
 					}
 
-					xmlEle.AppendChild( xmlEleChild1 );
+					xmlEle.AppendChild( xmlMarkerGroupEle );
 
 					if ( this.PropertyOfAssembledBody.Markers.Count > 0 )
 					{
 						Collections.NamedObjectDictionary<Marker> markers = this.PropertyOfAssembledBody.Markers;
 						foreach ( Marker marker in markers )
 						{
-							if ( !GetGeneralMarkerInfo( xmlDom, xmlEleChild1, marker ) )
+							if ( !GetGeneralMarkerInfo( xmlDom, xmlMarkerGroupEle, marker ) )
 							{
 								return false;
 							}
-							xmlEle.AppendChild( xmlEleChild1 );
+							xmlEle.AppendChild( xmlMarkerGroupEle );
 						}
 					}
 
 					//PreDefinedのマーカーは、Attribute：なし、[NAME] = "Predefined Marker"をいれ込む
-					XmlElement xmlEle2 = null;
+					XmlElement xmlPredefinedGroupEle = null;
 					foreach ( Reference obj in this.Instance.References )
 					{
 						if ( typeof( ReferencePartMarker ).IsInstanceOfType( obj ) )
 						{
-							if ( xmlEle2 == null )
+							if ( xmlPredefinedGroupEle == null )
 							{
-								xmlEle2 = xmlDom.CreateElement( "GroupInfo" );
-								xmlEle2.SetAttribute( "type", "Predefined Marker" );
-								xmlEle2.SetAttribute( "use_name", "type" );
+								xmlPredefinedGroupEle = xmlDom.CreateElement( "GroupInfo" );
+								xmlPredefinedGroupEle.SetAttribute( "type", "Predefined Marker" );
+								xmlPredefinedGroupEle.SetAttribute( "use_name", "type" );
 							}
 
-							if ( !GetPredefinedMarkerInfo( xmlDom, xmlEle2, obj as ReferencePartMarker ) )
+							if ( !GetPredefinedMarkerInfo( xmlDom, xmlPredefinedGroupEle, obj as ReferencePartMarker ) )
 							{
 								return false;
 							}
 						}
 					}
-					if ( xmlEle2 != null )
+					if ( xmlPredefinedGroupEle != null )
 					{
-						xmlEle.AppendChild( xmlEle2 );
+						xmlEle.AppendChild( xmlPredefinedGroupEle );
 					}
 
 					//ContactGeometryは、Attribute：なし、[NAME] = "Contact Geometry"をいれ込む
-					XmlElement xmlEle3 = null;
+					XmlElement xmlContactGroupEle = null;
 					foreach ( Reference ob in this.Instance.References )
 					{
 						if ( typeof( ReferencePartSetFace ).IsInstanceOfType( ob ) )
 						{
-							if ( xmlEle3 == null )
+							if ( xmlContactGroupEle == null )
 							{
-								xmlEle3 = xmlDom.CreateElement( "GroupInfo" );
-								xmlEle3.SetAttribute( "type", "Contact Geometry" );
-								xmlEle3.SetAttribute( "use_name", "type" );
+								xmlContactGroupEle = xmlDom.CreateElement( "GroupInfo" );
+								xmlContactGroupEle.SetAttribute( "type", "Contact Geometry" );
+								xmlContactGroupEle.SetAttribute( "use_name", "type" );
 							}
 
 							if ( !ob.Attributes.ContainsKey( "AttributeNotDeleteFromNavigator" ) )
@@ -562,12 +562,12 @@ namespace IXRANEX.Managed.DAFUL
 							}
 							XmlElement xmlEleChild = xmlDom.CreateElement( "EntityInfo" );
 							( ob as ReferencePartSetFace ).GetGeometryNavigatorInformation( xmlDom, xmlEleChild );
-							xmlEle3.AppendChild( xmlEleChild );
+							xmlContactGroupEle.AppendChild( xmlEleChild );
 						}
 					}
-					if ( xmlEle3 != null )
+					if ( xmlContactGroupEle != null )
 					{
-						xmlEle.AppendChild( xmlEle3 );
+						xmlEle.AppendChild( xmlContactGroupEle );
 					}
 				}
 
