@@ -334,7 +334,7 @@ namespace IXRANEX.Managed.DAFUL
 
                     if(lnkTraRM != null)
                     {
-                        m_lnkTraRM = new Link<IMarker, Update, Destroy, None>(this, (IMarker)lnkTraRM.Object);
+                        m_lnkTraRM = new Link<IMarker, Update, Destroy, None>(this, lnkTraRM.Object);
                         lnkTraRM = null;
                     }
                     else if((lnkTraRM == null) && (m_lnkTraRM == null))
@@ -344,7 +344,7 @@ namespace IXRANEX.Managed.DAFUL
 
                     if(lnkRotRM != null)
                     {
-                        m_lnkRotRM = new Link<IMarker, Update, Destroy, None>(this, (IMarker)lnkRotRM.Object);
+                        m_lnkRotRM = new Link<IMarker, Update, Destroy, None>(this, lnkRotRM.Object);
                         lnkRotRM = null;
                     }
                     else if((lnkRotRM == null) && (m_lnkRotRM == null))

@@ -326,7 +326,7 @@ namespace IXRANEX.Managed.DAFUL
         {
             foreach (Body bod in Property.Geom)
             {
-                ITransformable itf = bod as ITransformable;
+                ITransformable itf = bod;
                 if (itf != null)
                     itf.CanBeTransformed(query);
             }

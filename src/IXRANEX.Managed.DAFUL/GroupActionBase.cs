@@ -128,12 +128,12 @@ namespace IXRANEX.Managed.DAFUL
         {
             foreach (ObjectBase ob in obs)
             {
-                INamed n = ob as INamed;
+                INamed n = ob;
                 if (n != null)
                 {
                     string name = INamedImpl.GetNonSymmetricName(n.Name);
                     Document3D doc = ob.Document as Document3D;
-                    SymmetricManager sym = ((Container)doc).Find(name) as SymmetricManager;
+                    SymmetricManager sym = doc.Find(name) as SymmetricManager;
                     if (sym != null)
                     {
                         sym.NonSymmetric = !bOnOff;
@@ -159,12 +159,12 @@ namespace IXRANEX.Managed.DAFUL
             bool f = false;
             foreach (IXRANEX.Managed.ObjectBase ob in obs)
             {
-                IXRANEX.Managed.INamed n = ob as IXRANEX.Managed.INamed;
+                IXRANEX.Managed.INamed n = ob;
                 if (n != null)
                 {
                     string name = IXRANEX.Managed.INamedImpl.GetNonSymmetricName(n.Name);
                     IXRANEX.Managed.Document3D doc = ob.Document as IXRANEX.Managed.Document3D;
-                    IXRANEX.Managed.SymmetricManager sym = (((IXRANEX.Managed.Container)doc).Find(name)) as IXRANEX.Managed.SymmetricManager;
+                    IXRANEX.Managed.SymmetricManager sym = doc.Find(name) as IXRANEX.Managed.SymmetricManager;
                     if (sym != null && !sym.NonSymmetric)
                     {
                         f = true;

@@ -149,7 +149,7 @@ namespace IXRANEX.Managed.DAFUL
                 {
                     if (con.Connection != null)
                     {
-                        INamed iname = (INamed)con.Connection;
+                        INamed iname = con.Connection;
                         this.OriginalNames[i++] = iname.Name;
                     }
                 }
@@ -180,7 +180,7 @@ namespace IXRANEX.Managed.DAFUL
 						return null;
 
                     // パラメーターサーベイ用のユニークな命名処理
-                    INamed childname = (INamed)child;
+                    INamed childname = child;
 
                     string baseName = ((INamed)t.BaseObject).FullName.TrimStart(new char[] { '/' });
                     string[] baseNameSplits = baseName.Split(new char[]{'/'});
@@ -199,7 +199,7 @@ namespace IXRANEX.Managed.DAFUL
                 int i = 0;
                 foreach (MultiObjectConnection con in this.Connections)
                 {
-                    INamed iname = (INamed)con.Connection;
+                    INamed iname = con.Connection;
                     iname.Name = this.OriginalNames[i++];
                 }
 

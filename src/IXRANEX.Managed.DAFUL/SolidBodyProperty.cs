@@ -277,7 +277,7 @@ namespace IXRANEX.Managed.DAFUL
 
                                 strOppositeSymmetryName = strOppositeSymmetryName.MakeOppositeSymmetricName();
 
-                                SolidBody symBody = (SolidBody)(Document as Container).Find(strOppositeSymmetryName);
+                                SolidBody symBody = (SolidBody)Document.Find(strOppositeSymmetryName);
 
 								symBody.Property.Density.Value = iMaterial.DensityValue;
 								symBody.Property.SolidPropertyType = SolidBodyProperty.MassPropertyType.Density;

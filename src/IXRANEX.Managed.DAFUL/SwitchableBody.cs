@@ -148,7 +148,7 @@ namespace IXRANEX.Managed.DAFUL
                         ActiveConnectableObject = null;
 
                     // Navigator Update
-                    INavigatorItem refNav = this as INavigatorItem;
+                    INavigatorItem refNav = this;
                     string strResult = refNav.GetModelNavigatorInformation();
                     if (strResult != null)
                         Document.raise_OnChildUpdated(this, new DocumentEventArgs(strResult));
@@ -319,7 +319,7 @@ namespace IXRANEX.Managed.DAFUL
                     return;
                 }
 
-                INavigatorItem nav_this = this as INavigatorItem;
+                INavigatorItem nav_this = this;
                 string strResult = nav_this.GetModelNavigatorInformation();
                 if (strResult != null)
                     Document.raise_OnChildUpdated(this, new DocumentEventArgs(strResult));
@@ -357,7 +357,7 @@ namespace IXRANEX.Managed.DAFUL
         {
             get
             {
-                return ((IMarkerParent)ActiveConnectableObject).ParentType;
+                return ActiveConnectableObject.ParentType;
             }
         }
 
@@ -365,7 +365,7 @@ namespace IXRANEX.Managed.DAFUL
         {
             get
             {
-                return ((IMarkerParent)ActiveConnectableObject).ReferenceFrameType;
+                return ActiveConnectableObject.ReferenceFrameType;
             }
         }
         #endregion
@@ -785,7 +785,7 @@ namespace IXRANEX.Managed.DAFUL
 
         IEnumerable<ObjectBase> IEntityRelation.GetChildList()
         {
-            return (ActiveConnectableObject as IEntityRelation).GetChildList();
+            return ActiveConnectableObject.GetChildList();
         }
 
         #endregion

@@ -62,7 +62,7 @@ namespace IXRANEX.Managed.DAFUL.History
         {
             base.AfterUndo(args);
 
-            IXRANEX.Managed.History.IHistorySupport support = (IXRANEX.Managed.History.IHistorySupport)m_doc;
+            IXRANEX.Managed.History.IHistorySupport support = m_doc;
 
             RecalcMassAddon addon = (support.HistoryManager.GetAddon(typeof(RecalcMassAddon))) as RecalcMassAddon;
             addon.AddEntity(m_key);
