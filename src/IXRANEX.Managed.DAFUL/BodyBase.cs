@@ -96,7 +96,7 @@ namespace IXRANEX.Managed.DAFUL
 
 			if (body != null)
 			{
-				string strId = "0x" + ((UIntPtr)body.Key).ToUInt64().ToString("X");
+				string strId = "0x" + body.Key.ToUInt64().ToString("X");
 				string strType = body.GetType().Name;
 
 
@@ -354,8 +354,7 @@ namespace IXRANEX.Managed.DAFUL
 		{
 			get 
 			{
-				List<IXRANEX.Managed.CAD.Body> body = new List<IXRANEX.Managed.CAD.Body>();
-				return body;
+				return new List<IXRANEX.Managed.CAD.Body>();
 			}
 		}
 

@@ -46,7 +46,7 @@ namespace IXRANEX.Managed.DAFUL
                 XmlTextWriter xmlTextWriter = new XmlTextWriter( memoryStream, System.Text.Encoding.UTF8 );
                 memoryStream.Seek( 0, SeekOrigin.Begin );
                 TextReader textReader = new StreamReader( memoryStream );
-                String stemp = (String)textReader.ReadToEnd();
+                String stemp = textReader.ReadToEnd();
 
                 xmlTextWriter.Close();
 
@@ -222,8 +222,7 @@ namespace IXRANEX.Managed.DAFUL
             int nStokeCount = arnLevel.Length;
             for ( int nStroke = 0; nStroke < nStokeCount; ++nStroke )
                 --arnLevel[ nStroke ];      // infoの値は１から始まるが、EOSHALでは０から始まっている
-            DFMFUIInfo info = new DFMFUIInfo( nNode, arnLevel );
-            return info;
+            return new DFMFUIInfo( nNode, arnLevel );
         }
         // Mode情報
         public double Eigenvalue { get; set; }

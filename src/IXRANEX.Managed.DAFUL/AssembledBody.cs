@@ -352,7 +352,7 @@ namespace IXRANEX.Managed.DAFUL
 		}
 
 		#region interface IMassProp
-		void IMassProp.GetMassProp( ref Double dMass, VectorBase vecCenterPosition, OMatrix vecOrientation, Double[] arTensor, bool bGlobal )
+		void IMassProp.GetMassProp( ref Double dMass, VectorBase vecCenterPosition, OMatrix matOrientation, Double[] arTensor, bool bGlobal )
 		{
 			dMass = PropertyOfAssembledBody.Mass.Value;
 
@@ -362,17 +362,17 @@ namespace IXRANEX.Managed.DAFUL
 			vecCenterPosition.Z = vecCenter.Z;
 
 			OMatrix matOrient = this.PropertyOfAssembledBody.CenterMarker.Orientation;
-			vecOrientation.XVector.X = matOrient.XVector.X;
-			vecOrientation.XVector.Y = matOrient.XVector.Y;
-			vecOrientation.XVector.Z = matOrient.XVector.Z;
+			matOrientation.XVector.X = matOrient.XVector.X;
+			matOrientation.XVector.Y = matOrient.XVector.Y;
+			matOrientation.XVector.Z = matOrient.XVector.Z;
 
-			vecOrientation.YVector.X = matOrient.YVector.X;
-			vecOrientation.YVector.Y = matOrient.YVector.Y;
-			vecOrientation.YVector.Z = matOrient.YVector.Z;
+			matOrientation.YVector.X = matOrient.YVector.X;
+			matOrientation.YVector.Y = matOrient.YVector.Y;
+			matOrientation.YVector.Z = matOrient.YVector.Z;
 
-			vecOrientation.ZVector.X = matOrient.ZVector.X;
-			vecOrientation.ZVector.Y = matOrient.ZVector.Y;
-			vecOrientation.ZVector.Z = matOrient.ZVector.Z;
+			matOrientation.ZVector.X = matOrient.ZVector.X;
+			matOrientation.ZVector.Y = matOrient.ZVector.Y;
+			matOrientation.ZVector.Z = matOrient.ZVector.Z;
 
 			Double[] arInertia = this.PropertyOfAssembledBody.MomentOfInertiaValue;
 			if ( !bGlobal )
@@ -410,7 +410,7 @@ namespace IXRANEX.Managed.DAFUL
 			}
 		}
 
-		void IMassProp.SetMassProp( Double dMass, VectorBase vecCenterPosition, OMatrix vecOrientation, Double[] arTensor, bool bGlobal )
+		void IMassProp.SetMassProp( Double dMass, VectorBase vecCenterPosition, OMatrix matOrientation, Double[] arTensor, bool bGlobal )
 		{
 			PropertyOfAssembledBody.SolidMassPropertyType = SolidBodyProperty.MassPropertyType.User;
 			this.PropertyOfAssembledBody.Mass.Value = dMass;
@@ -421,17 +421,17 @@ namespace IXRANEX.Managed.DAFUL
 			vecCenter.Z = vecCenterPosition.Z;
 
 			OMatrix matOrient = this.PropertyOfAssembledBody.CenterMarker.Orientation;
-			matOrient.XVector.X = vecOrientation.XVector.X;
-			matOrient.XVector.Y = vecOrientation.XVector.Y;
-			matOrient.XVector.Z = vecOrientation.XVector.Z;
+			matOrient.XVector.X = matOrientation.XVector.X;
+			matOrient.XVector.Y = matOrientation.XVector.Y;
+			matOrient.XVector.Z = matOrientation.XVector.Z;
 
-			matOrient.YVector.X = vecOrientation.YVector.X;
-			matOrient.YVector.Y = vecOrientation.YVector.Y;
-			matOrient.YVector.Z = vecOrientation.YVector.Z;
+			matOrient.YVector.X = matOrientation.YVector.X;
+			matOrient.YVector.Y = matOrientation.YVector.Y;
+			matOrient.YVector.Z = matOrientation.YVector.Z;
 
-			matOrient.ZVector.X = vecOrientation.ZVector.X;
-			matOrient.ZVector.Y = vecOrientation.ZVector.Y;
-			matOrient.ZVector.Z = vecOrientation.ZVector.Z;
+			matOrient.ZVector.X = matOrientation.ZVector.X;
+			matOrient.ZVector.Y = matOrientation.ZVector.Y;
+			matOrient.ZVector.Z = matOrientation.ZVector.Z;
 
 			PropertyOfAssembledBody.CenterMarker.LinkRequestUpdate( null, new LinkEventArgs( NotifyReason.Transform ) );
 
@@ -494,66 +494,66 @@ namespace IXRANEX.Managed.DAFUL
 				if ( bHasChild )
 				{
 					//通常のマーカージョイント設定を処理
-					XmlElement xmlEleChild1 = xmlDom.CreateElement( "GroupInfo" );
-					xmlEleChild1.SetAttribute( "name", "Marker" );
-					xmlEleChild1.SetAttribute( "type", typeof( Marker ).FullName );
-					xmlEleChild1.SetAttribute( "use_name", "name" );
+					XmlElement xmlMarkerGroupEle = xmlDom.CreateElement( "GroupInfo" );
+					xmlMarkerGroupEle.SetAttribute( "name", "Marker" );
+					xmlMarkerGroupEle.SetAttribute( "type", typeof( Marker ).FullName );
+					xmlMarkerGroupEle.SetAttribute( "use_name", "name" );
 					//--Because this PropertyOfAssembledBody have one and only one CenterMarker, so we must have only one.
-					if ( !GetMarkerModelNavigatorInfo( xmlDom, xmlEleChild1, this.PropertyOfAssembledBody.CenterMarker ) )
+					if ( !GetMarkerModelNavigatorInfo( xmlDom, xmlMarkerGroupEle, this.PropertyOfAssembledBody.CenterMarker ) )
 					{
 						return false;
 					}
 
-					xmlEle.AppendChild( xmlEleChild1 );
+					xmlEle.AppendChild( xmlMarkerGroupEle );
 
 					if ( this.PropertyOfAssembledBody.Markers.Count > 0 )
 					{
 						Collections.NamedObjectDictionary<Marker> markers = this.PropertyOfAssembledBody.Markers;
-						foreach ( Marker strObj in markers )
+						foreach ( Marker marker in markers )
 						{
-							if ( !GetGeneralMarkerInfo( xmlDom, xmlEleChild1, strObj ) )
+							if ( !GetGeneralMarkerInfo( xmlDom, xmlMarkerGroupEle, marker ) )
 							{
 								return false;
 							}
-							xmlEle.AppendChild( xmlEleChild1 );
+							xmlEle.AppendChild( xmlMarkerGroupEle );
 						}
 					}
 
 					//PreDefinedのマーカーは、Attribute：なし、[NAME] = "Predefined Marker"をいれ込む
-					XmlElement xmlEle2 = null;
+					XmlElement xmlPredefinedGroupEle = null;
 					foreach ( Reference obj in this.Instance.References )
 					{
 						if ( typeof( ReferencePartMarker ).IsInstanceOfType( obj ) )
 						{
-							if ( xmlEle2 == null )
+							if ( xmlPredefinedGroupEle == null )
 							{
-								xmlEle2 = xmlDom.CreateElement( "GroupInfo" );
-								xmlEle2.SetAttribute( "type", "Predefined Marker" );
-								xmlEle2.SetAttribute( "use_name", "type" );
+								xmlPredefinedGroupEle = xmlDom.CreateElement( "GroupInfo" );
+								xmlPredefinedGroupEle.SetAttribute( "type", "Predefined Marker" );
+								xmlPredefinedGroupEle.SetAttribute( "use_name", "type" );
 							}
 
-							if ( !GetPredefinedMarkerInfo( xmlDom, xmlEle2, obj as ReferencePartMarker ) )
+							if ( !GetPredefinedMarkerInfo( xmlDom, xmlPredefinedGroupEle, obj as ReferencePartMarker ) )
 							{
 								return false;
 							}
 						}
 					}
-					if ( xmlEle2 != null )
+					if ( xmlPredefinedGroupEle != null )
 					{
-						xmlEle.AppendChild( xmlEle2 );
+						xmlEle.AppendChild( xmlPredefinedGroupEle );
 					}
 
 					//ContactGeometryは、Attribute：なし、[NAME] = "Contact Geometry"をいれ込む
-					XmlElement xmlEle3 = null;
+					XmlElement xmlContactGroupEle = null;
 					foreach ( Reference ob in this.Instance.References )
 					{
 						if ( typeof( ReferencePartSetFace ).IsInstanceOfType( ob ) )
 						{
-							if ( xmlEle3 == null )
+							if ( xmlContactGroupEle == null )
 							{
-								xmlEle3 = xmlDom.CreateElement( "GroupInfo" );
-								xmlEle3.SetAttribute( "type", "Contact Geometry" );
-								xmlEle3.SetAttribute( "use_name", "type" );
+								xmlContactGroupEle = xmlDom.CreateElement( "GroupInfo" );
+								xmlContactGroupEle.SetAttribute( "type", "Contact Geometry" );
+								xmlContactGroupEle.SetAttribute( "use_name", "type" );
 							}
 
 							if ( !ob.Attributes.ContainsKey( "AttributeNotDeleteFromNavigator" ) )
@@ -562,12 +562,12 @@ namespace IXRANEX.Managed.DAFUL
 							}
 							XmlElement xmlEleChild = xmlDom.CreateElement( "EntityInfo" );
 							( ob as ReferencePartSetFace ).GetGeometryNavigatorInformation( xmlDom, xmlEleChild );
-							xmlEle3.AppendChild( xmlEleChild );
+							xmlContactGroupEle.AppendChild( xmlEleChild );
 						}
 					}
-					if ( xmlEle3 != null )
+					if ( xmlContactGroupEle != null )
 					{
-						xmlEle.AppendChild( xmlEle3 );
+						xmlEle.AppendChild( xmlContactGroupEle );
 					}
 				}
 
@@ -604,7 +604,7 @@ namespace IXRANEX.Managed.DAFUL
 					return false;
 				}
 
-				UIntPtr u = (UIntPtr) marker.Key;
+				UIntPtr u = marker.Key;
 				String keyValue = "0x" + u.ToUInt64().ToString("X");
 				xmlEleChild.SetAttribute( "display_key", keyValue );
 				xmlEle.AppendChild( xmlEleChild );
@@ -674,7 +674,7 @@ namespace IXRANEX.Managed.DAFUL
 			xmlEle.SetAttribute( "type", typeName );
 			xmlEle.SetAttribute( "use_name", "name" );
 
-			UIntPtr u = (UIntPtr) this.Key;
+			UIntPtr u = this.Key;
 			String keyString = "0x" + u.ToUInt64().ToString("X");
 			if ( keyString == null || keyString.Equals( String.Empty ) )
 			{
@@ -814,10 +814,10 @@ namespace IXRANEX.Managed.DAFUL
 				listMarkers.AddRange( list );
 			}
 
-			List<IEventProvider> list1 = new List<IEventProvider>();
-			list1.AddRange( targetList );
-			list1.AddRange( listMarker );
-			list1.AddRange( listMarkers );
+			List<IEventProvider> listResult = new List<IEventProvider>();
+			listResult.AddRange( targetList );
+			listResult.AddRange( listMarker );
+			listResult.AddRange( listMarkers );
 
 			List<ObjectBase> objList = new List<ObjectBase>();
 			objList.Add( this.PropertyOfAssembledBody );
@@ -828,11 +828,11 @@ namespace IXRANEX.Managed.DAFUL
 			{
 				if ( !objList.Contains( obj ) && !obj.SkipUpdateObjectImpl() )
 				{
-					list1.Add( obj );
+					listResult.Add( obj );
 				}
 			}
 
-			return list1;
+			return listResult;
 
 		}
 
@@ -957,8 +957,7 @@ namespace IXRANEX.Managed.DAFUL
                 throw new Exception( "The Document type object can not be converted to DocumentAnalysis type" );
             }
 
-			var res = simConf.GetToolkitSetting( "BodyAnalysisSetting" ) as BodyAnalysisSetting;
-			return res;
+			return simConf.GetToolkitSetting( "BodyAnalysisSetting" ) as BodyAnalysisSetting;
 		}
 
 		private void InitAnlaysisSetting()

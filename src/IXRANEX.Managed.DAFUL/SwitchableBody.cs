@@ -148,7 +148,7 @@ namespace IXRANEX.Managed.DAFUL
                         ActiveConnectableObject = null;
 
                     // Navigator Update
-                    INavigatorItem refNav = this as INavigatorItem;
+                    INavigatorItem refNav = this;
                     string strResult = refNav.GetModelNavigatorInformation();
                     if (strResult != null)
                         Document.raise_OnChildUpdated(this, new DocumentEventArgs(strResult));
@@ -203,17 +203,17 @@ namespace IXRANEX.Managed.DAFUL
 
                     string strResult = null;
                     SymmetricManager sm = null;
-                    SymmetricType mt = (m.Owner as INamed).Name.GetSymmetricTypeFromName();
-                    SymmetricType nst = m.Name.GetSymmetricTypeFromName();
+                    SymmetricType stOwnerType = (m.Owner as INamed).Name.GetSymmetricTypeFromName();
+                    SymmetricType stMarkerType = m.Name.GetSymmetricTypeFromName();
 
-                    if (mt == SymmetricType.NonSymmetric && nst == SymmetricType.NonSymmetric)
+                    if (stOwnerType == SymmetricType.NonSymmetric && stMarkerType == SymmetricType.NonSymmetric)
                     {
                         Markers.Remove(m);
                         strResult = m.GetModelNavigateorRenameRemoveInfo();
                         if ((strResult != null && !strResult.Trim().Equals(string.Empty)))
                             (Document as Document3D).ChildRemove(m, strResult);
                     }
-                    else if (mt == SymmetricType.NonSymmetric && nst != SymmetricType.NonSymmetric)
+                    else if (stOwnerType == SymmetricType.NonSymmetric && stMarkerType != SymmetricType.NonSymmetric)
                     {
                         Markers.Remove(m);
                         strResult = m.GetModelNavigateorRenameRemoveInfo();
@@ -247,7 +247,7 @@ namespace IXRANEX.Managed.DAFUL
                                 (Document as Document3D).ChildRemove(sm, strResult);
                         }
                     }
-                    else if (mt != SymmetricType.NonSymmetric && nst == SymmetricType.NonSymmetric)
+                    else if (stOwnerType != SymmetricType.NonSymmetric && stMarkerType == SymmetricType.NonSymmetric)
                     {
                         // Currently Connectble Object를 삭제하였을 경우
                         try
@@ -260,11 +260,11 @@ namespace IXRANEX.Managed.DAFUL
                             if ((strResult != null && !strResult.Trim().Equals(string.Empty)))
                                 (Document as Document3D).ChildRemove(m, strResult);
                             SwitchableBody sb = null;
-                            if (mt.Equals(SymmetricType.Left))
+                            if (stOwnerType.Equals(SymmetricType.Left))
                             {
                                 sb = sm.Right as SwitchableBody;
                             }
-                            else if(mt.Equals(SymmetricType.Right))
+                            else if(stOwnerType.Equals(SymmetricType.Right))
                             {
                                 sb = sm.Left as SwitchableBody;
                             }
@@ -319,7 +319,7 @@ namespace IXRANEX.Managed.DAFUL
                     return;
                 }
 
-                INavigatorItem nav_this = this as INavigatorItem;
+                INavigatorItem nav_this = this;
                 string strResult = nav_this.GetModelNavigatorInformation();
                 if (strResult != null)
                     Document.raise_OnChildUpdated(this, new DocumentEventArgs(strResult));
@@ -357,7 +357,7 @@ namespace IXRANEX.Managed.DAFUL
         {
             get
             {
-                return ((IMarkerParent)ActiveConnectableObject).ParentType;
+                return ActiveConnectableObject.ParentType;
             }
         }
 
@@ -365,7 +365,7 @@ namespace IXRANEX.Managed.DAFUL
         {
             get
             {
-                return ((IMarkerParent)ActiveConnectableObject).ReferenceFrameType;
+                return ActiveConnectableObject.ReferenceFrameType;
             }
         }
         #endregion
@@ -438,14 +438,14 @@ namespace IXRANEX.Managed.DAFUL
                     return false;
                 if (bHasChild)
                 {
-                    XmlElement connectorsBranch = xmlDom.CreateElement("GroupInfo") as XmlElement;
+                    XmlElement connectorsBranch = xmlDom.CreateElement("GroupInfo");
                     connectorsBranch.SetAttribute("type", "Bodies");
                     connectorsBranch.SetAttribute("use_name", "type");
                     foreach (IConnectable connector in Connectors)
                     {
                         if (connector != null && connector is INavigatorItem)
                         {
-                            XmlElement connectorBranch = xmlDom.CreateElement("EntityInfo") as XmlElement;
+                            XmlElement connectorBranch = xmlDom.CreateElement("EntityInfo");
                             (connector as INavigatorItem).GetModelNavigatorInformationBase(xmlDom, connectorBranch, false);
                             connectorsBranch.AppendChild(connectorBranch);
                         }
@@ -454,15 +454,15 @@ namespace IXRANEX.Managed.DAFUL
                     xmlEle.AppendChild(connectorsBranch);
 
                     XmlElement markerBranch;
-                    XmlElement markerGroup = xmlDom.CreateElement("GroupInfo") as XmlElement;
+                    XmlElement markerGroup = xmlDom.CreateElement("GroupInfo");
                     markerGroup.SetAttribute("name", "Marker");
                     markerGroup.SetAttribute("type", typeof(Marker).ToString());
                     markerGroup.SetAttribute("use_name", "name");
                     if (Markers != null && Markers.Count > 0)
                     {
-                        foreach (Marker item in (Markers as NamedObjectDictionary<Marker>))
+                        foreach (Marker item in Markers)
                         {
-                            markerBranch = xmlDom.CreateElement("EntityInfo") as XmlElement;
+                            markerBranch = xmlDom.CreateElement("EntityInfo");
                             if (item.GetModelNavigatorInformationBase(xmlDom, markerBranch, true))
                                 markerGroup.AppendChild(markerBranch);
                         }
@@ -489,7 +489,7 @@ namespace IXRANEX.Managed.DAFUL
                 int i = 0;
                 foreach (var item in m_lstLnkConnectable)
                 {
-                    newConnectors[i++] = item.Object as IConnectable;
+                    newConnectors[i++] = item.Object;
                 }
                 return newConnectors;
             }
@@ -542,7 +542,7 @@ namespace IXRANEX.Managed.DAFUL
                 {
                     foreach (var item in value)
                     {
-                        Document doc = Document as Document;
+                        Document doc = Document;
                         ObjectBase ob = doc.Find(item);
                         IConnectable connectable = ob as IConnectable;
                         this.AddConnectableObject(connectable);
@@ -785,7 +785,7 @@ namespace IXRANEX.Managed.DAFUL
 
         IEnumerable<ObjectBase> IEntityRelation.GetChildList()
         {
-            return (ActiveConnectableObject as IEntityRelation).GetChildList();
+            return ActiveConnectableObject.GetChildList();
         }
 
         #endregion
@@ -844,8 +844,8 @@ namespace IXRANEX.Managed.DAFUL
 
             bool rollback = false;
             string[] strOriginConnList = this.ConnectableObjectNames;
-            SortedSet<string> ss1 = new SortedSet<string>();
-            SortedSet<string> ss2 = new SortedSet<string>();
+            SortedSet<string> ssOriginNames = new SortedSet<string>();
+            SortedSet<string> ssTemplateNames = new SortedSet<string>();
             if (strOriginConnList.Length != strBodies.Length)
                 rollback = true;
             else
@@ -855,20 +855,20 @@ namespace IXRANEX.Managed.DAFUL
 
                 foreach (var item in strOriginConnList)
                 {
-                    ss1.Add(item);
+                    ssOriginNames.Add(item);
                 }
 
                 foreach (var item in strBodies)
                 {
-                    ss2.Add(item);
+                    ssTemplateNames.Add(item);
                 }
 
-                foreach (var item in ss1)
+                foreach (var item in ssOriginNames)
                 {
                     BeforeB += item;
                 }
 
-                foreach (var item in ss2)
+                foreach (var item in ssTemplateNames)
                 {
                     AfterB += item;
                 }
