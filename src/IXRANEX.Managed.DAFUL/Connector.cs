@@ -376,7 +376,7 @@ namespace IXRANEX.Managed.DAFUL
                 IConnectable connectable = this.BaseMarker.ParentConnectable;
                 try
                 {
-                    objList.Add(connectable.ConnectableBody as ObjectBase);
+                    objList.Add(connectable.ConnectableBody);
                 }
                 catch (NotImplementedException)
                 { }
@@ -392,7 +392,7 @@ namespace IXRANEX.Managed.DAFUL
                 IConnectable connectable = this.ActionMarker.ParentConnectable;
                 try
                 {
-                    objList.Add(connectable.ConnectableBody as ObjectBase);
+                    objList.Add(connectable.ConnectableBody);
                 }
                 catch (NotImplementedException)
                 { }

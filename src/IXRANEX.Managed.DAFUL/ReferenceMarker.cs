@@ -32,7 +32,7 @@ namespace IXRANEX.Managed.DAFUL
 		{
 			get
 			{
-				INamed parent = this.ParentReference as INamed;
+				INamed parent = this.ParentReference;
 				if (parent == null)
 				{
 					parent = this.PrototypeMarker.ParentConnectable as INamed;

@@ -19,7 +19,7 @@ namespace IXRANEX.Managed.DAFUL
 		/// <summary>Navigator entry of the predefined marker (the caller adds display_key).</summary>
 		public bool GetModelNavigatorInformationImpl(XmlDocument xmlDom, XmlElement xmlEle, bool bHasChild)
 		{
-			INamed prototype = this.Prototype as INamed;
+			INamed prototype = this.Prototype;
 			if (prototype == null || String.IsNullOrEmpty(prototype.Name))
 			{
 				return false;

@@ -234,7 +234,7 @@ namespace IXRANEX.Managed.DAFUL
             {
                 if (false == ob.SkipUpdateObjectImpl())
                 {
-                    lstAll.Add(ob as IEventProvider);
+                    lstAll.Add(ob);
                 }
             }
 

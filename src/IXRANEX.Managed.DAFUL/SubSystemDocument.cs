@@ -105,7 +105,7 @@ namespace IXRANEX.Managed.DAFUL
 					if (body.Property != null)
 					{
 						List<Marker> markers = new List<Marker>();
-						markers.Add(body.Property.CenterMarker as Marker);
+						markers.Add(body.Property.CenterMarker);
 
 						foreach (Marker marker in body.Property.Markers)
 							markers.Add(marker);
@@ -394,7 +394,7 @@ namespace IXRANEX.Managed.DAFUL
 					if (obj == null)
 						continue;
 
-					INamed nameObj = obj as INamed;
+					INamed nameObj = obj;
 					writer.WriteElementString(@"DisabledEntity", nameObj.FullName);
 				}
 
@@ -1094,7 +1094,7 @@ namespace IXRANEX.Managed.DAFUL
 							IEnumerable<ObjectBase> iterDoc = pOldDocCore[strCategory];
 							foreach (ObjectBase objoldcore in iterDoc)
 							{
-								INamed nameObj = objoldcore as INamed;
+								INamed nameObj = objoldcore;
 								if (nameObj != null)
 									dicCore.Add(nameObj.Name, objoldcore);
 
@@ -1111,7 +1111,7 @@ namespace IXRANEX.Managed.DAFUL
 							IEnumerable<ObjectBase> iter = pNewDoc[strCategory];
 							foreach (ObjectBase obj in iter)
 							{
-								INamed nameObj = obj as INamed;
+								INamed nameObj = obj;
 								if (nameObj != null)
 								{
 									string strDocCore = nameObj.Name;

@@ -818,7 +818,7 @@ namespace IXRANEX.Managed
 				{
 					continue;
 				}
-				INamed named = ob as INamed;
+				INamed named = ob;
 				writer.WriteStartElement(g_strObjectElement);
 				writer.WriteAttributeString("type", ob.GetType().FullName);
 				writer.WriteAttributeString("name", named != null ? named.Name : string.Empty);
@@ -885,7 +885,7 @@ namespace IXRANEX.Managed
 			{
 				foreach (ObjectBase ob in this[strCategory])
 				{
-					INamed named = ob as INamed;
+					INamed named = ob;
 					if (named != null && named.Name == strName)
 					{
 						return ob;

@@ -57,7 +57,7 @@ namespace IXRANEX.Managed.Collections
 			{
 				return;
 			}
-			TLink link = (TLink)Activator.CreateInstance(typeof(TLink), (ILinkContainer)this, item);
+			TLink link = (TLink)Activator.CreateInstance(typeof(TLink), this, item);
 			m_lstLinks.Add(link);
 		}
 

@@ -10,7 +10,7 @@ namespace IXRANEX.Managed.History
 		/// </summary>
 		public static bool IsAvailableEvent(Document doc)
 		{
-			IHistorySupport support = doc as IHistorySupport;
+			IHistorySupport support = doc;
 			return support != null && support.HistoryManager != null && support.HistoryManager.IsRecording;
 		}
 
