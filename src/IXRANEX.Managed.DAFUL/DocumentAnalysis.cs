@@ -248,14 +248,13 @@ namespace IXRANEX.Managed.DAFUL
             List<KeyValuePair<string, string>> list = new List<KeyValuePair<string, string>>();
             foreach (string str in base.Categories)
             {
-                IEnumerable<ObjectBase> enumerable = base[str];
-                foreach (ObjectBase base2 in enumerable)
+                foreach (ObjectBase ob in base[str])
                 {
                     LinkedList<ObjectBase> objects = new LinkedList<ObjectBase>();
-                    base2.GetArgumentList(objects);
-                    foreach (ObjectBase base3 in objects)
+                    ob.GetArgumentList(objects);
+                    foreach (ObjectBase argument in objects)
                     {
-                        list.Add(new KeyValuePair<string, string>((base3 as INamed).FullName, base3.GetType().FullName));
+                        list.Add(new KeyValuePair<string, string>((argument as INamed).FullName, argument.GetType().FullName));
                     }
                 }
             }
@@ -320,13 +319,13 @@ namespace IXRANEX.Managed.DAFUL
             int index = 0;
             bool[] arActive = new bool[dictionary.Count];
             dictionary.Values.CopyTo(arActive, 0);
-            Dictionary<Link<Scenario, LinkContainer.None, LinkContainer.Update, LinkContainer.None>, bool> dictionary2 = new Dictionary<Link<Scenario, LinkContainer.None, LinkContainer.Update, LinkContainer.None>, bool>();
+            Dictionary<Link<Scenario, LinkContainer.None, LinkContainer.Update, LinkContainer.None>, bool> dicActive = new Dictionary<Link<Scenario, LinkContainer.None, LinkContainer.Update, LinkContainer.None>, bool>();
             foreach (nuint key in list)
             {
-                dictionary2.Add(new Link<Scenario, LinkContainer.None, LinkContainer.Update, LinkContainer.None>(this, ObjectBase.GetObjectByKey(key) as Scenario), arActive[index]);
+                dicActive.Add(new Link<Scenario, LinkContainer.None, LinkContainer.Update, LinkContainer.None>(this, ObjectBase.GetObjectByKey(key) as Scenario), arActive[index]);
                 index++;
             }
-            return dictionary2;
+            return dicActive;
         }
 
         private void DocumentSimpleValueModifiedForSimulationScenario()
@@ -387,9 +386,9 @@ namespace IXRANEX.Managed.DAFUL
             Configuration[] configurations = this.Configurations;
             if (configurations != null)
             {
-                foreach (Configuration config2 in configurations)
+                foreach (Configuration existing in configurations)
                 {
-                    if (config2 == config)
+                    if (existing == config)
                     {
                         return false;
                     }
@@ -403,11 +402,11 @@ namespace IXRANEX.Managed.DAFUL
         {
             this.DocumentSimpleValueModifiedForConfiguration();
             Child<Configuration, LinkContainer.Update> item = null;
-            foreach (Child<Configuration, LinkContainer.Update> child2 in this.m_lstConfiguration)
+            foreach (Child<Configuration, LinkContainer.Update> child in this.m_lstConfiguration)
             {
-                if (child2.Object == config)
+                if (child.Object == config)
                 {
-                    item = child2;
+                    item = child;
                 }
             }
             if (item != null)
@@ -446,9 +445,9 @@ namespace IXRANEX.Managed.DAFUL
         public IMaterial GetDefaultMaterial(bool bAdd)
         {
             ISO smaterial = null;
-            foreach (ObjectBase base2 in base["Material"])
+            foreach (ObjectBase ob in base["Material"])
             {
-                IMaterial material = (IMaterial)base2;
+                IMaterial material = (IMaterial)ob;
                 smaterial = material as ISO;
                 if ((smaterial != null) && smaterial.Attributes.ContainsKey("AttributeNotDeleteFromNavigator"))
                 {
@@ -471,9 +470,9 @@ namespace IXRANEX.Managed.DAFUL
         public bool IsExistDefaultMaterial()
         {
             ISO smaterial = null;
-            foreach (ObjectBase base2 in base["Material"])
+            foreach (ObjectBase ob in base["Material"])
             {
-                IMaterial material = (IMaterial)base2;
+                IMaterial material = (IMaterial)ob;
                 smaterial = material as ISO;
                 if ((smaterial != null) && smaterial.Attributes.ContainsKey("AttributeNotDeleteFromNavigator"))
                 {
@@ -626,9 +625,9 @@ namespace IXRANEX.Managed.DAFUL
                 if (this.m_dicSimulationScenarioToActive == null)
                 {
                     this.m_dicSimulationScenarioToActive = new Dictionary<Link<Scenario, LinkContainer.None, LinkContainer.Update, LinkContainer.None>, bool>();
-                    foreach (ObjectBase base2 in base["SimulationScenario"])
+                    foreach (ObjectBase ob in base["SimulationScenario"])
                     {
-                        Scenario ss = base2 as Scenario;
+                        Scenario ss = ob as Scenario;
                         if (ss != null)
                         {
                             this.AddToActiveSimulationScenarioMap(ss, true);
@@ -695,14 +694,14 @@ namespace IXRANEX.Managed.DAFUL
 
         private void PostOpenDocumentAfterHookEventForNodalBody(Document3D docCur)
         {
-            foreach (ObjectBase base2 in docCur["SubSystem"])
+            foreach (ObjectBase ob in docCur["SubSystem"])
             {
-                Document document = (base2 as InstanceContainer).Instance.Assembly.OriginalDocument;
+                Document document = (ob as InstanceContainer).Instance.Assembly.OriginalDocument;
                 document.PostOpenDocumentAfterHookEvent();
             }
-            foreach (ObjectBase base3 in docCur["NodalBody"])
+            foreach (ObjectBase ob in docCur["NodalBody"])
             {
-                InstanceContainer container = base3 as InstanceContainer;
+                InstanceContainer container = ob as InstanceContainer;
                 container.PostOpenDocumentAfterHookEvent();
             }
         }
@@ -787,15 +786,15 @@ namespace IXRANEX.Managed.DAFUL
                     }
                     else
                     {
-                        Dictionary<string, Configuration> dictionary2 = (base.Attributes["SCMap"] as AttributeValue<Dictionary<string, Configuration>>).Value;
+                        Dictionary<string, Configuration> dicSCMap = (base.Attributes["SCMap"] as AttributeValue<Dictionary<string, Configuration>>).Value;
                         if (base.Attributes.ContainsKey("ActiveMode"))
                         {
                             string key = (base.Attributes["ActiveMode"] as AttributeValue<string>).Value;
-                            if (!dictionary2.ContainsKey(key))
+                            if (!dicSCMap.ContainsKey(key))
                             {
                                 key = string.Empty;
                             }
-                            dictionary2[key] = value;
+                            dicSCMap[key] = value;
                         }
                     }
                     IHistorySupport historySupport = this;
