@@ -230,11 +230,11 @@ namespace IXRANEX.Managed.DAFUL
 		    if (strName.Contains(ReferencePartMarker.PredefinedName))
 		    {
 		        var lastMarkerName = strName.Replace(ReferencePartMarker.PredefinedName, string.Empty).Substring(1);
-		        var sorceOriginalObject = Instance.Assembly.OriginalDocument.Find(lastMarkerName);
+		        var sourceOriginalObject = Instance.Assembly.OriginalDocument.Find(lastMarkerName);
 
 		        foreach (var reference in Instance.References)
 		        {
-		            if (reference.Prototype == sorceOriginalObject)
+		            if (reference.Prototype == sourceOriginalObject)
 		            {
 		                return reference;
 		            }

@@ -304,10 +304,10 @@ namespace IXRANEX.Managed.DAFUL
             }
         }
 
-        private object PreExecute(object objParam1, object objParam2)
+        private object PreExecute(object objKeyList, object objDictionary)
         {
-            List<nuint> list = objParam1 as List<nuint>;
-            Dictionary<Link<Scenario, LinkContainer.None, LinkContainer.Update, LinkContainer.None>, bool> dictionary = objParam2 as Dictionary<Link<Scenario, LinkContainer.None, LinkContainer.Update, LinkContainer.None>, bool>;
+            List<nuint> list = objKeyList as List<nuint>;
+            Dictionary<Link<Scenario, LinkContainer.None, LinkContainer.Update, LinkContainer.None>, bool> dictionary = objDictionary as Dictionary<Link<Scenario, LinkContainer.None, LinkContainer.Update, LinkContainer.None>, bool>;
             if (dictionary == null)
             {
                 return null;

@@ -313,12 +313,12 @@ namespace IXRANEX.Managed.DAFUL
 
 			if (this.Document != null)
 			{
-				IXRANEX.Managed.History.IHistorySupport hos = this.Document;
+				IXRANEX.Managed.History.IHistorySupport historySupport = this.Document;
 
-				if (hos != null)
+				if (historySupport != null)
 				{
-					if (hos.HistoryManager.State == IXRANEX.Managed.History.HistoryManagerState.Read ||
-						hos.HistoryManager.State == IXRANEX.Managed.History.HistoryManagerState.Undo)
+					if (historySupport.HistoryManager.State == IXRANEX.Managed.History.HistoryManagerState.Read ||
+						historySupport.HistoryManager.State == IXRANEX.Managed.History.HistoryManagerState.Undo)
 					{
 						return; //evaluate 하지 않음...
 					}
